@@ -1,0 +1,100 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using MyClasses;
+using System;
+
+public class DialogSelectGameVersion : BaseGameDialog
+{
+    public Dropdown romLanguages;
+    public GameObject templateBtn;
+    public GameObject container;
+
+    public Action<string> confirmAction;
+
+    private int currentLanguageIndex = -1;
+    private int previousLanguageIndex = -2;
+    private List<LanguageButton> buttonList = new List<LanguageButton>();
+
+    void OnEnable()
+    {
+        if (buttonList.Count < 1)
+        {
+            for (int i = 0; i < GameConfigs.romLanguages.Length; i ++)
+            {
+                GameObject btn = (GameObject)GameObject.Instantiate(templateBtn, Vector3.zero, Quaternion.identity);
+                btn.transform.SetParent(container.transform);
+                btn.transform.localScale = Vector3.one;
+                btn.transform.localPosition = Vector3.zero;
+                btn.GetComponentInChildren<Text>().text = GameConfigs.GetLanguage(GameConfigs.romLanguages[i], true);
+
+                LanguageButton lb = btn.GetComponent<LanguageButton>();
+                lb.index = i;
+                lb.languageCode = GameConfigs.romLanguages[i];
+                lb.languageName = GameConfigs.GetLanguage(GameConfigs.romLanguages[i], false);
+
+                bool matched = GameConfigs.ROMLanguageCode.ToLower().Equals(GameConfigs.romLanguages[i].ToLower());
+
+                if (matched)
+                {
+                    previousLanguageIndex = currentLanguageIndex = i;
+                }
+                PhoenixDebug.LogErrorFormat("ROM", "previousLanguageIndex = {0} currentLanguageIndex = {1} savedLanguageCode = {2}", previousLanguageIndex, currentLanguageIndex, GameConfigs.ROMLanguageCode);
+
+                lb.tick.SetActive(GameConfigs.ROMLanguageCode.ToLower().Equals(GameConfigs.romLanguages[i].ToLower()));
+
+                buttonList.Add(lb);
+            }
+
+            templateBtn.SetActive(false);
+        }
+    }
+
+    public void OnBtnDonePressed()
+    {
+        if (previousLanguageIndex != currentLanguageIndex)
+        {
+            string btn1 = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_YES");
+            string btn2 = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_NO");
+
+            string title = MyLocalizationManager.LoadKey("_MULTI_GAME_VERSION_NOTICE");
+            string msg = MyLocalizationManager.LoadKey("_MULTI_GAME_VERSION_CONTENT");
+
+            this.GameManager.CreateYesNoDialog("", title, msg, btn1, btn2, OnConfirm, OnReject);
+        }
+        else
+        {
+            OnConfirm();
+        }
+    }
+
+    public void OnLanguageSelected(int index)
+    {
+        this.currentLanguageIndex = index;
+
+        for (int i = 0; i < buttonList.Count; i ++)
+        {
+            buttonList[i].tick.SetActive(i == currentLanguageIndex);
+        }
+    }
+
+    public void OnConfirm(string data = "")
+    {
+        GameManager.MainMenuScene.ChangeRomLanguage(GameConfigs.romLanguages[currentLanguageIndex]);
+        GameConfigs.ROMLanguageCode = GameConfigs.romLanguages[currentLanguageIndex].ToUpper();
+
+        if (confirmAction != null)
+        {
+            confirmAction(data);
+        }
+        else
+        {
+            OnDoneClicked(data);
+        }
+    }
+
+    public void OnReject(string data = "")
+    {
+
+    }
+}

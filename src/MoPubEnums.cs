@@ -1,0 +1,23 @@
+/// <summary>
+/// Screen anchors for ads, with fixed numeric values.
+/// </summary>
+public enum MoPubAdPosition
+{
+    TopLeft = 0,
+    TopCenter = 1,
+    TopRight = 2,
+    Centered = 3,
+    BottomLeft = 4,
+    BottomCenter = 5,
+    BottomRight = 6,
+}
+
+/// <summary>
+/// Location modes with fixed numeric values.
+/// </summary>
+public enum MoPubLocationAwareness
+{
+    TRUNCATED = 0,
+    DISABLED = 1,
+    NORMAL = 2,
+}

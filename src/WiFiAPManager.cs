@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class WiFiAPManager : MonoBehaviour {
+
+    /// <summary>
+    /// Android only. It queries the Java WifiManager through JNI, and any Java error is logged and
+    /// reported as false.
+    /// </summary>
+    public static bool IsWiFiAPEnabled()
+    {
+        using (AndroidJavaObject currentActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity"))
+        {
+            try
+            {
+                // "wifi" is the Android system service name for WifiManager.
+                using (AndroidJavaObject wifiManager = currentActivity.Call<AndroidJavaObject>("getSystemService", "wifi"))
+                {
+                    bool isWifiOn = wifiManager.Call<bool>("isWifiApEnabled");
+
+                    return isWifiOn;
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Debug.LogError(ex.Message);
+            }
+        }
+        
+        //default will return
+        return false;
+    }
+
+
+}
