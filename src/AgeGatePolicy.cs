@@ -30,6 +30,17 @@ public class AgeGatePolicy
 		}
 	}
 
+	public static bool IsPushNotificationsAvailable {
+		get
+		{
+			return PlayerPrefs.GetInt(key_pushnotifications_available, 0) > 0;
+		} 
+		set
+		{
+			PlayerPrefs.SetInt(key_pushnotifications_available, (value ? 1 : 0));
+		}
+	}
+
 	public static bool IsAdsAvailable {
 		get
 		{
@@ -74,11 +85,12 @@ public class AgeGatePolicy
 	{
 		PhoenixDebug.Log("AGEGATE", "PROCESSING USER AGE = " + age);
 
-		// -1 turns both features on without comparing against any threshold.
+		// -1 turns every feature on without comparing against any threshold.
 		if (age == -1)
 		{	
 			IsSocialNetworksAvailable = true;
 			IsAdsAvailable = true;	
+			IsPushNotificationsAvailable = true;
 			
 			return;
 		} 
@@ -98,6 +110,8 @@ public class AgeGatePolicy
 				IsAdsAvailable = false;
 
 			PhoenixDebug.Log("AGEGATE", "ADS: " + IsAdsAvailable);
+
+			IsPushNotificationsAvailable = age >= PUSHNOTIFICATIONS_AGE;
 		}
 	}
 }

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Firebase.Analytics;
 using MiniJSON;
-using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
 
 /*
 * Firebase-Unity Proxy
@@ -391,15 +388,15 @@ public class AnalyticsManager : MonoBehaviour {
 	public void UpdateUserProperties(string userID = null, string gender = null) {
         PhoenixDebug.Log("[" + typeof(AnalyticsManager).Name + "] UpdateUserProperties() - userID=" + userID + " - sex=" + gender);
 
-        FirebaseAnalytics.SetUserProperty (EProperty.soft_ver.ToString(), Application.version);
-		FirebaseAnalytics.SetUserProperty (EProperty.fcm_token.ToString(), gameManager.FirebaseManager.Token);
+        FirebaseAnalytics.SetProperty (EProperty.soft_ver.ToString(), Application.version);
+		FirebaseAnalytics.SetProperty (EProperty.fcm_token.ToString(), gameManager.FirebaseManager.Token);
 
 		if (userID != null) {
-			FirebaseAnalytics.SetUserProperty (EProperty.user_id.ToString(), userID);
+			FirebaseAnalytics.SetProperty (EProperty.user_id.ToString(), userID);
 		}
 
 		if (gender != null) {
-			FirebaseAnalytics.SetUserProperty (EProperty.sex.ToString(), gender);
+			FirebaseAnalytics.SetProperty (EProperty.sex.ToString(), gender);
 		}
 	}
 
@@ -542,6 +539,20 @@ public class AnalyticsManager : MonoBehaviour {
 		_AddSessionID (ref data);
 		_AddTimestamp (ref data);
 		_AddIntoFirebase (EEvent.leaderboard, data);
+	}
+
+	public void AgeGateComplete(int age, bool male, bool female) {
+		PhoenixDebug.Log ("[" + typeof(AnalyticsManager).Name + "] AgeGateComplete() - age=" + age);
+
+		Dictionary <string, string> data		= new Dictionary<string, string> ();
+		_AddSessionID (ref data);
+		_AddTimestamp (ref data);
+		data.Add (EParam.age.ToString(), age.ToString());
+		_AddIntoFirebase (EEvent.age_gate, data);
+
+		if (male || female) {
+			UpdateUserProperties (null, male ? "male" : "female");
+		}
 	}
 
 	
@@ -817,7 +828,7 @@ public class AnalyticsManager : MonoBehaviour {
 		for (int i = 0; i < total; i++) {
             // All events share one Firebase event name built from productName, carrying a single
             // parameter: the event type as name and its data as a JSON string.
-            FirebaseAnalytics.LogEvent(string.Format("firebase-{0}", Application.productName),mListEvent[i].Type.ToString().ToLower(), Json.Serialize (mListEvent[i].Data));
+            FirebaseAnalytics.LogEvent(string.Format("firebase-{0}", Application.productName), new Dictionary<string, string> { { mListEvent[i].Type.ToString().ToLower(), Json.Serialize (mListEvent[i].Data) } });
 			PhoenixDebug.Log("FIREBASE",mListEvent[i].Type.ToString() + " - " + Json.Serialize (mListEvent[i].Data));
 		}
 

@@ -56,11 +56,12 @@ public class ControlNavigationHandler : MonoBehaviour {
 		// The last instance to wake becomes Instance; earlier ones are not destroyed.
 		_instance = this;
 		LoadBaseData();
+		SceneManager.sceneLoaded += OnChangeCamera;
 
     }
 
 	/// <summary>
-	/// Has the signature of a sceneLoaded handler; it re-binds the canvas to the new scene's main
+	/// The sceneLoaded handler registered in Awake; it re-binds the canvas to the new scene's main
 	/// camera.
 	/// </summary>
 	void OnChangeCamera(UnityEngine.SceneManagement.Scene scene, LoadSceneMode loadscenemode){

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using MyClasses;
-using DG.Tweening;
 
 public class DialogRewind : BaseGameDialog
 {

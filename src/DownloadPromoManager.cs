@@ -129,7 +129,7 @@ public class DownloadPromoManager : MonoBehaviour
 						for (int i = 0; i < listAd.Count; i++) {
 							Dictionary<string, object> dataAds = PTXPromoDataParser.GetPropertyAsDic(dataRoot, listAd[i].ToString());
 
-							CrossPromoObject objJson = new CrossPromoObject(listAd[i].ToString(), i, dataAds);
+							CrossPromoObject objJson = new CrossPromoObject(listAd[i].ToString(), listObj.Count, dataAds);
 							if (objJson.enabled) {
 								listObj.Add (objJson);
 							}
@@ -166,7 +166,7 @@ public class DownloadPromoManager : MonoBehaviour
 					{
 						Dictionary<string, object> dataAds = PTXPromoDataParser.GetPropertyAsDic(dataRoot, listAd[i].ToString());
 
-						CrossPromoObject objJson = new CrossPromoObject(listAd[i].ToString(), i, dataAds);
+						CrossPromoObject objJson = new CrossPromoObject(listAd[i].ToString(), listObj.Count, dataAds);
 						if (objJson.enabled) {
 							listObj.Add (objJson);
 						}
@@ -301,7 +301,7 @@ public class DownloadPromoManager : MonoBehaviour
 					{
 						Dictionary<string, object> dataAds = PTXPromoDataParser.GetPropertyAsDic(dataRoot, listAd[i].ToString());
 
-						CrossPromoObject objJson = new CrossPromoObject(listAd[i].ToString(), i, dataAds);
+						CrossPromoObject objJson = new CrossPromoObject(listAd[i].ToString(), listObj.Count, dataAds);
 						if (objJson.enabled) {
 							listObj.Add (objJson);
 						}

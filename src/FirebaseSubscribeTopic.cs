@@ -82,7 +82,7 @@ public class FirebaseSubscribeTopic
             return;
         }
         // Users on the no-ads version count as payers.
-        string subscribedTopic = AccountManager.Instance.IsNoAdsVersion ? EnumCollection.SubscribedTopic.Payers.ToString()
+        string subscribedTopic = AccountManager.Instance.IsNoAdsVersion(GameConfigs.indexGame) ? EnumCollection.SubscribedTopic.Payers.ToString()
             : EnumCollection.SubscribedTopic.Non_Payers.ToString();
 
         if (!SubscribedUserPaysTopic.Equals(subscribedTopic))

@@ -49,6 +49,11 @@ public class GameSceneComponent
         
     }
 
+    public AdsManager GetAdsManager()
+    {
+        return _adManager;
+    }
+
     public void RestorePurchase()
     {
         List<Purchase> purchaseReturn = new List<Purchase>();

@@ -4,14 +4,9 @@ using System.Collections;
 using System.Collections.Generic;
 using Zenject;
 using UnityEngine.UI;
-using DG.Tweening;
 using MyClasses;
-using Genesis.GameClientCSharp;
 using CaldeZa;
 using OnePF;
-using Assets.Scripts;
-using InApps;
-using phoenix_player;
 
 public class MainMenuScene : BaseGameScene
 {
@@ -779,6 +774,13 @@ public class MainMenuScene : BaseGameScene
 		{
 			signUpButton.SetActive(true);
 		}
+	}
+
+	public void UpdateMoreGamesButton()
+	{
+		CrossPromoManager crossPromo = FindObjectOfType<CrossPromoManager>();
+		if (crossPromo != null)
+			crossPromo.pane.gameObject.SetActive(AccountManager.Instance.ShowCrossPromotionOnStartUp && !GameConfigs.isNotCompletedCrossPromo);
 	}
 
 	public void OnBtnNewsClicked(string data)

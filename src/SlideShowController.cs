@@ -40,6 +40,29 @@ public class SlideShowController : MonoBehaviour
 			videoController.onMoviePlayEnd += onMoviePlayEnd;
 			videoController.PlayMovie (VideoController.VideoMode.SlideShow);
 		}
+
+		foreach (SlideShowItem item in slideShowItems)
+		{
+			item.onDeepTouch = onDeepTouch;
+			item.onDeepTouchReleased = onDeepTouchReleased;
+		}
+	}
+
+	void Update ()
+	{
+		updateDeepTouch (Time.deltaTime);
+
+		if (!Enable)
+		{
+			return;
+		}
+
+		currentTime += Time.deltaTime;
+		if (currentTime >= timePerPage)
+		{
+			currentTime = 0f;
+			StartCoroutine (ShowNextSlide ());
+		}
 	}
 
 	void Destroy ()

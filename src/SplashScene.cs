@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Zenject;
-using Foundation.Tasks;
 using MyClasses;
 
 /// <summary>

@@ -65,7 +65,7 @@ public class SpriteFrames{
 		for (int i=0;i<sprites.Count;i++) {
 			
 			if(sprites[i].indexCrossPromo==indexCrossPromo)
-				listResult.Add(new GifFrame(sprites[i].texture,sprites[i].delay,DisposalMethod.RESTORE_TO_BACKGROUND_COLOR));
+				listResult.Add(new GifFrame(sprites[i].texture,sprites[i].delay,DisposalMethod.RestoreToBackgroundColor));
 		}
 		
 		return listResult;

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The settings dialog: a title and one entry object per EnumCollection.SettingsType (each named
+/// after its type), of which Preconfigure shows the listed ones. The music toggle writes the
+/// sound setting.
+/// </summary>
+public class DialogSettings : BaseGameDialog
+{
+	public Text txtTitle;
+	public Toggle toggleMusic;
+	public GameObject[] entries;
+
+	/// <summary>
+	/// Called by the invite entry with this dialog's GameObject.
+	/// </summary>
+	public Action<GameObject> onBtnFBInvitedClicked;
+
+	private BaseGameScene scene;
+	private AudioClip backgroundMusic;
+
+	public void Preconfigure(BaseGameScene ownerScene, AudioClip bgMusic, string title, List<EnumCollection.SettingsType> enabledEntries)
+	{
+		scene = ownerScene;
+		backgroundMusic = bgMusic;
+		if (txtTitle != null)
+		{
+			txtTitle.text = title;
+		}
+		if (entries != null)
+		{
+			for (int i = 0; i < entries.Length; i++)
+			{
+				if (entries[i] != null)
+				{
+					entries[i].SetActive(IsEntryShown(entries[i].name, enabledEntries));
+				}
+			}
+		}
+		if (toggleMusic != null)
+		{
+			toggleMusic.isOn = GameManager.IsSoundEnabled();
+		}
+	}
+
+	/// <summary>
+	/// Listed entries are shown; the social ones only while the age policy allows social networks.
+	/// </summary>
+	private static bool IsEntryShown(string entryName, List<EnumCollection.SettingsType> enabledEntries)
+	{
+		if (enabledEntries == null)
+		{
+			return false;
+		}
+		for (int i = 0; i < enabledEntries.Count; i++)
+		{
+			EnumCollection.SettingsType type = enabledEntries[i];
+			if (type.ToString() != entryName)
+			{
+				continue;
+			}
+			bool social = type == EnumCollection.SettingsType.Invite
+				|| type == EnumCollection.SettingsType.GameCenter
+				|| type == EnumCollection.SettingsType.GooglePlus;
+			return !social || AgeGatePolicy.IsSocialNetworksAvailable;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// The music toggle: stores the setting and turns the scene's music up or down.
+	/// </summary>
+	public void OnMusicToggled(bool isOn)
+	{
+		PlayerPrefs.SetInt(GameManager.KEY_SOUND_SETTING, isOn ? 1 : 0);
+		PlayerPrefs.Save();
+		if (scene == null)
+		{
+			return;
+		}
+		if (isOn && backgroundMusic != null && scene.musicSource != null && scene.musicSource.clip != backgroundMusic)
+		{
+			scene.musicSource.clip = backgroundMusic;
+			scene.musicSource.Play();
+		}
+		scene.SetMusicVolume(1f);
+	}
+
+	public void OnInviteClicked()
+	{
+		if (onBtnFBInvitedClicked != null)
+		{
+			onBtnFBInvitedClicked(gameObject);
+		}
+	}
+
+	public void OnRestorePurchasesClicked()
+	{
+		if (GameSceneComponent != null)
+		{
+			GameSceneComponent.RestorePurchase();
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+
+/// <summary>
+/// The lobby's answer: the multiplayer machine to connect to and the room on it.
+/// </summary>
+[Serializable]
+public class LoobyDataResult
+{
+	public string host;
+	public int port;
+	public string roomId;
+	public string gameId;
+	public string gameVersion;
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// State of a ConnectionManager's socket.
+/// </summary>
+public enum NetworkStatus
+{
+	NONE,
+	CONNECTING,
+	CONNECTED,
+}

@@ -1,0 +1,10 @@
+namespace Phoenix.Output
+{
+	public enum LOG_LEVEL
+	{
+		DEBUG,
+		INFO,
+		WARNING,
+		ERROR,
+	}
+}

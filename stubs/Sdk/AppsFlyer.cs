@@ -1,0 +1,47 @@
+// Stand-in for the AppsFlyer Unity plug-in (legacy static API) and its AppsFlyerTrackerCallbacks
+// component: logs what it is sent to Debug.Log and keeps the events in AppsFlyer.SentEvents.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class AppsFlyer
+{
+	/// <summary>Host: every event sent, in order (name, values).</summary>
+	public static readonly List<KeyValuePair<string, Dictionary<string, string>>> SentEvents = new List<KeyValuePair<string, Dictionary<string, string>>>();
+
+	private static string devKey;
+	private static string appId;
+	private static string customerUserId;
+	private static bool isDebug;
+	private static readonly string appsFlyerId = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "-" + new System.Random().Next(100000000, 999999999);
+
+	public static void setIsDebug(bool shouldEnable) { isDebug = shouldEnable; Debug.Log("AppsFlyer: setIsDebug " + shouldEnable); }
+	public static void setAppsFlyerKey(string key) { devKey = key; Debug.Log("AppsFlyer: setAppsFlyerKey"); }
+	public static void init(string key) { devKey = key; Debug.Log("AppsFlyer: init"); }
+	public static void init(string key, string callbackObject) { devKey = key; Debug.Log("AppsFlyer: init, callbacks to " + callbackObject); }
+	public static void setAppID(string id) { appId = id; Debug.Log("AppsFlyer: setAppID " + id); }
+	public static void setCustomerUserID(string id) { customerUserId = id; Debug.Log("AppsFlyer: setCustomerUserID " + id); }
+	public static string getAppsFlyerId() { return appsFlyerId; }
+
+	public static void trackAppLaunch() { trackRichEvent("af_app_launch", new Dictionary<string, string>()); }
+
+	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
+	{
+		Dictionary<string, string> copy = eventValues != null ? new Dictionary<string, string>(eventValues) : new Dictionary<string, string>();
+		SentEvents.Add(new KeyValuePair<string, Dictionary<string, string>>(eventName, copy));
+		Debug.Log("AppsFlyer: trackRichEvent " + eventName + " " + MiniJSON.Json.Serialize(copy) + (devKey == null ? " (before init)" : ""));
+	}
+
+	public static void HostReset()
+	{
+		SentEvents.Clear();
+		devKey = null; appId = null; customerUserId = null; isDebug = false;
+	}
+}
+
+public class AppsFlyerTrackerCallbacks : MonoBehaviour
+{
+	public void didReceiveConversionData(string conversionData) { Debug.Log("AppsFlyerTrackerCallbacks: conversion data " + conversionData); }
+	public void didReceiveConversionDataWithError(string error) { Debug.Log("AppsFlyerTrackerCallbacks: conversion data error " + error); }
+	public void onAppOpenAttribution(string validateResult) { Debug.Log("AppsFlyerTrackerCallbacks: app open attribution " + validateResult); }
+	public void onAppOpenAttributionFailure(string error) { Debug.Log("AppsFlyerTrackerCallbacks: app open attribution error " + error); }
+}

@@ -1,0 +1,231 @@
+// Stand-in for the MoPub Unity SDK on Android (MoPubAndroid, MoPub and the MoPubManager events):
+// an ad stand-in that initialises, loads on a later frame, shows and dismisses (a later frame after
+// the show). Nothing is drawn. HostFailLoads makes every load fail ("No fill").
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniRx;
+
+public class MoPubAndroid
+{
+	protected MoPubAndroid() { }
+
+	/// <summary>Screen anchors; the same values as src's MoPubAdPosition, so a cast converts.</summary>
+	public enum AdPosition { TopLeft = 0, TopCenter = 1, TopRight = 2, Centered = 3, BottomLeft = 4, BottomCenter = 5, BottomRight = 6 }
+
+	public static bool IsSdkInitialized { get; private set; }
+
+	public static event Action<string> OnSdkInitializedEvent;
+	public static event Action<string> OnInterstitialLoadedEvent;
+	public static event Action<string, string> OnInterstitialFailedEvent;
+	public static event Action<string> OnInterstitialShownEvent;
+	public static event Action<string> OnInterstitialDismissedEvent;
+	public static event Action<string> OnInterstitialClickedEvent;
+	public static event Action<string> OnRewardedVideoLoadedEvent;
+	public static event Action<string, string> OnRewardedVideoFailedEvent;
+	public static event Action<string, string> OnRewardedVideoFailedToPlayEvent;
+	public static event Action<string> OnRewardedVideoShownEvent;
+	public static event Action<string, string, float> OnRewardedVideoReceivedRewardEvent;
+	public static event Action<string> OnRewardedVideoClosedEvent;
+	public static event Action<string, float> OnAdLoadedEvent;
+	public static event Action<string, string> OnAdFailedEvent;
+
+	// ---- host ----
+	public static bool HostFailLoads;
+	/// <summary>Host: the ad unit ids shown (interstitials and rewarded videos), in order.</summary>
+	public static readonly List<string> HostShown = new List<string>();
+
+	public static bool HostBannerVisible(string adUnitId)
+	{
+		Banner b;
+		return banners.TryGetValue(adUnitId, out b) && b.Loaded && b.Visible;
+	}
+
+	public static void HostReset()
+	{
+		IsSdkInitialized = false; HostFailLoads = false; HostShown.Clear();
+		interstitials.Clear(); rewarded.Clear(); banners.Clear(); generation++;
+		OnSdkInitializedEvent = null; OnInterstitialLoadedEvent = null; OnInterstitialFailedEvent = null;
+		OnInterstitialShownEvent = null; OnInterstitialDismissedEvent = null; OnInterstitialClickedEvent = null;
+		OnRewardedVideoLoadedEvent = null; OnRewardedVideoFailedEvent = null; OnRewardedVideoFailedToPlayEvent = null;
+		OnRewardedVideoShownEvent = null; OnRewardedVideoReceivedRewardEvent = null; OnRewardedVideoClosedEvent = null;
+		OnAdLoadedEvent = null; OnAdFailedEvent = null;
+	}
+
+	private enum AdState { Loading, Ready, Showing }
+	private class Banner { public bool Loaded; public bool Visible; public AdPosition Position; }
+
+	private static readonly Dictionary<string, AdState> interstitials = new Dictionary<string, AdState>();
+	private static readonly Dictionary<string, AdState> rewarded = new Dictionary<string, AdState>();
+	private static readonly Dictionary<string, Banner> banners = new Dictionary<string, Banner>();
+	private static int generation;
+
+	/// <summary>Runs on the next frame unless HostReset came in between.</summary>
+	private static void Later(Action a)
+	{
+		int g = generation;
+		MainThreadDispatcher.Post(() => { if (g == generation) a(); });
+	}
+
+	private static string LoadError()
+	{
+		if (!IsSdkInitialized) return "SDK not initialized";
+		if (HostFailLoads) return "No fill";
+		return null;
+	}
+
+	// ---- SDK ----
+	public static void InitializeSdk(string anyAdUnitId)
+	{
+		Debug.Log("MoPub: InitializeSdk " + anyAdUnitId);
+		Later(() =>
+		{
+			IsSdkInitialized = true;
+			if (OnSdkInitializedEvent != null) OnSdkInitializedEvent(anyAdUnitId);
+		});
+	}
+
+	// ---- interstitials ----
+	public static void RequestInterstitialAd(string adUnitId)
+	{
+		Debug.Log("MoPub: RequestInterstitialAd " + adUnitId);
+		AdState s;
+		if (interstitials.TryGetValue(adUnitId, out s) && s == AdState.Showing) return;
+		interstitials[adUnitId] = AdState.Loading;
+		Later(() =>
+		{
+			AdState now;
+			if (!interstitials.TryGetValue(adUnitId, out now) || now != AdState.Loading) return;
+			string error = LoadError();
+			if (error != null)
+			{
+				interstitials.Remove(adUnitId);
+				if (OnInterstitialFailedEvent != null) OnInterstitialFailedEvent(adUnitId, error);
+				return;
+			}
+			interstitials[adUnitId] = AdState.Ready;
+			if (OnInterstitialLoadedEvent != null) OnInterstitialLoadedEvent(adUnitId);
+		});
+	}
+
+	public static bool IsInterstitialReady(string adUnitId)
+	{
+		AdState s;
+		return interstitials.TryGetValue(adUnitId, out s) && s == AdState.Ready;
+	}
+
+	public static void ShowInterstitialAd(string adUnitId)
+	{
+		if (!IsInterstitialReady(adUnitId))
+		{
+			Debug.Log("MoPub: ShowInterstitialAd " + adUnitId + ": not ready");
+			if (OnInterstitialFailedEvent != null) OnInterstitialFailedEvent(adUnitId, "Interstitial not ready");
+			return;
+		}
+		Debug.Log("MoPub: ShowInterstitialAd " + adUnitId);
+		interstitials[adUnitId] = AdState.Showing;
+		HostShown.Add(adUnitId);
+		if (OnInterstitialShownEvent != null) OnInterstitialShownEvent(adUnitId);
+		Later(() =>
+		{
+			interstitials.Remove(adUnitId);
+			if (OnInterstitialDismissedEvent != null) OnInterstitialDismissedEvent(adUnitId);
+		});
+	}
+
+	public static void DestroyInterstitialAd(string adUnitId)
+	{
+		AdState s;
+		if (interstitials.TryGetValue(adUnitId, out s) && s != AdState.Showing) interstitials.Remove(adUnitId);
+	}
+
+	// ---- rewarded videos ----
+	public static void RequestRewardedVideo(string adUnitId)
+	{
+		Debug.Log("MoPub: RequestRewardedVideo " + adUnitId);
+		AdState s;
+		if (rewarded.TryGetValue(adUnitId, out s) && s == AdState.Showing) return;
+		rewarded[adUnitId] = AdState.Loading;
+		Later(() =>
+		{
+			AdState now;
+			if (!rewarded.TryGetValue(adUnitId, out now) || now != AdState.Loading) return;
+			string error = LoadError();
+			if (error != null)
+			{
+				rewarded.Remove(adUnitId);
+				if (OnRewardedVideoFailedEvent != null) OnRewardedVideoFailedEvent(adUnitId, error);
+				return;
+			}
+			rewarded[adUnitId] = AdState.Ready;
+			if (OnRewardedVideoLoadedEvent != null) OnRewardedVideoLoadedEvent(adUnitId);
+		});
+	}
+
+	public static bool HasRewardedVideo(string adUnitId)
+	{
+		AdState s;
+		return rewarded.TryGetValue(adUnitId, out s) && s == AdState.Ready;
+	}
+
+	public static void ShowRewardedVideo(string adUnitId)
+	{
+		if (!HasRewardedVideo(adUnitId))
+		{
+			Debug.Log("MoPub: ShowRewardedVideo " + adUnitId + ": not ready");
+			if (OnRewardedVideoFailedToPlayEvent != null) OnRewardedVideoFailedToPlayEvent(adUnitId, "Rewarded video not ready");
+			return;
+		}
+		Debug.Log("MoPub: ShowRewardedVideo " + adUnitId);
+		rewarded[adUnitId] = AdState.Showing;
+		HostShown.Add(adUnitId);
+		if (OnRewardedVideoShownEvent != null) OnRewardedVideoShownEvent(adUnitId);
+		Later(() =>
+		{
+			rewarded.Remove(adUnitId);
+			if (OnRewardedVideoReceivedRewardEvent != null) OnRewardedVideoReceivedRewardEvent(adUnitId, "reward", 1f);
+			if (OnRewardedVideoClosedEvent != null) OnRewardedVideoClosedEvent(adUnitId);
+		});
+	}
+
+	// ---- banners ----
+	/// <summary>position: src's MoPubAdPosition (the plug-in's enum, which lives in src) or AdPosition; the same values.</summary>
+	public static void CreateBanner(string adUnitId, Enum position)
+	{
+		AdPosition at = (AdPosition)Convert.ToInt32(position);
+		Debug.Log("MoPub: CreateBanner " + adUnitId + " at " + at);
+		Banner b = new Banner { Position = at, Visible = true };
+		banners[adUnitId] = b;
+		Later(() =>
+		{
+			Banner now;
+			if (!banners.TryGetValue(adUnitId, out now) || now != b) return;
+			string error = LoadError();
+			if (error != null)
+			{
+				banners.Remove(adUnitId);
+				if (OnAdFailedEvent != null) OnAdFailedEvent(adUnitId, error);
+				return;
+			}
+			b.Loaded = true;
+			if (OnAdLoadedEvent != null) OnAdLoadedEvent(adUnitId, 50f);
+		});
+	}
+
+	public static void ShowBanner(string adUnitId, bool shouldShow)
+	{
+		Banner b;
+		if (banners.TryGetValue(adUnitId, out b)) b.Visible = shouldShow;
+	}
+
+	public static void DestroyBanner(string adUnitId)
+	{
+		banners.Remove(adUnitId);
+	}
+}
+
+/// <summary>On Android the SDK's MoPub class is MoPubAndroid.</summary>
+public class MoPub : MoPubAndroid
+{
+	private MoPub() { }
+}

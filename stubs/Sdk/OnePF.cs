@@ -1,0 +1,275 @@
+// Stand-in for OpenIAB (OnePF) billing: a store that answers unpaid. Billing starts, the inventory
+// lists only the products the host listed, nothing is owned, and a purchase fails ("User canceled")
+// unless a test's own call (HostGrantNextPurchase / HostOwn) says otherwise. Answers come on a later
+// frame through OpenIABEventManager's events.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UniRx;
+
+namespace OnePF
+{
+	public enum OptionsVerifyMode { VERIFY_EVERYTHING = 0, VERIFY_SKIP = 1, VERIFY_ONLY_KNOWN = 2 }
+
+	public class Options
+	{
+		public int discoveryTimeoutMs = 5000;
+		public bool checkInventory = true;
+		public int checkInventoryTimeoutMs = 10000;
+		public OptionsVerifyMode verifyMode = OptionsVerifyMode.VERIFY_EVERYTHING;
+		public Dictionary<string, string> storeKeys = new Dictionary<string, string>();
+		public string[] prefferedStoreNames = new string[] { };
+	}
+
+	public static class OpenIAB_Android
+	{
+		public const string STORE_GOOGLE = "com.google.play";
+	}
+
+	public class Purchase
+	{
+		public string ItemType { get; internal set; }
+		public string OrderId { get; internal set; }
+		public string PackageName { get; internal set; }
+		public string Sku { get; internal set; }
+		public long PurchaseTime { get; internal set; }
+		public int PurchaseState { get; internal set; }
+		public string DeveloperPayload { get; internal set; }
+		public string Token { get; internal set; }
+		public string OriginalJson { get; internal set; }
+		public string Signature { get; internal set; }
+		public string AppstoreName { get; internal set; }
+
+		public override string ToString()
+		{
+			return "SKU:" + Sku + ";" + OriginalJson;
+		}
+	}
+
+	public class SkuDetails
+	{
+		public string ItemType { get; internal set; }
+		public string Sku { get; internal set; }
+		public string Type { get; internal set; }
+		public string Price { get; internal set; }
+		public string Title { get; internal set; }
+		public string Description { get; internal set; }
+		public string Json { get; internal set; }
+		public string CurrencyCode { get; internal set; }
+		public string PriceValue { get; internal set; }
+
+		public override string ToString()
+		{
+			return "[SkuDetails: type = " + ItemType + ", SKU = " + Sku + ", price = " + Price + "]";
+		}
+	}
+
+	public class Inventory
+	{
+		private readonly Dictionary<string, SkuDetails> details = new Dictionary<string, SkuDetails>();
+		private readonly Dictionary<string, Purchase> purchases = new Dictionary<string, Purchase>();
+
+		internal Inventory(IEnumerable<SkuDetails> d, IEnumerable<Purchase> p)
+		{
+			foreach (SkuDetails x in d) details[x.Sku] = x;
+			foreach (Purchase x in p) purchases[x.Sku] = x;
+		}
+
+		public SkuDetails GetSkuDetails(string sku) { SkuDetails d; return sku != null && details.TryGetValue(sku, out d) ? d : null; }
+		public Purchase GetPurchase(string sku) { Purchase p; return sku != null && purchases.TryGetValue(sku, out p) ? p : null; }
+		public bool HasPurchase(string sku) { return sku != null && purchases.ContainsKey(sku); }
+		public bool HasDetails(string sku) { return sku != null && details.ContainsKey(sku); }
+		public void ErasePurchase(string sku) { if (sku != null) purchases.Remove(sku); }
+		public List<Purchase> GetAllPurchases() { return new List<Purchase>(purchases.Values); }
+		public List<string> GetAllOwnedSkus() { return new List<string>(purchases.Keys); }
+		public List<SkuDetails> GetAllAvailableSkus() { return new List<SkuDetails>(details.Values); }
+	}
+
+	public class OpenIABEventManager : MonoBehaviour
+	{
+		public static event Action billingSupportedEvent;
+		public static event Action<string> billingNotSupportedEvent;
+		public static event Action<Inventory> queryInventorySucceededEvent;
+		public static event Action<string> queryInventoryFailedEvent;
+		public static event Action<Purchase> purchaseSucceededEvent;
+		public static event Action<int, string> purchaseFailedEvent;
+		public static event Action<Purchase> consumePurchaseSucceededEvent;
+		public static event Action<string> consumePurchaseFailedEvent;
+		public static event Action<string> transactionRestoredEvent;
+		public static event Action restoreSucceededEvent;
+		public static event Action<string> restoreFailedEvent;
+
+		internal static void ClearListeners()
+		{
+			billingSupportedEvent = null; billingNotSupportedEvent = null; queryInventorySucceededEvent = null; queryInventoryFailedEvent = null;
+			purchaseSucceededEvent = null; purchaseFailedEvent = null; consumePurchaseSucceededEvent = null; consumePurchaseFailedEvent = null;
+			transactionRestoredEvent = null; restoreSucceededEvent = null; restoreFailedEvent = null;
+		}
+
+		internal static void BillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
+		internal static void BillingNotSupported(string e) { if (billingNotSupportedEvent != null) billingNotSupportedEvent(e); }
+		internal static void QueryInventorySucceeded(Inventory i) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(i); }
+		internal static void QueryInventoryFailed(string e) { if (queryInventoryFailedEvent != null) queryInventoryFailedEvent(e); }
+		internal static void PurchaseSucceeded(Purchase p) { if (purchaseSucceededEvent != null) purchaseSucceededEvent(p); }
+		internal static void PurchaseFailed(int c, string e) { if (purchaseFailedEvent != null) purchaseFailedEvent(c, e); }
+		internal static void ConsumeSucceeded(Purchase p) { if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(p); }
+		internal static void ConsumeFailed(string e) { if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(e); }
+		internal static void TransactionRestored(string s) { if (transactionRestoredEvent != null) transactionRestoredEvent(s); }
+		internal static void RestoreSucceeded() { if (restoreSucceededEvent != null) restoreSucceededEvent(); }
+		internal static void RestoreFailed(string e) { if (restoreFailedEvent != null) restoreFailedEvent(e); }
+	}
+
+	public static class OpenIAB
+	{
+		public const int USER_CANCELED = -1005;
+		public const int BILLING_UNAVAILABLE = 3;
+		public const int ITEM_ALREADY_OWNED = 7;
+		public const int ITEM_NOT_OWNED = 8;
+
+		private const string ITEM_TYPE_INAPP = "inapp";
+		private const string ITEM_TYPE_SUBS = "subs";
+
+		private static bool initialized;
+		private static bool debugLogging;
+		private static int orderCount;
+		private static int grantNext;
+		private static readonly Dictionary<string, Purchase> owned = new Dictionary<string, Purchase>();
+		private static readonly Dictionary<string, SkuDetails> products = new Dictionary<string, SkuDetails>();
+		private static readonly Dictionary<string, string> skuMap = new Dictionary<string, string>();
+
+		// ---- host ----
+		public static bool HostBillingUnavailable;
+		public static readonly List<string> HostRequests = new List<string>();
+
+		/// <summary>Host: the next purchase request goes through (the player pays).</summary>
+		public static void HostGrantNextPurchase() { grantNext++; }
+
+		/// <summary>Host: the account already owns sku (e.g. bought on another device).</summary>
+		public static void HostOwn(string sku) { owned[sku] = NewPurchase(sku, ITEM_TYPE_INAPP, ""); }
+
+		/// <summary>Host: the store lists sku with this price.</summary>
+		public static void HostSetProduct(string sku, string price, string currencyCode, string priceValue)
+		{
+			products[sku] = new SkuDetails
+			{
+				ItemType = ITEM_TYPE_INAPP, Type = ITEM_TYPE_INAPP, Sku = sku, Price = price, CurrencyCode = currencyCode, PriceValue = priceValue,
+				Title = sku, Description = sku,
+				Json = MiniJSON.Json.Serialize(new Dictionary<string, object> { { "productId", sku }, { "type", ITEM_TYPE_INAPP }, { "price", price }, { "price_currency_code", currencyCode } }),
+			};
+		}
+
+		public static void HostReset()
+		{
+			initialized = false; debugLogging = false; orderCount = 0; grantNext = 0; HostBillingUnavailable = false;
+			owned.Clear(); products.Clear(); skuMap.Clear(); HostRequests.Clear();
+			OpenIABEventManager.ClearListeners();
+		}
+
+		// ---- plug-in API ----
+		public static void enableDebugLogging(bool enabled) { debugLogging = enabled; }
+		public static void enableDebugLogging(bool enabled, string tag) { debugLogging = enabled; }
+
+		public static void mapSku(string sku, string storeName, string storeSku)
+		{
+			skuMap[sku] = storeSku;
+		}
+
+		public static void init(Options options)
+		{
+			Log("init");
+			MainThreadDispatcher.Post(() =>
+			{
+				if (HostBillingUnavailable)
+				{
+					initialized = false;
+					OpenIABEventManager.BillingNotSupported("Billing service unavailable on device");
+					return;
+				}
+				initialized = true;
+				OpenIABEventManager.BillingSupported();
+			});
+		}
+
+		public static void queryInventory() { queryInventory(new string[0]); }
+
+		public static void queryInventory(string[] skus)
+		{
+			Log("queryInventory");
+			MainThreadDispatcher.Post(() =>
+			{
+				if (!initialized) { OpenIABEventManager.QueryInventoryFailed("Billing service unavailable on device"); return; }
+				OpenIABEventManager.QueryInventorySucceeded(new Inventory(products.Values, owned.Values));
+			});
+		}
+
+		public static void purchaseProduct(string sku, string developerPayload = "") { DoPurchase(sku, ITEM_TYPE_INAPP, developerPayload); }
+		public static void purchaseSubscription(string sku, string developerPayload = "") { DoPurchase(sku, ITEM_TYPE_SUBS, developerPayload); }
+
+		private static void DoPurchase(string sku, string itemType, string payload)
+		{
+			Log("purchase " + sku);
+			HostRequests.Add("purchase " + sku);
+			MainThreadDispatcher.Post(() =>
+			{
+				if (!initialized) { OpenIABEventManager.PurchaseFailed(BILLING_UNAVAILABLE, "Billing service unavailable on device"); return; }
+				if (owned.ContainsKey(sku)) { OpenIABEventManager.PurchaseFailed(ITEM_ALREADY_OWNED, "Unable to buy item (response: 7:Item Already Owned)"); return; }
+				if (grantNext <= 0) { OpenIABEventManager.PurchaseFailed(USER_CANCELED, "User canceled."); return; }
+				grantNext--;
+				Purchase p = NewPurchase(sku, itemType, payload);
+				owned[sku] = p;
+				OpenIABEventManager.PurchaseSucceeded(p);
+			});
+		}
+
+		public static void consumeProduct(Purchase purchase)
+		{
+			string sku = purchase != null ? purchase.Sku : null;
+			Log("consume " + sku);
+			HostRequests.Add("consume " + sku);
+			MainThreadDispatcher.Post(() =>
+			{
+				if (!initialized) { OpenIABEventManager.ConsumeFailed("Billing service unavailable on device"); return; }
+				if (sku == null || !owned.ContainsKey(sku)) { OpenIABEventManager.ConsumeFailed("Error consuming consumable " + sku + " (response: 8:Item not owned)"); return; }
+				owned.Remove(sku);
+				OpenIABEventManager.ConsumeSucceeded(purchase);
+			});
+		}
+
+		public static void restoreTransactions()
+		{
+			Log("restoreTransactions");
+			MainThreadDispatcher.Post(() =>
+			{
+				if (!initialized) { OpenIABEventManager.RestoreFailed("Billing service unavailable on device"); return; }
+				foreach (string sku in new List<string>(owned.Keys)) OpenIABEventManager.TransactionRestored(sku);
+				OpenIABEventManager.RestoreSucceeded();
+			});
+		}
+
+		public static bool areSubscriptionsSupported() { return initialized; }
+
+		private static Purchase NewPurchase(string sku, string itemType, string payload)
+		{
+			orderCount++;
+			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			string orderId = "GPA.0000-0000-0000-" + orderCount.ToString("D5");
+			string token = Guid.NewGuid().ToString("N");
+			string json = MiniJSON.Json.Serialize(new Dictionary<string, object>
+			{
+				{ "orderId", orderId }, { "packageName", Application.identifier }, { "productId", sku },
+				{ "purchaseTime", now }, { "purchaseState", 0 }, { "developerPayload", payload ?? "" }, { "purchaseToken", token },
+			});
+			return new Purchase
+			{
+				ItemType = itemType, OrderId = orderId, PackageName = Application.identifier, Sku = sku, PurchaseTime = now,
+				PurchaseState = 0, DeveloperPayload = payload ?? "", Token = token, OriginalJson = json, Signature = "",
+				AppstoreName = OpenIAB_Android.STORE_GOOGLE,
+			};
+		}
+
+		private static void Log(string s)
+		{
+			if (debugLogging) Debug.Log("OpenIAB: " + s);
+		}
+	}
+}

@@ -1,0 +1,107 @@
+// Stand-in for Zenject (Extenject): the [Inject] attribute and a small container that GameCore's
+// components are bound into and that fills [Inject] members of each scene object before its Awake,
+// as a scene context does.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace Zenject
+{
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Parameter)]
+	public class InjectAttribute : Attribute
+	{
+		public bool Optional;
+		public object Id;
+	}
+
+	public static class StubContainer
+	{
+		private static readonly Dictionary<Type, object> bindings = new Dictionary<Type, object>();
+
+		/// <summary>Hooks the container into the engine: every MonoBehaviour is injected just before its Awake.</summary>
+		public static void Install()
+		{
+			UnityEngine.EngineHost.BeforeAwake -= OnBeforeAwake;
+			UnityEngine.EngineHost.BeforeAwake += OnBeforeAwake;
+		}
+
+		private static void OnBeforeAwake(UnityEngine.MonoBehaviour mb)
+		{
+			Inject(mb);
+		}
+
+		/// <summary>Binds the instance under its concrete type and all its base types and interfaces (a later binding wins).</summary>
+		public static void Bind(object instance)
+		{
+			if (instance == null) throw new ArgumentNullException("instance");
+			for (Type t = instance.GetType(); t != null && t != typeof(object); t = t.BaseType)
+			{
+				if (IsEngineType(t)) break;
+				bindings[t] = instance;
+			}
+			foreach (Type i in instance.GetType().GetInterfaces())
+			{
+				if (!IsEngineType(i)) bindings[i] = instance;
+			}
+		}
+
+		private static bool IsEngineType(Type t)
+		{
+			string ns = t.Namespace ?? "";
+			return ns == "UnityEngine" || ns.StartsWith("UnityEngine.") || ns == "System" || ns.StartsWith("System.");
+		}
+
+		public static object Resolve(Type type)
+		{
+			object instance;
+			if (bindings.TryGetValue(type, out instance))
+			{
+				// A destroyed engine object no longer resolves.
+				UnityEngine.Object uo = instance as UnityEngine.Object;
+				if (!(uo is null) && uo == null) return null;
+				return instance;
+			}
+			return null;
+		}
+
+		public static T Resolve<T>() where T : class
+		{
+			return Resolve(typeof(T)) as T;
+		}
+
+		/// <summary>Fills the [Inject] fields, properties and methods of target (public and non-public, inherited) from the bindings; unbound members are left as they are.</summary>
+		public static void Inject(object target)
+		{
+			if (target == null) return;
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			for (Type t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(flags))
+				{
+					if (!f.IsDefined(typeof(InjectAttribute), false)) continue;
+					object value = Resolve(f.FieldType);
+					if (value != null) f.SetValue(target, value);
+				}
+				foreach (PropertyInfo p in t.GetProperties(flags))
+				{
+					if (!p.IsDefined(typeof(InjectAttribute), false) || p.GetSetMethod(true) == null) continue;
+					object value = Resolve(p.PropertyType);
+					if (value != null) p.SetValue(target, value);
+				}
+				foreach (MethodInfo m in t.GetMethods(flags))
+				{
+					if (!m.IsDefined(typeof(InjectAttribute), false)) continue;
+					ParameterInfo[] ps = m.GetParameters();
+					object[] args = new object[ps.Length];
+					for (int i = 0; i < ps.Length; i++) args[i] = Resolve(ps[i].ParameterType);
+					m.Invoke(target, args);
+				}
+			}
+		}
+
+		public static void Clear()
+		{
+			bindings.Clear();
+		}
+	}
+}

@@ -1,0 +1,188 @@
+// Stand-in for Unity's audio (UnityEngine.AudioSource, AudioClip, UnityEngine.Audio.AudioMixer, AudioMixerSnapshot,
+// AudioMixerGroup): what is set and whether a source is playing (by unscaled game time and the clip's length); no sound.
+// Host side: AudioClip.Create for a blank clip, and public constructors for a mixer and its snapshots and groups.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+	public sealed class AudioClip : Object
+	{
+		int m_Samples, m_Channels = 1, m_Frequency = 44100;
+
+		AudioClip() { }
+
+		/// <summary>A silent clip of lengthSamples samples at frequency Hz (length = lengthSamples / frequency seconds).</summary>
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			if (channels < 1) throw new ArgumentException("Number of channels must be greater than zero.");
+			if (frequency < 1) throw new ArgumentException("Frequency must be greater than zero.");
+			AudioClip clip = new AudioClip();
+			clip.name = name;
+			clip.m_Samples = Math.Max(0, lengthSamples);
+			clip.m_Channels = channels;
+			clip.m_Frequency = frequency;
+			return clip;
+		}
+
+		public float length { get { return (float)m_Samples / m_Frequency; } }
+		public int samples { get { return m_Samples; } }
+		public int channels { get { return m_Channels; } }
+		public int frequency { get { return m_Frequency; } }
+		public bool LoadAudioData() { return true; }
+		public bool UnloadAudioData() { return true; }
+	}
+
+	public sealed class AudioSource : Behaviour
+	{
+		[SerializeField] AudioClip m_Clip;
+		[SerializeField] float m_Volume = 1f;
+		public float pitch = 1f;
+		public bool mute;
+		public bool loop;
+		public bool playOnAwake = true;
+		public float spatialBlend;
+		public int priority = 128;
+		public AudioMixerGroup outputAudioMixerGroup;
+
+		bool m_Playing, m_Paused;
+		float m_StartTime, m_PausedAt;
+
+		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
+		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
+
+		float Elapsed { get { return m_Paused ? m_PausedAt : Time.unscaledTime - m_StartTime; } }
+
+		/// <summary>True from Play until Stop/Pause, or until the clip's length has passed (unless loop).</summary>
+		public bool isPlaying
+		{
+			get
+			{
+				if (!m_Playing || m_Paused || m_Clip == null) return false;
+				return loop || Elapsed < m_Clip.length;
+			}
+		}
+
+		/// <summary>Playback position in seconds.</summary>
+		public float time
+		{
+			get
+			{
+				if (!m_Playing || m_Clip == null || m_Clip.length <= 0f) return 0f;
+				float t = Elapsed;
+				return loop ? t % m_Clip.length : Mathf.Min(t, m_Clip.length);
+			}
+			set { m_StartTime = Time.unscaledTime - value; m_PausedAt = value; }
+		}
+
+		/// <summary>As in Unity: enabling a source with playOnAwake plays its clip; disabling stops it.</summary>
+		void OnEnable() { if (playOnAwake) Play(); }
+		void OnDisable() { Stop(); }
+
+		public void Play()
+		{
+			if (m_Clip == null) return;
+			m_Playing = true;
+			m_Paused = false;
+			m_StartTime = Time.unscaledTime;
+		}
+
+		public void Stop() { m_Playing = false; m_Paused = false; }
+
+		public void Pause()
+		{
+			if (!m_Playing || m_Paused) return;
+			m_PausedAt = Elapsed;
+			m_Paused = true;
+		}
+
+		public void UnPause()
+		{
+			if (!m_Paused) return;
+			m_Paused = false;
+			m_StartTime = Time.unscaledTime - m_PausedAt;
+		}
+
+		/// <summary>Fire and forget: does not change clip or isPlaying, as in Unity. Remembered in lastOneShot.</summary>
+		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
+		public void PlayOneShot(AudioClip clip, float volumeScale)
+		{
+			if (clip == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
+			lastOneShot = clip;
+		}
+
+		/// <summary>Stand-in inspection: the last clip given to PlayOneShot.</summary>
+		public AudioClip lastOneShot { get; private set; }
+	}
+}
+
+namespace UnityEngine.Audio
+{
+	public class AudioMixer : Object
+	{
+		internal readonly List<AudioMixerSnapshot> m_Snapshots = new List<AudioMixerSnapshot>();
+		internal readonly List<AudioMixerGroup> m_Groups = new List<AudioMixerGroup>();
+		readonly Dictionary<string, float> m_Params = new Dictionary<string, float>();
+
+		/// <summary>Host side: a mixer (Unity makes them in the editor).</summary>
+		public AudioMixer(string name) { this.name = name; }
+
+		public AudioMixerGroup outputAudioMixerGroup { get; set; }
+		/// <summary>Stand-in inspection: the snapshot last transitioned to, and the time it was given.</summary>
+		public AudioMixerSnapshot currentSnapshot { get; internal set; }
+		public float lastTransitionTime { get; internal set; }
+
+		public AudioMixerSnapshot FindSnapshot(string name) { return m_Snapshots.Find(s => s.name == name); }
+		public AudioMixerGroup[] FindMatchingGroups(string subPath)
+		{
+			return m_Groups.FindAll(g => string.IsNullOrEmpty(subPath) || g.name.Contains(subPath)).ToArray();
+		}
+
+		public bool SetFloat(string name, float value) { m_Params[name] = value; return true; }
+		public bool GetFloat(string name, out float value) { return m_Params.TryGetValue(name, out value); }
+		public bool ClearFloat(string name) { return m_Params.Remove(name); }
+
+		public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach)
+		{
+			int best = -1;
+			for (int i = 0; i < snapshots.Length; i++)
+				if (best < 0 || weights[i] > weights[best]) best = i;
+			if (best >= 0) snapshots[best].TransitionTo(timeToReach);
+		}
+	}
+
+	public class AudioMixerSnapshot : Object
+	{
+		/// <summary>Host side: a snapshot of mixer.</summary>
+		public AudioMixerSnapshot(AudioMixer mixer, string name)
+		{
+			this.name = name;
+			audioMixer = mixer;
+			if (mixer != null) mixer.m_Snapshots.Add(this);
+		}
+
+		public AudioMixer audioMixer { get; private set; }
+
+		/// <summary>Makes this the mixer's current snapshot.</summary>
+		public void TransitionTo(float timeToReach)
+		{
+			if (audioMixer == null) return;
+			audioMixer.currentSnapshot = this;
+			audioMixer.lastTransitionTime = timeToReach;
+		}
+	}
+
+	public class AudioMixerGroup : Object
+	{
+		/// <summary>Host side: a group of mixer.</summary>
+		public AudioMixerGroup(AudioMixer mixer, string name)
+		{
+			this.name = name;
+			audioMixer = mixer;
+			if (mixer != null) mixer.m_Groups.Add(this);
+		}
+
+		public AudioMixer audioMixer { get; private set; }
+	}
+}

@@ -1,0 +1,49 @@
+// Stand-in for Unity's UnityEngine.Handheld: the full-screen movie is the video stand-in (it is logged and recorded as
+// played, and returns at once as if the movie had run to its end); Vibrate and the activity indicator are recorded.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
+	public enum FullScreenMovieScalingMode { None = 0, AspectFit = 1, AspectFill = 2, Fill = 3 }
+	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+
+	public static class Handheld
+	{
+		static readonly List<string> s_PlayedMovies = new List<string>();
+
+		/// <summary>Stand-in inspection: the paths of the movies played, in order.</summary>
+		public static IList<string> PlayedMovies { get { return s_PlayedMovies.AsReadOnly(); } }
+		/// <summary>Stand-in inspection: how many times Vibrate was called.</summary>
+		public static int VibrateCount { get; private set; }
+		public static bool ActivityIndicatorShown { get; private set; }
+		static int s_IndicatorStyle = (int)AndroidActivityIndicatorStyle.DontShow;
+
+		public static bool PlayFullScreenMovie(string path) { return PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit); }
+		public static bool PlayFullScreenMovie(string path, Color bgColor) { return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit); }
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit); }
+
+		/// <summary>Plays the movie to its end (logged and recorded); blocks no frame.</summary>
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
+		{
+			Debug.Log("Handheld.PlayFullScreenMovie(" + path + ", " + controlMode + ")");
+			s_PlayedMovies.Add(path);
+			return true;
+		}
+
+		public static void Vibrate() { VibrateCount++; }
+
+		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { s_IndicatorStyle = (int)style; }
+		public static int GetActivityIndicatorStyle() { return s_IndicatorStyle; }
+		public static void StartActivityIndicator() { ActivityIndicatorShown = s_IndicatorStyle != (int)AndroidActivityIndicatorStyle.DontShow; }
+		public static void StopActivityIndicator() { ActivityIndicatorShown = false; }
+
+		internal static void ResetRecords()
+		{
+			s_PlayedMovies.Clear();
+			VibrateCount = 0;
+			ActivityIndicatorShown = false;
+			s_IndicatorStyle = (int)AndroidActivityIndicatorStyle.DontShow;
+		}
+	}
+}

@@ -1,0 +1,153 @@
+// Stand-in for Unity's rendering objects (UnityEngine.Mesh, MeshFilter, Renderer, MeshRenderer, SpriteRenderer,
+// Material, Shader): the data and settings the code sets and reads; nothing is rendered.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class Mesh : Object
+	{
+		Vector3[] m_Vertices = new Vector3[0];
+		int[] m_Triangles = new int[0];
+		Vector2[] m_UV = new Vector2[0];
+		Color[] m_Colors = new Color[0];
+		Vector3[] m_Normals = new Vector3[0];
+
+		public Mesh() { name = ""; }
+
+		/// <summary>Copies in and out, as Unity does.</summary>
+		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
+		public int vertexCount { get { return m_Vertices.Length; } }
+
+		/// <summary>Every index must name a vertex, as Unity checks.</summary>
+		public int[] triangles
+		{
+			get { return (int[])m_Triangles.Clone(); }
+			set
+			{
+				int[] t = value ?? new int[0];
+				if (t.Length % 3 != 0) { Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3."); return; }
+				foreach (int i in t)
+					if (i < 0 || i >= m_Vertices.Length) { Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices."); return; }
+				m_Triangles = (int[])t.Clone();
+			}
+		}
+
+		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
+		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = value != null ? (Color[])value.Clone() : new Color[0]; } }
+		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
+
+		public void Clear() { Clear(true); }
+		public void Clear(bool keepVertexLayout)
+		{
+			m_Vertices = new Vector3[0];
+			m_Triangles = new int[0];
+			m_UV = new Vector2[0];
+			m_Colors = new Color[0];
+			m_Normals = new Vector3[0];
+		}
+
+		public void RecalculateBounds() { }
+		public void RecalculateNormals()
+		{
+			Vector3[] n = new Vector3[m_Vertices.Length];
+			for (int i = 0; i < n.Length; i++) n[i] = new Vector3(0f, 0f, -1f);
+			m_Normals = n;
+		}
+		public void MarkDynamic() { }
+	}
+
+	public sealed class MeshFilter : Component
+	{
+		[SerializeField] Mesh m_Mesh;
+		public Mesh mesh { get { if (m_Mesh == null) m_Mesh = new Mesh(); return m_Mesh; } set { m_Mesh = value; } }
+		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
+	}
+
+	public class Renderer : Component
+	{
+		[SerializeField] bool m_Enabled = true;
+		[SerializeField] Material[] m_Materials = new Material[0];
+		public int sortingOrder;
+		public string sortingLayerName = "Default";
+		public int sortingLayerID;
+
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
+		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = value != null ? new[] { value } : new Material[0]; } }
+		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; } }
+		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
+	}
+
+	public class MeshRenderer : Renderer { }
+
+	public sealed class SpriteRenderer : Renderer
+	{
+		public Sprite sprite;
+		public Color color = Color.white;
+		public bool flipX;
+		public bool flipY;
+	}
+
+	public class Shader : Object
+	{
+		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
+
+		Shader() { }
+
+		/// <summary>The shader of that name (one object a name).</summary>
+		public static Shader Find(string name)
+		{
+			if (name == null) return null;
+			Shader s;
+			if (!s_Shaders.TryGetValue(name, out s) || s == null)
+			{
+				s = new Shader { name = name };
+				s_Shaders[name] = s;
+			}
+			return s;
+		}
+
+		public static int PropertyToID(string name) { return Animator.StringToHash(name); }
+	}
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
+		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+
+		public Shader shader;
+		public int renderQueue = 2000;
+
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+			name = "";
+		}
+
+		public Material(Material source)
+		{
+			shader = source.shader;
+			renderQueue = source.renderQueue;
+			name = source.name;
+			foreach (var p in source.m_Floats) m_Floats[p.Key] = p.Value;
+			foreach (var p in source.m_Colors) m_Colors[p.Key] = p.Value;
+			foreach (var p in source.m_Textures) m_Textures[p.Key] = p.Value;
+		}
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+
+		public bool HasProperty(string name) { return m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Textures.ContainsKey(name); }
+		public void SetFloat(string name, float value) { m_Floats[name] = value; }
+		public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
+		public void SetInt(string name, int value) { m_Floats[name] = value; }
+		public int GetInt(string name) { return (int)GetFloat(name); }
+		public void SetColor(string name, Color value) { m_Colors[name] = value; }
+		public Color GetColor(string name) { Color v; return m_Colors.TryGetValue(name, out v) ? v : Color.white; }
+		public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
+		public Texture GetTexture(string name) { Texture v; return m_Textures.TryGetValue(name, out v) ? v : null; }
+	}
+}

@@ -1,0 +1,417 @@
+// Stand-in for Unity's UI controls (UnityEngine.UI.Selectable, Button, Toggle, ToggleGroup, InputField, Dropdown, Slider,
+// ScrollRect): their values and events as in Unity (setters raise onValueChanged; a click through ExecuteEvents or
+// onClick.Invoke()); nothing is drawn and nothing is laid out.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+	{
+		[SerializeField] bool m_Interactable = true;
+		[SerializeField] Graphic m_TargetGraphic;
+
+		public bool interactable
+		{
+			get { return m_Interactable; }
+			set
+			{
+				m_Interactable = value;
+				if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
+					EventSystem.current.SetSelectedGameObject(null);
+			}
+		}
+		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
+		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+		/// <summary>True while the pointer is down on it / it is the selected object (state only).</summary>
+		protected bool isPointerDown { get; private set; }
+		protected bool isPointerInside { get; private set; }
+		protected bool hasSelection { get; private set; }
+
+		public virtual bool IsInteractable() { return m_Interactable; }
+
+		public virtual void Select()
+		{
+			EventSystem es = EventSystem.current;
+			if (es == null || es.alreadySelecting) return;
+			es.SetSelectedGameObject(gameObject);
+		}
+
+		public virtual void OnPointerDown(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left) return;
+			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+			isPointerDown = true;
+		}
+		public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false; }
+		public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
+		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
+		public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
+		public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+	}
+
+	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	{
+		[Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+
+		void Press()
+		{
+			if (!IsActive() || !IsInteractable()) return;
+			m_OnClick.Invoke();
+		}
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left) return;
+			Press();
+		}
+
+		public virtual void OnSubmit(BaseEventData eventData) { Press(); }
+	}
+
+	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+	{
+		public enum ToggleTransition { None, Fade }
+		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
+
+		public ToggleTransition toggleTransition = ToggleTransition.Fade;
+		public Graphic graphic;
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		[SerializeField] ToggleGroup m_Group;
+		[SerializeField] bool m_IsOn;
+
+		public ToggleGroup group { get { return m_Group; } set { SetToggleGroup(value, true); PlayEffect(true); } }
+
+		/// <summary>Setting a new value raises onValueChanged and turns the others in the group off, as in Unity.</summary>
+		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
+		public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			SetToggleGroup(m_Group, false);
+			PlayEffect(true);
+		}
+
+		protected override void OnDisable()
+		{
+			SetToggleGroup(null, false);
+			base.OnDisable();
+		}
+
+		void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
+		{
+			if (m_Group != null) m_Group.UnregisterToggle(this);
+			if (setMemberValue) m_Group = newGroup;
+			if (newGroup != null && IsActive()) newGroup.RegisterToggle(this);
+			if (newGroup != null && m_IsOn && IsActive()) newGroup.NotifyToggleOn(this);
+		}
+
+		void Set(bool value, bool sendCallback)
+		{
+			if (m_IsOn == value) return;
+			m_IsOn = value;
+			if (m_Group != null && m_Group.IsActive() && IsActive())
+			{
+				if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+				{
+					m_IsOn = true;
+					m_Group.NotifyToggleOn(this, sendCallback);
+				}
+			}
+			PlayEffect(toggleTransition == ToggleTransition.None);
+			if (sendCallback) onValueChanged.Invoke(m_IsOn);
+		}
+
+		void PlayEffect(bool instant)
+		{
+			if (graphic == null) return;
+			graphic.CrossFadeAlpha(m_IsOn ? 1f : 0f, instant ? 0f : 0.1f, true);
+		}
+
+		void InternalToggle()
+		{
+			if (!IsActive() || !IsInteractable()) return;
+			isOn = !isOn;
+		}
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left) return;
+			InternalToggle();
+		}
+
+		public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
+	}
+
+	public class ToggleGroup : UIBehaviour
+	{
+		[SerializeField] bool m_AllowSwitchOff;
+		protected List<Toggle> m_Toggles = new List<Toggle>();
+
+		public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
+
+		public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+		{
+			if (toggle == null || !m_Toggles.Contains(toggle))
+				throw new ArgumentException(string.Format("Toggle {0} is not part of ToggleGroup {1}", toggle, this));
+			foreach (Toggle t in m_Toggles.ToArray())
+			{
+				if (t == toggle) continue;
+				if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
+			}
+		}
+
+		public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
+		public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
+		public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
+		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.FindAll(t => t.isOn); }
+
+		public void SetAllTogglesOff(bool sendCallback = true)
+		{
+			bool old = m_AllowSwitchOff;
+			m_AllowSwitchOff = true;
+			foreach (Toggle t in m_Toggles.ToArray())
+			{
+				if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
+			}
+			m_AllowSwitchOff = old;
+		}
+	}
+
+	public class InputField : Selectable, ISubmitHandler
+	{
+		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+		public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+		[Serializable] public class SubmitEvent : UnityEvent<string> { }
+		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
+
+		[SerializeField] protected string m_Text = string.Empty;
+		[SerializeField] ContentType m_ContentType = ContentType.Standard;
+		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
+
+		public Text textComponent;
+		public Graphic placeholder;
+		public int characterLimit;
+		public CharacterValidation characterValidation = CharacterValidation.None;
+		public LineType lineType = LineType.SingleLine;
+		public bool readOnly;
+		public OnValidateInput onValidateInput;
+		public bool isFocused { get; private set; }
+
+		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
+
+		public ContentType contentType
+		{
+			get { return m_ContentType; }
+			set
+			{
+				m_ContentType = value;
+				switch (value)
+				{
+					case ContentType.IntegerNumber: case ContentType.Pin: characterValidation = CharacterValidation.Integer; break;
+					case ContentType.DecimalNumber: characterValidation = CharacterValidation.Decimal; break;
+					case ContentType.Alphanumeric: characterValidation = CharacterValidation.Alphanumeric; break;
+					case ContentType.Name: characterValidation = CharacterValidation.Name; break;
+					case ContentType.EmailAddress: characterValidation = CharacterValidation.EmailAddress; break;
+					case ContentType.Custom: break;
+					default: characterValidation = CharacterValidation.None; break;
+				}
+			}
+		}
+
+		/// <summary>Setting a different value validates it, applies characterLimit and raises onValueChanged, as in Unity.</summary>
+		public string text { get { return m_Text; } set { SetText(value, true); } }
+		public void SetTextWithoutNotify(string value) { SetText(value, false); }
+
+		void SetText(string value, bool sendCallback)
+		{
+			if (m_Text == value) return;
+			value = (value ?? string.Empty).Replace("\0", string.Empty);
+			if (lineType == LineType.SingleLine) value = value.Replace("\n", "").Replace("\t", "");
+			if (onValidateInput != null || characterValidation != CharacterValidation.None)
+			{
+				OnValidateInput validate = onValidateInput ?? Validate;
+				m_Text = string.Empty;
+				int count = characterLimit > 0 ? Math.Min(characterLimit, value.Length) : value.Length;
+				for (int i = 0; i < count; i++)
+				{
+					char c = validate(m_Text, m_Text.Length, value[i]);
+					if (c != 0) m_Text += c;
+				}
+			}
+			else m_Text = characterLimit > 0 && value.Length > characterLimit ? value.Substring(0, characterLimit) : value;
+			if (sendCallback) m_OnValueChanged.Invoke(m_Text);
+			UpdateLabel();
+		}
+
+		char Validate(string text, int pos, char ch)
+		{
+			switch (characterValidation)
+			{
+				case CharacterValidation.Integer:
+					if (char.IsDigit(ch) || (ch == '-' && pos == 0 && !text.Contains("-"))) return ch;
+					return '\0';
+				case CharacterValidation.Decimal:
+					if (char.IsDigit(ch) || (ch == '-' && pos == 0 && !text.Contains("-")) || (ch == '.' && !text.Contains("."))) return ch;
+					return '\0';
+				case CharacterValidation.Alphanumeric:
+					return char.IsLetterOrDigit(ch) ? ch : '\0';
+				default:
+					return ch;
+			}
+		}
+
+		void UpdateLabel()
+		{
+			if (textComponent != null)
+				textComponent.text = m_ContentType == ContentType.Password || m_ContentType == ContentType.Pin ? new string('*', m_Text.Length) : m_Text;
+			if (placeholder != null) placeholder.enabled = string.IsNullOrEmpty(m_Text);
+		}
+
+		public void ActivateInputField() { if (!readOnly && IsActive() && IsInteractable()) isFocused = true; }
+
+		/// <summary>Ends editing: raises onEndEdit with the text when the field was focused, as in Unity.</summary>
+		public void DeactivateInputField()
+		{
+			if (!isFocused) return;
+			isFocused = false;
+			m_OnEndEdit.Invoke(m_Text);
+		}
+
+		public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
+		public virtual void OnSubmit(BaseEventData eventData) { ActivateInputField(); }
+
+		protected override void OnDisable() { isFocused = false; base.OnDisable(); }
+	}
+
+	public class Dropdown : Selectable
+	{
+		[Serializable]
+		public class OptionData
+		{
+			public string text;
+			public Sprite image;
+			public OptionData() { }
+			public OptionData(string text) { this.text = text; }
+			public OptionData(Sprite image) { this.image = image; }
+			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+		}
+		[Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
+		[SerializeField] int m_Value;
+		public Text captionText;
+		public Image captionImage;
+		public DropdownEvent onValueChanged = new DropdownEvent();
+
+		public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
+
+		/// <summary>Setting a new value clamps it to the options, refreshes the caption and raises onValueChanged.</summary>
+		public int value { get { return m_Value; } set { Set(value, true); } }
+		public void SetValueWithoutNotify(int input) { Set(input, false); }
+
+		void Set(int v, bool sendCallback)
+		{
+			if (v == m_Value || m_Options.Count == 0) return;
+			m_Value = Mathf.Clamp(v, 0, m_Options.Count - 1);
+			RefreshShownValue();
+			if (sendCallback) onValueChanged.Invoke(m_Value);
+		}
+
+		public void RefreshShownValue()
+		{
+			OptionData data = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
+			if (captionText != null) captionText.text = data != null && data.text != null ? data.text : "";
+			if (captionImage != null) { captionImage.sprite = data != null ? data.image : null; captionImage.enabled = captionImage.sprite != null; }
+		}
+
+		public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
+		public void AddOptions(List<string> options) { foreach (string s in options) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
+		public void AddOptions(List<Sprite> options) { foreach (Sprite s in options) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
+		public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+	}
+
+	public class Slider : Selectable
+	{
+		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+		[Serializable] public class SliderEvent : UnityEvent<float> { }
+
+		[SerializeField] float m_MinValue;
+		[SerializeField] float m_MaxValue = 1f;
+		[SerializeField] bool m_WholeNumbers;
+		[SerializeField] protected float m_Value;
+		public Direction direction = Direction.LeftToRight;
+		public RectTransform fillRect;
+		public RectTransform handleRect;
+		public SliderEvent onValueChanged = new SliderEvent();
+
+		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
+		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
+		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
+
+		/// <summary>Clamped to minValue..maxValue (rounded with wholeNumbers); a change raises onValueChanged.</summary>
+		public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
+		public float normalizedValue
+		{
+			get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
+			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
+		}
+		public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+
+		protected virtual void Set(float input, bool sendCallback)
+		{
+			float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+			if (m_WholeNumbers) v = Mathf.Round(v);
+			if (m_Value == v) return;
+			m_Value = v;
+			if (sendCallback) onValueChanged.Invoke(v);
+		}
+	}
+
+	public class ScrollRect : UIBehaviour
+	{
+		public enum MovementType { Unrestricted, Elastic, Clamped }
+		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+		public RectTransform content;
+		public RectTransform viewport;
+		public bool horizontal = true;
+		public bool vertical = true;
+		public MovementType movementType = MovementType.Elastic;
+		public float elasticity = 0.1f;
+		public bool inertia = true;
+		public float decelerationRate = 0.135f;
+		public float scrollSensitivity = 1f;
+		public Vector2 velocity;
+		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+		[SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+
+		/// <summary>The scroll position (0..1 each axis; y = 1 is the top). Nothing moves; a change raises onValueChanged.</summary>
+		public Vector2 normalizedPosition
+		{
+			get { return m_NormalizedPosition; }
+			set
+			{
+				Vector2 v = value;
+				if (movementType == MovementType.Clamped) v = new Vector2(Mathf.Clamp01(v.x), Mathf.Clamp01(v.y));
+				if (v == m_NormalizedPosition) return;
+				m_NormalizedPosition = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+		public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); } }
+		public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); } }
+
+		public void StopMovement() { velocity = Vector2.zero; }
+	}
+}

@@ -1,0 +1,65 @@
+// Stand-in for Unity's UnityEngine.SceneManagement: Scene, SceneManager.LoadScene (by name or build
+// index, done at the end of the frame: what is not kept with DontDestroyOnLoad is destroyed and the
+// builder registered with EngineHost.RegisterScene runs), LoadSceneAsync, GetActiveScene, sceneLoaded.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+	public struct Scene
+	{
+		readonly string m_Name;
+		readonly int m_Index;
+		internal Scene(string name, int index) { m_Name = name; m_Index = index; }
+		public string name { get { return m_Name; } }
+		public int buildIndex { get { return m_Index; } }
+		public string path { get { return m_Name == null ? null : "Assets/Scenes/" + m_Name + ".unity"; } }
+		public bool isLoaded { get { return m_Name != null && EngineHost.s_ActiveScene.m_Name == m_Name; } }
+		public bool IsValid() { return m_Name != null; }
+		public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name && a.m_Index == b.m_Index; }
+		public static bool operator !=(Scene a, Scene b) { return !(a == b); }
+		public override bool Equals(object o) { return o is Scene && (Scene)o == this; }
+		public override int GetHashCode() { return m_Name == null ? 0 : m_Name.GetHashCode(); }
+	}
+
+	public static class SceneManager
+	{
+		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+		public static int sceneCount { get { return EngineHost.s_ActiveScene.IsValid() ? 1 : 0; } }
+		public static int sceneCountInBuildSettings { get { return EngineHost.SceneCount; } }
+		public static Scene GetActiveScene() { return EngineHost.s_ActiveScene; }
+		public static Scene GetSceneByName(string name)
+		{
+			return EngineHost.s_ActiveScene.name == name ? EngineHost.s_ActiveScene : new Scene(null, -1);
+		}
+
+		public static void LoadScene(string sceneName) { EngineHost.RequestScene(sceneName, null); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineHost.RequestScene(sceneName, null); }
+		public static void LoadScene(int sceneBuildIndex) { LoadScene(SceneName(sceneBuildIndex)); }
+		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(SceneName(sceneBuildIndex)); }
+		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		{
+			AsyncOperation op = new AsyncOperation();
+			return EngineHost.RequestScene(sceneName, op) ? op : null;
+		}
+		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(SceneName(sceneBuildIndex)); }
+
+		static string SceneName(int index) { return EngineHost.SceneName(index) ?? ("#" + index); }
+
+		internal static void RaiseSceneLoaded(Scene scene)
+		{
+			UnityAction<Scene, LoadSceneMode> h = sceneLoaded;
+			if (h == null) return;
+			foreach (Delegate d in h.GetInvocationList())
+			{
+				try { ((UnityAction<Scene, LoadSceneMode>)d)(scene, LoadSceneMode.Single); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
+		internal static void ClearHandlers() { sceneLoaded = null; }
+	}
+}

@@ -1,0 +1,144 @@
+// Stand-in for Unity's Texture, Texture2D and Sprite: pixels kept in memory (rows bottom-up, as Unity),
+// LoadImage decodes PNG/JPEG with SkiaSharp and takes the image's size, EncodeToPNG encodes them.
+using System;
+using SkiaSharp;
+
+namespace UnityEngine
+{
+	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14, DXT1 = 10, DXT5 = 12, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
+	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+		public TextureWrapMode wrapMode { get; set; }
+	}
+
+	public sealed class Texture2D : Texture
+	{
+		int m_Width, m_Height;
+		Color32[] m_Pixels;
+		public TextureFormat format { get; private set; }
+		public int mipmapCount { get; private set; } = 1;
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+		{
+			format = textureFormat;
+			Resize(Math.Max(0, width), Math.Max(0, height));
+		}
+
+		public override int width { get { return m_Width; } set { throw new NotSupportedException("Texture2D.width can't be set"); } }
+		public override int height { get { return m_Height; } set { throw new NotSupportedException("Texture2D.height can't be set"); } }
+
+		void Resize(int w, int h) { m_Width = w; m_Height = h; m_Pixels = new Color32[w * h]; }
+
+		/// <summary>Decodes PNG or JPEG data; the texture takes the image's size. On bad data: false and an 8x8 red texture.</summary>
+		public bool LoadImage(byte[] data) { return LoadImage(data, false); }
+		public bool LoadImage(byte[] data, bool markNonReadable)
+		{
+			SKBitmap bmp = null;
+			try
+			{
+				if (data != null && data.Length > 0)
+				{
+					using (SKCodec codec = SKCodec.Create(new SKMemoryStream(data)))
+						if (codec != null)
+							bmp = SKBitmap.Decode(codec, new SKImageInfo(codec.Info.Width, codec.Info.Height, SKColorType.Rgba8888, SKAlphaType.Unpremul));
+				}
+				if (bmp == null)
+				{
+					Resize(8, 8);
+					for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = new Color32(255, 0, 255, 255);
+					return false;
+				}
+				Resize(bmp.Width, bmp.Height);
+				byte[] px = bmp.Bytes;
+				int rowBytes = bmp.RowBytes;
+				for (int y = 0; y < m_Height; y++)
+				{
+					int src = (m_Height - 1 - y) * rowBytes, dst = y * m_Width;
+					for (int x = 0; x < m_Width; x++, src += 4)
+						m_Pixels[dst + x] = new Color32(px[src], px[src + 1], px[src + 2], px[src + 3]);
+				}
+				format = TextureFormat.RGBA32;
+				return true;
+			}
+			finally { if (bmp != null) bmp.Dispose(); }
+		}
+
+		public byte[] EncodeToPNG() { return Encode(SKEncodedImageFormat.Png, 100); }
+		byte[] Encode(SKEncodedImageFormat fmt, int quality)
+		{
+			if (m_Width == 0 || m_Height == 0) return new byte[0];
+			byte[] px = new byte[m_Width * m_Height * 4];
+			for (int y = 0; y < m_Height; y++)
+				for (int x = 0; x < m_Width; x++)
+				{
+					Color32 c = m_Pixels[y * m_Width + x];
+					int o = ((m_Height - 1 - y) * m_Width + x) * 4;
+					px[o] = c.r; px[o + 1] = c.g; px[o + 2] = c.b; px[o + 3] = c.a;
+				}
+			SKImageInfo info = new SKImageInfo(m_Width, m_Height, SKColorType.Rgba8888, SKAlphaType.Unpremul);
+			using (SKData raw = SKData.CreateCopy(px))
+			using (SKImage img = SKImage.FromPixels(info, raw, m_Width * 4))
+			using (SKData enc = img.Encode(fmt, quality))
+				return enc.ToArray();
+		}
+
+		public void Apply() { }
+		public void Apply(bool updateMipmaps) { }
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+
+		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
+		public void SetPixels32(Color32[] colors)
+		{
+			if (colors == null || colors.Length != m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height");
+			Array.Copy(colors, m_Pixels, m_Pixels.Length);
+		}
+		public Color[] GetPixels()
+		{
+			Color[] r = new Color[m_Pixels.Length];
+			for (int i = 0; i < r.Length; i++) r[i] = m_Pixels[i];
+			return r;
+		}
+		public void SetPixels(Color[] colors)
+		{
+			if (colors == null || colors.Length != m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height");
+			for (int i = 0; i < colors.Length; i++) m_Pixels[i] = colors[i];
+		}
+		public Color GetPixel(int x, int y)
+		{
+			x = Math.Max(0, Math.Min(m_Width - 1, x)); y = Math.Max(0, Math.Min(m_Height - 1, y));
+			return m_Width == 0 ? Color.clear : (Color)m_Pixels[y * m_Width + x];
+		}
+		public void SetPixel(int x, int y, Color color)
+		{
+			if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color;
+		}
+	}
+
+	public sealed class Sprite : Object
+	{
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public Rect textureRect { get { return rect; } }
+		public Vector2 pivot { get; private set; }
+		public float pixelsPerUnit { get; private set; }
+		Sprite() { }
+
+		/// <summary>pivot is relative (0..1) to rect, as in Unity; the sprite's pivot property is in pixels.</summary>
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+		{
+			if (texture == null) throw new ArgumentNullException("texture");
+			if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
+				throw new ArgumentException("Could not create sprite (" + rect + ") outside the texture (" + texture.width + "x" + texture.height + ")");
+			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture.name };
+		}
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) { return Create(texture, rect, pivot, pixelsPerUnit); }
+	}
+}

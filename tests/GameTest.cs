@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>Each test starts from a clean engine, a fresh data folder and a clean stub server.</summary>
+public abstract class GameTest : IDisposable
+{
+	static bool booted;
+
+	protected GameTest()
+	{
+		EngineHost.Reset();
+		EngineHost.EchoToConsole = false;
+		EngineHost.Offline = false;
+		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		StubServer.Server.Reset();
+		if (!booted)
+		{
+			booted = true;
+			StubServer.Server.Start();
+			Zenject.StubContainer.Install();
+			GameLayout.RegisterScenes();
+		}
+	}
+
+	/// <summary>Creates GameCore and loads a scene, as the start does.</summary>
+	protected void Start(string scene = "Splash")
+	{
+		Zenject.StubContainer.Clear();
+		GameLayout.CreateGameCore();
+		EngineHost.LoadScene(scene);
+	}
+
+	/// <summary>Runs frames of 1/30 s until the condition holds or the seconds run out.</summary>
+	protected bool RunUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0; t < seconds; t += 1f / 30f)
+		{
+			if (condition())
+			{
+				return true;
+			}
+			EngineHost.Frame(1f / 30f);
+			System.Threading.Thread.Sleep(1);
+		}
+		return condition();
+	}
+
+	public virtual void Dispose()
+	{
+	}
+}
