@@ -177,6 +177,14 @@ public class BaseGameDialog : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The close button: OnCloseClicked(BUTTON_ACTION_CLOSE).
+	/// </summary>
+	public void OnCloseButtonClicked()
+	{
+		OnCloseClicked(BUTTON_ACTION_CLOSE);
+	}
+
+	/// <summary>
 	/// Closes the dialog as done, without the close callbacks.
 	/// </summary>
 	public void OnDoneClicked(string data)

@@ -33,14 +33,6 @@ public class DialogLoading : BaseGameDialog
 		}
 	}
 
-	/// <summary>
-	/// The spinner's button: closes it like the close button.
-	/// </summary>
-	public void OnButtonClicked()
-	{
-		OnCloseClicked(BUTTON_ACTION_CLOSE);
-	}
-
 	public override void OnClose(string data)
 	{
 		base.OnClose(data);

@@ -42,7 +42,7 @@ public class DialogSettings : BaseGameDialog
 		}
 		if (toggleMusic != null)
 		{
-			toggleMusic.isOn = GameManager.IsSoundEnabled();
+			toggleMusic.SetIsOnWithoutNotify(GameManager.IsSoundEnabled());
 		}
 	}
 

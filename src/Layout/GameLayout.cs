@@ -132,7 +132,9 @@ public static partial class GameLayout
 			splashImages.m_IsSplash = true;
 			core.AddComponent<ControlNavigationHandler>();
 
-			BuildDialogPrefabs(gameManager, adsManager);
+			adsManager.prefabDialogLoadingAd = BuildDialogLoadingAdPrefab();
+			BuildDialogPrefabs(gameManager);
+			BuildNavigation(core.GetComponent<ControlNavigationHandler>());
 
 			foreach (MonoBehaviour behaviour in core.GetComponents<MonoBehaviour>())
 			{
@@ -140,11 +142,6 @@ public static partial class GameLayout
 			}
 		});
 		return core;
-	}
-
-	/// <summary>The dialog prefabs that GameManager and AdsManager open.</summary>
-	static void BuildDialogPrefabs(GameManager gameManager, AdsManager adsManager)
-	{
 	}
 
 	// ---------------- Splash ----------------

@@ -44,9 +44,9 @@ namespace StubServer
 
 	public static partial class Server
 	{
-		public const int HttpsPort = 47443;
-		public const int HttpPort = 47080;
-		public const int MachinePort = 47090;
+		public static readonly int HttpsPort = UnityEngine.StubHosts.HttpsPort;
+		public static readonly int HttpPort = UnityEngine.StubHosts.HttpPort;
+		public static readonly int MachinePort = 47090 + UnityEngine.StubHosts.PortOffset;
 		public const string MachineHost = "127.0.0.1";
 
 		/// <summary>Cloud API and config files (PhoenixSDK's BASE_SERVER_* hosts).</summary>

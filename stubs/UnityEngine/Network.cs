@@ -19,7 +19,9 @@ namespace UnityEngine
 	/// <summary>Maps the host names and fixed IPs that the game names onto the local stub server.</summary>
 	public static class StubHosts
 	{
-		public const int HttpsPort = 47443, HttpPort = 47080;
+		/// <summary>The stub server's ports; STUB_PORT_OFFSET moves them, so that two runs on one machine do not meet.</summary>
+		public static readonly int PortOffset = int.Parse(Environment.GetEnvironmentVariable("STUB_PORT_OFFSET") ?? "0");
+		public static readonly int HttpsPort = 47443 + PortOffset, HttpPort = 47080 + PortOffset;
 		static HashSet<string> s_Hosts;
 		static readonly object s_Lock = new object();
 
