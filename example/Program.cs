@@ -16,6 +16,11 @@ public static class Program
 	/// <summary>Sets up the engine stand-in, the stub server and GameCore, then loads Splash.</summary>
 	public static void Boot()
 	{
+		string data = Environment.GetEnvironmentVariable("GAME_DATA");
+		if (data != null)
+		{
+			EngineHost.PersistentDataPath = data;
+		}
 		StubServer.Server.Start();
 		Zenject.StubContainer.Install();
 		GameLayout.RegisterScenes();

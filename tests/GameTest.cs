@@ -14,6 +14,13 @@ public abstract class GameTest : IDisposable
 		EngineHost.Offline = false;
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		StubServer.Server.Reset();
+		SdkHost.Reset();
+		GameConfigs.countProcessInit = 0;
+		GameConfigs.isInitGameCompleted = false;
+		GameConfigs.isLoadedLogo = false;
+		GameConfigs.isLoadedCrossPromo = false;
+		GameConfigs.isNotCompletedCrossPromo = false;
+		GameConfigs.UpdateGDPR();
 		if (!booted)
 		{
 			booted = true;

@@ -7,4 +7,9 @@ public static partial class GameLayout
 	{
 		SceneCanvas();
 	}
+
+	/// <summary>The keypad age gate dialog prefab of the main menu (MainMenuScene.prefabAgeGate).</summary>
+	static void BuildAgeGatePrefab(MainMenuScene scene)
+	{
+	}
 }

@@ -7,4 +7,9 @@ public static partial class GameLayout
 	static void BuildNavigation(ControlNavigationHandler handler)
 	{
 	}
+
+	/// <summary>The menu's control dialog prefabs (prefabDialogControl, prefabDialogControllerMapping).</summary>
+	static void BuildControlPrefabs(MainMenuScene scene)
+	{
+	}
 }

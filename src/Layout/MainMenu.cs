@@ -5,6 +5,11 @@ public static partial class GameLayout
 {
 	static void BuildMainMenu()
 	{
-		SceneCanvas();
+		GameObject canvas = SceneCanvas();
+		MainMenuScene scene = canvas.AddComponent<MainMenuScene>();
+		BuildMainMenuMedia(scene, canvas.transform);
+		BuildAgeGatePrefab(scene);
+		BuildControlPrefabs(scene);
+		BuildPurchasePrefabs(scene);
 	}
 }
