@@ -16,8 +16,10 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		internal readonly List<Delegate> listeners = new List<Delegate>();
+		// The argument that a persistent call with an argument passes (UnityEventTools), by listener.
+		internal readonly Dictionary<Delegate, object> arguments = new Dictionary<Delegate, object>();
 
-		public void RemoveAllListeners() { listeners.Clear(); }
+		public void RemoveAllListeners() { listeners.Clear(); arguments.Clear(); }
 		public int GetPersistentEventCount() { return listeners.Count; }
 		protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
 		protected void Remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
@@ -30,6 +32,8 @@ namespace UnityEngine.Events
 			{
 				Delegate n = Object.RemapDelegate(d, map, false);
 				if (n != null) listeners.Add(n);
+				object argument;
+				if (n != null && src.arguments.TryGetValue(d, out argument)) arguments[n] = argument;
 			}
 		}
 	}
@@ -39,7 +43,15 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction call) { Add(call); }
 		public void RemoveListener(UnityAction call) { Remove(call); }
-		public void Invoke() { foreach (Delegate d in Snapshot()) ((UnityAction)d)(); }
+		public void Invoke()
+		{
+			foreach (Delegate d in Snapshot())
+			{
+				object argument;
+				if (arguments.TryGetValue(d, out argument)) d.DynamicInvoke(argument);
+				else ((UnityAction)d)();
+			}
+		}
 	}
 
 	[Serializable]
@@ -64,5 +76,24 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0, T1, T2> call) { Add(call); }
 		public void RemoveListener(UnityAction<T0, T1, T2> call) { Remove(call); }
 		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2); }
+	}
+}
+
+namespace UnityEditor.Events
+{
+	using UnityEngine.Events;
+
+	/// <summary>Persistent calls with a fixed argument, as the inspector sets them on a scene or prefab.</summary>
+	public static class UnityEventTools
+	{
+		public static void AddStringPersistentListener(UnityEvent unityEvent, UnityAction<string> call, string argument) { Add(unityEvent, call, argument); }
+		public static void AddBoolPersistentListener(UnityEvent unityEvent, UnityAction<bool> call, bool argument) { Add(unityEvent, call, argument); }
+		public static void AddIntPersistentListener(UnityEvent unityEvent, UnityAction<int> call, int argument) { Add(unityEvent, call, argument); }
+
+		static void Add(UnityEvent unityEvent, System.Delegate call, object argument)
+		{
+			unityEvent.listeners.Add(call);
+			unityEvent.arguments[call] = argument;
+		}
 	}
 }
