@@ -7,4 +7,9 @@ public static partial class GameLayout
 	static void BuildDialogPrefabs(GameManager gameManager)
 	{
 	}
+
+	/// <summary>The menu's own dialog prefabs (settings, email, start game, save/load, sign-in, ...).</summary>
+	static void BuildMenuDialogPrefabs(MainMenuScene scene)
+	{
+	}
 }
