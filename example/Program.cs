@@ -21,6 +21,12 @@ public static class Program
 		{
 			EngineHost.PersistentDataPath = data;
 		}
+		string country = Environment.GetEnvironmentVariable("DEVICE_COUNTRY");
+		if (country != null)
+		{
+			AndroidDevice.Country = country;
+		}
+		StubServer.Server.Logger = Console.WriteLine;
 		StubServer.Server.Start();
 		Zenject.StubContainer.Install();
 		GameLayout.RegisterScenes();

@@ -1,5 +1,5 @@
 // Stand-in for the maker's servers: one in-process stub server on 127.0.0.1 (HTTPS 47443 with the
-// development certificate, plain HTTP 47080, the multiplayer machine on TCP 47090). It keeps what it is
+// development certificate, plain HTTP 47080, the multiplayer machine on TCP 47190). It keeps what it is
 // sent in memory and answers from it. Routes are by Host header + path (see the route table in Routes()).
 using System;
 using System.Collections.Generic;
@@ -46,7 +46,7 @@ namespace StubServer
 	{
 		public static readonly int HttpsPort = UnityEngine.StubHosts.HttpsPort;
 		public static readonly int HttpPort = UnityEngine.StubHosts.HttpPort;
-		public static readonly int MachinePort = 47090 + UnityEngine.StubHosts.PortOffset;
+		public static readonly int MachinePort = 47190 + UnityEngine.StubHosts.PortOffset;
 		public const string MachineHost = "127.0.0.1";
 
 		/// <summary>Cloud API and config files (PhoenixSDK's BASE_SERVER_* hosts).</summary>
