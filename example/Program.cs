@@ -26,6 +26,16 @@ public static class Program
 		{
 			AndroidDevice.Country = country;
 		}
+		string latest = Environment.GetEnvironmentVariable("SERVER_LATEST_VERSION");
+		if (latest != null)
+		{
+			StubServer.Server.LatestVersion = int.Parse(latest);
+		}
+		string news = Environment.GetEnvironmentVariable("SERVER_NEWS_VERSION");
+		if (news != null)
+		{
+			StubServer.Server.NewsUpdate = int.Parse(news);
+		}
 		StubServer.Server.Logger = Console.WriteLine;
 		StubServer.Server.Start();
 		Zenject.StubContainer.Install();
