@@ -40,7 +40,6 @@ public class AccountManager : MonoBehaviour
 	private const int ERR_NOT_OWNED = 404;
 
 	private static AccountManager mInstance;
-	private static bool[] productionAllowed;
 
 	[Inject]
 	protected PhoenixSDK _phoenixSDK;
@@ -201,15 +200,12 @@ public class AccountManager : MonoBehaviour
 		get
 		{
 			string[] skus = IAPManager.SKU_REMOVEADS_ITEM;
-			if (productionAllowed == null || productionAllowed.Length != skus.Length)
+			bool[] allowed = new bool[skus.Length];
+			for (int i = 0; i < skus.Length; i++)
 			{
-				productionAllowed = new bool[skus.Length];
-				for (int i = 0; i < skus.Length; i++)
-				{
-					productionAllowed[i] = !string.IsNullOrEmpty(skus[i]);
-				}
+				allowed[i] = !string.IsNullOrEmpty(skus[i]);
 			}
-			return productionAllowed;
+			return allowed;
 		}
 	}
 

@@ -36,5 +36,6 @@ public class AudioController : MonoBehaviour
 		}
 		instance.sfxSource.clip = instance.sfxClips[index];
 		instance.sfxSource.Play();
+		Debug.Log("[Audio] " + id);
 	}
 }

@@ -211,6 +211,7 @@ public class BaseGameDialog : MonoBehaviour
 			return;
 		}
 		isClosed = true;
+		PhoenixDebug.Log("DIALOG", "close " + name + " (" + data + ")");
 		OnClose(data);
 		if (ownerScene != null)
 		{

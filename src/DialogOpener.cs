@@ -37,6 +37,7 @@ public class DialogOpener
 		GameObject go = Object.Instantiate(prefab.gameObject, parent);
 		// Named as its prefab, which is the state name the navigation file knows it by.
 		go.name = prefab.name;
+		PhoenixDebug.Log("DIALOG", "open " + go.name + " on " + scene.name);
 		go.SetActive(true);
 		BaseGameDialog dialog = go.GetComponent<BaseGameDialog>();
 		dialog.SetGameManager(gameManager);

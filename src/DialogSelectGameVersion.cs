@@ -15,6 +15,13 @@ public class DialogSelectGameVersion : BaseGameDialog
     private int currentLanguageIndex = -1;
     private int previousLanguageIndex = -2;
     private List<LanguageButton> buttonList = new List<LanguageButton>();
+    // The data the dialog was opened with ("skip_ads" after the store review), handed to confirmAction.
+    private string openData = "";
+
+    public override void OnLoaded(string data)
+    {
+        openData = data;
+    }
 
     void OnEnable()
     {
@@ -60,11 +67,11 @@ public class DialogSelectGameVersion : BaseGameDialog
             string title = MyLocalizationManager.LoadKey("_MULTI_GAME_VERSION_NOTICE");
             string msg = MyLocalizationManager.LoadKey("_MULTI_GAME_VERSION_CONTENT");
 
-            this.GameManager.CreateYesNoDialog("", title, msg, btn1, btn2, OnConfirm, OnReject);
+            this.GameManager.CreateYesNoDialog(openData, title, msg, btn1, btn2, OnConfirm, OnReject);
         }
         else
         {
-            OnConfirm();
+            OnConfirm(openData);
         }
     }
 

@@ -97,6 +97,14 @@ public class DialogSettings : BaseGameDialog
 		}
 	}
 
+	/// <summary>
+	/// The game version entry: the ROM language dialog, which closes itself when confirmed.
+	/// </summary>
+	public void OnGameVersionClicked()
+	{
+		GameManager.DIALOG_OPENER.OpenDialog(GameManager.mPrefabDialogGameVersion);
+	}
+
 	public void OnRestorePurchasesClicked()
 	{
 		if (GameSceneComponent != null)

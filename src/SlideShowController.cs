@@ -182,6 +182,7 @@ public class SlideShowController : MonoBehaviour
 		
 		int nextIndex = Random.Range (0, (int)remainSprites.Count);
 		Sprite nextSprite = remainSprites[nextIndex];
+		PhoenixDebug.Log ("SlideShow", "ShowNextSlide " + nextSprite.name);
 
 		backgroundImage.sprite = nextSprite;
 		

@@ -73,9 +73,9 @@ public class VideoController : MonoBehaviour
             onMoviePlay ();
         }
 
-		// Sound only plays in slideshow mode and only when the stored sound setting is 1, which is
-		// also the default; highlight mode starts muted here.
-		if (Mode == VideoMode.SlideShow && PlayerPrefs.GetInt("SoundSetting", 1) == 1)
+		// The clip is only heard in highlight mode and only when the stored sound setting is 1, which
+		// is also the default; the slideshow keeps it muted under the scene music.
+		if (Mode == VideoMode.Highlight && PlayerPrefs.GetInt("SoundSetting", 1) == 1)
 		{
 			mediaPlayer.SetVolume ((float)1.0);
 		}

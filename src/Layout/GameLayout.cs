@@ -130,11 +130,13 @@ public static partial class GameLayout
 			core.AddComponent<MyImageController>();
 			MyImageLoader splashImages = core.AddComponent<MyImageLoader>();
 			splashImages.m_IsSplash = true;
-			core.AddComponent<ControlNavigationHandler>();
+			GameObject navigation = Node("ControlNavigation", core.transform);
+			navigation.AddComponent<Canvas>();
+			navigation.AddComponent<ControlNavigationHandler>();
 
 			adsManager.prefabDialogLoadingAd = BuildDialogLoadingAdPrefab();
 			BuildDialogPrefabs(gameManager);
-			BuildNavigation(core.GetComponent<ControlNavigationHandler>());
+			BuildNavigation(navigation.GetComponent<ControlNavigationHandler>());
 
 			foreach (MonoBehaviour behaviour in core.GetComponents<MonoBehaviour>())
 			{

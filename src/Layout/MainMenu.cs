@@ -1,3 +1,4 @@
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,19 +18,24 @@ public static partial class GameLayout
 		Button settings = MakeButton("Settings", root, scene.OnBtnSettingsClicked);
 		scene.settingsText = Label("Text", settings.transform, "SETTINGS");
 		scene.go_btnA = settings.GetComponent<RectTransform>();
-		Button controls = MakeButton("Controls", root, () => scene.OnBtnSocialClicked(null));
+		Button controls = MakeButton("Controls", root);
+		UnityEventTools.AddStringPersistentListener(controls.onClick, scene.OnBtnSocialClicked, string.Empty);
 		scene.leaderboardText = Label("Text", controls.transform);
 		scene.leaderboardIcon = Node<Image>("Icon", controls.transform);
 		scene.go_btnB = controls.GetComponent<RectTransform>();
 		scene.go_btnC = MakeButton("Email", root, scene.OnBtnEmailClicked, "EMAIL").GetComponent<RectTransform>();
-		Button news = MakeButton("News", root, () => scene.OnBtnNewsClicked(null));
+		Button news = MakeButton("News", root);
+		UnityEventTools.AddStringPersistentListener(news.onClick, scene.OnBtnNewsClicked, string.Empty);
 		scene.newsText = Label("Text", news.transform, "NEWS");
 		scene.alertNews = Node("Alert", news.transform);
 		scene.go_btnD = news.GetComponent<RectTransform>();
-		scene.btnNoAds = MakeButton("NoAds", root, () => scene.OnNoAdsButtonClicked(null));
+		scene.btnNoAds = MakeButton("NoAds", root);
+		UnityEventTools.AddStringPersistentListener(scene.btnNoAds.onClick, scene.OnNoAdsButtonClicked, string.Empty);
 		scene.noAdText = Label("Text", scene.btnNoAds.transform, "NO ADS");
 		scene.alertNoAds = Node("Alert", scene.btnNoAds.transform);
-		scene.signUpButton = MakeButton("SignUp", root, () => scene.OnBtnSignUpPressed(null), "SIGN UP").gameObject;
+		Button signUp = MakeButton("SignUp", root, null, "SIGN UP");
+		UnityEventTools.AddStringPersistentListener(signUp.onClick, scene.OnBtnSignUpPressed, string.Empty);
+		scene.signUpButton = signUp.gameObject;
 		scene.goBackButtonOnScene = MakeButton("Back", root, scene.OnBackButtonPressed).gameObject;
 
 		scene.webviewNews = Node("WebviewNews", root);

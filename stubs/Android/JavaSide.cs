@@ -135,6 +135,7 @@ namespace AndroidStubs
 		public static FirebaseApp initializeApp(Context context)
 		{
 			if (apps.Count == 0) apps.Add(new FirebaseApp());
+			Debug.Log("FirebaseApp: initializeApp, " + apps.Count + " app(s)");
 			return (FirebaseApp)apps[0];
 		}
 

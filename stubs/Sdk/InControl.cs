@@ -1,9 +1,13 @@
 // Stand-in for InControl: the attached devices and the active one (the device last used), each
-// device's controls and which of them went down this frame, all set by the host.
+// device's controls and which of them went down this frame, set by the host or read from the keys
+// and joystick buttons of UnityEngine.Input as InControl's keyboard and gamepad profiles map them;
+// and InControlInputModule, which moves the UI selection with the d-pad and submits with Action1.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace InControl
 {
@@ -46,7 +50,7 @@ namespace InControl
 
 		public static implicit operator bool(InputControl control) { return control != null && control.IsPressed; }
 
-		internal void HostPress() { pressFrame = Time.frameCount + 1; }
+		internal void HostPress(int frame) { pressFrame = frame; }
 	}
 
 	public class InputDevice
@@ -119,7 +123,7 @@ namespace InControl
 		{
 			if (this == Null) return;
 			InputControl c = GetControl(type);
-			if (c != InputControl.Null) c.HostPress();
+			if (c != InputControl.Null) c.HostPress(Time.frameCount + 1);
 			InputManager.HostSetActiveDevice(this);
 		}
 
@@ -131,13 +135,57 @@ namespace InControl
 		private static readonly List<InputDevice> devices = new List<InputDevice>();
 		private static InputDevice activeDevice;
 
+		// The keyboard profile's keys; JoystickButton0.. map to the gamepad's controls in this order.
+		private static readonly Dictionary<KeyCode, InputControlType> keyboardKeys = new Dictionary<KeyCode, InputControlType>
+		{
+			{ KeyCode.UpArrow, InputControlType.DPadUp }, { KeyCode.DownArrow, InputControlType.DPadDown },
+			{ KeyCode.LeftArrow, InputControlType.DPadLeft }, { KeyCode.RightArrow, InputControlType.DPadRight },
+			{ KeyCode.Space, InputControlType.Action1 }, { KeyCode.Backspace, InputControlType.Action2 },
+			{ KeyCode.Return, InputControlType.Start }, { KeyCode.Escape, InputControlType.Back },
+		};
+		private static readonly InputControlType[] joystickButtons =
+		{
+			InputControlType.Action1, InputControlType.Action2, InputControlType.Action3, InputControlType.Action4,
+			InputControlType.LeftBumper, InputControlType.RightBumper, InputControlType.Back, InputControlType.Start,
+			InputControlType.LeftStickButton, InputControlType.RightStickButton,
+		};
+		private static InputDevice keyboard, gamepad, touch;
+		private static int readFrame = -1;
+
 		public static event Action<InputDevice> OnActiveDeviceChanged;
 		public static event Action<InputDevice> OnDeviceAttached;
 
 		/// <summary>Never null: InputDevice.Null (named "None") when no device is active.</summary>
-		public static InputDevice ActiveDevice { get { return activeDevice ?? InputDevice.Null; } }
+		public static InputDevice ActiveDevice { get { ReadInput(); return activeDevice ?? InputDevice.Null; } }
 
-		public static ReadOnlyCollection<InputDevice> Devices { get { return devices.AsReadOnly(); } }
+		public static ReadOnlyCollection<InputDevice> Devices { get { ReadInput(); return devices.AsReadOnly(); } }
+
+		/// <summary>Once a frame: a key or joystick button that went down presses its control on the
+		/// keyboard ("Keyboard/Mouse") or the gamepad ("Gamepad") for this frame, and a tap (a touch
+		/// that began, or the mouse button it simulates) makes the "Touch Input Device" active.</summary>
+		private static void ReadInput()
+		{
+			if (readFrame == Time.frameCount) return;
+			readFrame = Time.frameCount;
+			if (keyboard == null)
+			{
+				keyboard = new InputDevice("Keyboard/Mouse");
+				gamepad = new InputDevice("Gamepad");
+				touch = new InputDevice("Touch Input Device");
+			}
+			foreach (KeyValuePair<KeyCode, InputControlType> key in keyboardKeys)
+				if (Input.GetKeyDown(key.Key)) Press(keyboard, key.Value);
+			for (int i = 0; i < joystickButtons.Length; i++)
+				if (Input.GetKeyDown(KeyCode.JoystickButton0 + i)) Press(gamepad, joystickButtons[i]);
+			if (Input.GetMouseButtonDown(0) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began))
+				HostSetActiveDevice(touch);
+		}
+
+		private static void Press(InputDevice device, InputControlType type)
+		{
+			device.GetControl(type).HostPress(Time.frameCount);
+			HostSetActiveDevice(device);
+		}
 
 		// ---- host ----
 
@@ -164,8 +212,39 @@ namespace InControl
 		{
 			devices.Clear();
 			activeDevice = null;
+			keyboard = gamepad = touch = null;
+			readFrame = -1;
 			OnActiveDeviceChanged = null;
 			OnDeviceAttached = null;
+		}
+	}
+
+	/// <summary>Moves the selection of the EventSystem beside it with the active device's d-pad, among the
+	/// selectables under the selected one's parent in their order (to the first selected when none is),
+	/// and submits the selected one with Action1.</summary>
+	public class InControlInputModule : BaseInputModule
+	{
+		void Update()
+		{
+			EventSystem system = GetComponent<EventSystem>();
+			InputDevice device = InputManager.ActiveDevice;
+			int move = device.DPadDown.WasPressed || device.DPadRight.WasPressed ? 1 : device.DPadUp.WasPressed || device.DPadLeft.WasPressed ? -1 : 0;
+			GameObject selected = system.currentSelectedGameObject;
+			if (selected == null || !selected.activeInHierarchy)
+			{
+				if (move != 0) system.SetSelectedGameObject(system.firstSelectedGameObject);
+			}
+			else if (move != 0)
+			{
+				List<Selectable> list = new List<Selectable>(selected.transform.parent.GetComponentsInChildren<Selectable>());
+				list.RemoveAll(s => !s.IsInteractable());
+				int index = list.IndexOf(selected.GetComponent<Selectable>()) + move;
+				if (index >= 0 && index < list.Count) system.SetSelectedGameObject(list[index].gameObject);
+			}
+			else if (device.Action1.WasPressed)
+			{
+				ExecuteEvents.Execute(selected, new BaseEventData(system), ExecuteEvents.submitHandler);
+			}
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for Easy Movie Texture's MediaPlayerCtrl: a video stand-in. Load raises OnReady on a later
 // frame (and plays if m_bAutoPlay), Play shows the first frame on the next frame, the clip runs for
-// HostClipSeconds of game time, then OnEnd fires (and it starts again if m_bLoop). Nothing is drawn.
+// HostClipSeconds of game time, then OnEnd fires (and it starts again if m_bLoop). Each Load is logged; nothing is drawn.
 using System.IO;
 using UnityEngine;
 
@@ -51,6 +51,7 @@ public class MediaPlayerCtrl : MonoBehaviour
 	public void Load(string strFileName)
 	{
 		m_strFileName = strFileName;
+		Debug.Log("MediaPlayerCtrl: load " + strFileName);
 		state = MEDIAPLAYER_STATE.NOT_READY;
 		position = 0f;
 		firstFramePending = false;

@@ -1,0 +1,114 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Issue 3: the start-up from Splash to the main menu or the age gate.</summary>
+public class StartupTests : GameTest
+{
+	static string Scene()
+	{
+		return SceneManager.GetActiveScene().name;
+	}
+
+	static bool Served(string file)
+	{
+		return StubServer.Server.Requests.Exists(r => r.Path.EndsWith("/PhoenixStandalone/" + file));
+	}
+
+	static void StoreRegulation(string json)
+	{
+		Directory.CreateDirectory(GameConfigs.SETTING_PATH);
+		File.WriteAllText(GameConfigs.SETTING_PATH + "/country_regulation.txt", json);
+		GameConfigs.UpdateGDPR();
+	}
+
+	[Fact]
+	public void OnlineStartDownloadsTheLegalFilesThenOpensTheMainMenu()
+	{
+		Start();
+		Assert.True(RunUntil(() => Scene() == "MainMenu", 30));
+		Assert.True(Served("legal.txt") && Served("country_regulation.txt"));
+		Assert.True(File.Exists(GameConfigs.SETTING_PATH + "/legal.txt"));
+		Assert.Equal(StubServer.Server.LegalVersion, GameConfigs.LegalReferenceVersion);
+		Assert.Equal(StubServer.Server.CountryVersion, GameConfigs.CountryReferenceVersion);
+		Assert.False(GameConfigs.IsInGDPRRegion);
+	}
+
+	[Fact]
+	public void GdprCountryWithoutConsentOpensTheAgeGate()
+	{
+		AndroidDevice.Country = "DE";
+		Start();
+		Assert.True(RunUntil(() => Scene() == "AgeGate", 30));
+		Assert.True(GameConfigs.IsInGDPRRegion);
+	}
+
+	[Fact]
+	public void ChangedLegalVersionAsksForConsentAgain()
+	{
+		AndroidDevice.Country = "DE";
+		GameConfigs.ConsentAccepted = true;
+		GameConfigs.LegalReferenceVersion = 1;
+		GameConfigs.CountryReferenceVersion = 1;
+		StubServer.Server.LegalVersion = 2;
+		Start();
+		Assert.True(RunUntil(() => Scene() == "AgeGate", 30));
+		Assert.False(GameConfigs.ConsentAccepted);
+		Assert.Equal(2, GameConfigs.LegalReferenceVersion);
+	}
+
+	[Fact]
+	public void GdprCountryWithConsentAndSameLegalVersionOpensTheMainMenu()
+	{
+		AndroidDevice.Country = "DE";
+		GameConfigs.ConsentAccepted = true;
+		GameConfigs.LegalReferenceVersion = 1;
+		GameConfigs.CountryReferenceVersion = 1;
+		Start();
+		Assert.True(RunUntil(() => Scene() == "MainMenu", 30));
+	}
+
+	[Fact]
+	public void OfflineStartCompletesTheBarWithoutDownloads()
+	{
+		EngineHost.Offline = true;
+		Start();
+		LogoDorbetor logo = Object.FindObjectOfType<LogoDorbetor>();
+		Assert.True(RunUntil(() => GameConfigs.isInitGameCompleted, 30));
+		Assert.Equal(1f, logo.slider.value);
+		Assert.False(Served("legal.txt") || Served("country_regulation.txt"));
+		Assert.True(RunUntil(() => Scene() == "AgeGate", 1));
+	}
+
+	[Fact]
+	public void RepeatLaunchOutsideGdprStartsAdsDuringTheSplash()
+	{
+		GameConfigs.FirstLaunch = false;
+		StoreRegulation("{\"GDPR\":[\"DE\"]}");
+		Start();
+		Assert.True(RunUntil(() => MoPubAndroid.IsSdkInitialized, 5));
+		Assert.Equal("Splash", Scene());
+	}
+
+	[Fact]
+	public void FirstLaunchInAGdprRegionStartsNoAdsDuringTheSplash()
+	{
+		StoreRegulation("{\"GDPR\":[\"US\"]}");
+		Start();
+		RunUntil(() => false, 2);
+		Assert.False(MoPubAndroid.IsSdkInitialized);
+	}
+
+	[Fact]
+	public void IntroVideoPlaysThenContinuesToTheMainMenu()
+	{
+		StoreRegulation("{\"GDPR\":[\"DE\"]}");
+		Start();
+		EngineHost.Frame(1f / 30f);
+		Object.FindObjectOfType<Logo>().PlayIntroVideo();
+		Assert.True(RunUntil(() => Scene() == "MainMenu", 1));
+		Assert.Contains("Dorbetor_720.mp4", Handheld.PlayedMovies);
+		Assert.False(GameConfigs.isInitGameCompleted);
+	}
+}
