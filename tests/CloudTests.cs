@@ -133,7 +133,9 @@ public class CloudTests : GameTest
 		Assert.Equal("slot one", System.Text.Encoding.UTF8.GetString(Server.Cells[0].File));
 		Assert.Equal(sdk.GameDataID, Server.GameDatas[0].Id);
 
-		IList<CloudCellDataResult> list = Call<IList<CloudCellDataResult>>((ok, no) => sdk.GetGameCellList(ok, no));
+		PhoenixSDK nextLaunch = new GameObject("NextLaunch").AddComponent<PhoenixSDK>();
+		nextLaunch.Setup(GameConfigs.gameKey);
+		IList<CloudCellDataResult> list = Call<IList<CloudCellDataResult>>((ok, no) => nextLaunch.GetGameCellList(ok, no));
 		Assert.Equal(up._id, Assert.Single(list)._id);
 		CloudCellDataResult info = Call<CloudCellDataResult>((ok, no) => sdk.GetGameCellInfo(up._id, ok, no));
 		Assert.Equal(3, info.hoursNumber);

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public bool applyRootMotion { get; set; }
 		public bool isInitialized { get { return true; } }
-		/// <summary>True between StartPlayback and StopPlayback (recorder playback mode in Unity).</summary>
 		public bool isInPlaybackMode { get; private set; }
 
 		public static int StringToHash(string name)
@@ -50,7 +49,6 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
 		public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
 
-		/// <summary>Records stateName as the current state of the base layer.</summary>
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime)

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		AudioClip() { }
 
-		/// <summary>A silent clip of lengthSamples samples at frequency Hz (length = lengthSamples / frequency seconds).</summary>
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
 			if (channels < 1) throw new ArgumentException("Number of channels must be greater than zero.");
@@ -54,7 +53,6 @@ namespace UnityEngine
 
 		float Elapsed { get { return m_Paused ? m_PausedAt : Time.unscaledTime - m_StartTime; } }
 
-		/// <summary>True from Play until Stop/Pause, or until the clip's length has passed (unless loop).</summary>
 		public bool isPlaying
 		{
 			get
@@ -64,7 +62,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Playback position in seconds.</summary>
 		public float time
 		{
 			get
@@ -76,7 +73,6 @@ namespace UnityEngine
 			set { m_StartTime = Time.unscaledTime - value; m_PausedAt = value; }
 		}
 
-		/// <summary>As in Unity: enabling a source with playOnAwake plays its clip; disabling stops it.</summary>
 		void OnEnable() { if (playOnAwake) Play(); }
 		void OnDisable() { Stop(); }
 
@@ -104,7 +100,6 @@ namespace UnityEngine
 			m_StartTime = Time.unscaledTime - m_PausedAt;
 		}
 
-		/// <summary>Fire and forget: does not change clip or isPlaying, as in Unity. Remembered in lastOneShot.</summary>
 		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
@@ -112,7 +107,6 @@ namespace UnityEngine
 			lastOneShot = clip;
 		}
 
-		/// <summary>Stand-in inspection: the last clip given to PlayOneShot.</summary>
 		public AudioClip lastOneShot { get; private set; }
 	}
 }
@@ -125,11 +119,9 @@ namespace UnityEngine.Audio
 		internal readonly List<AudioMixerGroup> m_Groups = new List<AudioMixerGroup>();
 		readonly Dictionary<string, float> m_Params = new Dictionary<string, float>();
 
-		/// <summary>Host side: a mixer (Unity makes them in the editor).</summary>
 		public AudioMixer(string name) { this.name = name; }
 
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
-		/// <summary>Stand-in inspection: the snapshot last transitioned to, and the time it was given.</summary>
 		public AudioMixerSnapshot currentSnapshot { get; internal set; }
 		public float lastTransitionTime { get; internal set; }
 
@@ -154,7 +146,6 @@ namespace UnityEngine.Audio
 
 	public class AudioMixerSnapshot : Object
 	{
-		/// <summary>Host side: a snapshot of mixer.</summary>
 		public AudioMixerSnapshot(AudioMixer mixer, string name)
 		{
 			this.name = name;
@@ -164,7 +155,6 @@ namespace UnityEngine.Audio
 
 		public AudioMixer audioMixer { get; private set; }
 
-		/// <summary>Makes this the mixer's current snapshot.</summary>
 		public void TransitionTo(float timeToReach)
 		{
 			if (audioMixer == null) return;
@@ -175,7 +165,6 @@ namespace UnityEngine.Audio
 
 	public class AudioMixerGroup : Object
 	{
-		/// <summary>Host side: a group of mixer.</summary>
 		public AudioMixerGroup(AudioMixer mixer, string name)
 		{
 			this.name = name;

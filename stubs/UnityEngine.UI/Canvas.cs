@@ -17,7 +17,6 @@ namespace UnityEngine
 		public string sortingLayerName { get; set; } = "Default";
 		public bool pixelPerfect { get; set; }
 		public float referencePixelsPerUnit { get; set; } = 100f;
-		/// <summary>Set by a CanvasScaler in Unity; here by whoever builds the canvas (default 1).</summary>
 		public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value > 0f ? value : m_ScaleFactor; } }
 
 		public bool isRootCanvas
@@ -51,7 +50,6 @@ namespace UnityEngine
 	{
 		float m_Aspect = -1f;
 
-		/// <summary>The enabled camera tagged "MainCamera", else any enabled camera, else null.</summary>
 		public static Camera main
 		{
 			get
@@ -69,7 +67,6 @@ namespace UnityEngine
 
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
-		/// <summary>Width / height of the screen unless set (ResetAspect clears a set value).</summary>
 		public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)pixelWidth / pixelHeight; } set { m_Aspect = value; } }
 		public void ResetAspect() { m_Aspect = -1f; }
 		public bool orthographic { get; set; }

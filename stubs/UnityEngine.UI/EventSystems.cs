@@ -142,7 +142,6 @@ namespace UnityEngine.EventSystems
 	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 	public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
 
-	/// <summary>Calls a handler interface on the components of a GameObject, as Unity's event system does.</summary>
 	public static class ExecuteEvents
 	{
 		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
@@ -181,7 +180,6 @@ namespace UnityEngine.EventSystems
 			return result;
 		}
 
-		/// <summary>Calls the handler on every enabled component of target that implements T; true if one did.</summary>
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
 			List<T> handlers = Handlers<T>(target);
@@ -195,7 +193,6 @@ namespace UnityEngine.EventSystems
 
 		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler { return Handlers<T>(go).Count > 0; }
 
-		/// <summary>The first object from root up its parents that handles T.</summary>
 		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
 		{
 			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
@@ -203,7 +200,6 @@ namespace UnityEngine.EventSystems
 			return null;
 		}
 
-		/// <summary>Executes on the first object from root up its parents that handles T; returns it.</summary>
 		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
 		{
 			GameObject handler = GetEventHandler<T>(root);

@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	/// <summary>Holds the alpha and colour that Graphic.CrossFadeAlpha/CrossFadeColor animate.</summary>
 	public sealed class CanvasRenderer : Component
 	{
 		Color m_Color = Color.white;
@@ -45,7 +44,6 @@ namespace UnityEngine.UI
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
-		/// <summary>As in Unity: null means the default UI material, which reading returns.</summary>
 		public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; } }
 		public virtual Material materialForRendering { get { return material; } }
 		public virtual Texture mainTexture { get { return null; } }
@@ -133,7 +131,6 @@ namespace UnityEngine.UI
 		public HorizontalWrapMode horizontalOverflow = HorizontalWrapMode.Wrap;
 		public VerticalWrapMode verticalOverflow = VerticalWrapMode.Truncate;
 
-		/// <summary>Never null: setting null or "" gives "", as in Unity.</summary>
 		public virtual string text
 		{
 			get { return m_Text; }
@@ -162,7 +159,6 @@ namespace UnityEngine.UI
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 		public override Texture mainTexture { get { Sprite s = overrideSprite; return s != null ? s.texture : null; } }
 
-		/// <summary>Sizes the RectTransform to the sprite's pixel size, as Unity does at 100 pixels per unit.</summary>
 		public override void SetNativeSize()
 		{
 			Sprite s = overrideSprite;

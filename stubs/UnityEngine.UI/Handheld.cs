@@ -12,9 +12,7 @@ namespace UnityEngine
 	{
 		static readonly List<string> s_PlayedMovies = new List<string>();
 
-		/// <summary>Stand-in inspection: the paths of the movies played, in order.</summary>
 		public static IList<string> PlayedMovies { get { return s_PlayedMovies.AsReadOnly(); } }
-		/// <summary>Stand-in inspection: how many times Vibrate was called.</summary>
 		public static int VibrateCount { get; private set; }
 		public static bool ActivityIndicatorShown { get; private set; }
 		static int s_IndicatorStyle = (int)AndroidActivityIndicatorStyle.DontShow;
@@ -23,7 +21,6 @@ namespace UnityEngine
 		public static bool PlayFullScreenMovie(string path, Color bgColor) { return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit); }
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit); }
 
-		/// <summary>Plays the movie to its end (logged and recorded); blocks no frame.</summary>
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
 			Debug.Log("Handheld.PlayFullScreenMovie(" + path + ", " + controlMode + ")");

@@ -32,7 +32,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return InputHost.s_Down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return InputHost.s_Up.Contains(key); }
 
-		/// <summary>Unity's default virtual buttons (Input Manager), by the keys bound to them.</summary>
 		static readonly Dictionary<string, KeyCode[]> s_Buttons = new Dictionary<string, KeyCode[]>
 		{
 			{ "Cancel", new[] { KeyCode.Escape, KeyCode.JoystickButton1 } },
@@ -77,11 +76,6 @@ namespace UnityEngine
 		public static void ResetInputAxes() { InputHost.s_Held.Clear(); InputHost.s_Down.Clear(); InputHost.s_Up.Clear(); }
 	}
 
-	/// <summary>
-	/// Host side of Input and Screen (the example, the Layout and the tests): what the device reports.
-	/// A key pressed with PressKey is down (GetKeyDown, GetKey) until the end of the next frame that runs, then up
-	/// (GetKeyUp) during the frame after. The engine core calls EndFrame() at the end of every frame.
-	/// </summary>
 	public static class InputHost
 	{
 		internal static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
@@ -94,7 +88,6 @@ namespace UnityEngine
 
 		public static bool TouchPressureSupported { get; set; }
 
-		/// <summary>A tap: the key is down during the next frame and up during the frame after.</summary>
 		public static void PressKey(KeyCode key)
 		{
 			s_Down.Add(key);
@@ -102,14 +95,12 @@ namespace UnityEngine
 			s_Tapped.Add(key);
 		}
 
-		/// <summary>The key goes down during the next frame and stays held until ReleaseKey.</summary>
 		public static void HoldKey(KeyCode key)
 		{
 			if (s_Held.Add(key)) s_Down.Add(key);
 			s_Tapped.Remove(key);
 		}
 
-		/// <summary>The key is up (GetKeyUp) during the next frame.</summary>
 		public static void ReleaseKey(KeyCode key)
 		{
 			if (s_Held.Remove(key)) s_Up.Add(key);
@@ -121,13 +112,8 @@ namespace UnityEngine
 		public static void ReleaseMouseButton(int button) { ReleaseKey(KeyCode.Mouse0 + button); }
 		public static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
 
-		/// <summary>Characters typed during the next frame (Input.inputString).</summary>
 		public static void TypeText(string text) { s_InputString += text ?? ""; }
 
-		/// <summary>
-		/// The touches of the next frame. After each frame, Began and Moved touches become Stationary and Ended or
-		/// Canceled ones are removed, so a tap is SetTouches(Began) then SetTouches(Ended).
-		/// </summary>
 		public static void SetTouches(params Touch[] touches)
 		{
 			s_Touches.Clear();
@@ -136,14 +122,12 @@ namespace UnityEngine
 
 		public static void ClearTouches() { s_Touches.Clear(); }
 
-		/// <summary>Screen size and density that Screen reports (default 1920x1080 at 320 dpi).</summary>
 		public static void SetScreen(int width, int height, float dpi)
 		{
 			Screen.SetResolution(width, height, Screen.fullScreen);
 			Screen.s_Dpi = dpi;
 		}
 
-		/// <summary>Called by the engine core at the end of every frame.</summary>
 		public static void EndFrame()
 		{
 			s_Down.Clear();
@@ -165,7 +149,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Called by EngineHost.Reset(): clears input and restores the default Screen and Handheld state.</summary>
 		public static void Reset()
 		{
 			s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_Tapped.Clear(); s_Touches.Clear();

@@ -15,11 +15,9 @@ namespace UnityEngine
 
 		public Mesh() { name = ""; }
 
-		/// <summary>Copies in and out, as Unity does.</summary>
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
 		public int vertexCount { get { return m_Vertices.Length; } }
 
-		/// <summary>Every index must name a vertex, as Unity checks.</summary>
 		public int[] triangles
 		{
 			get { return (int[])m_Triangles.Clone(); }
@@ -96,7 +94,6 @@ namespace UnityEngine
 
 		Shader() { }
 
-		/// <summary>The shader of that name (one object a name).</summary>
 		public static Shader Find(string name)
 		{
 			if (name == null) return null;

@@ -25,7 +25,6 @@ namespace UnityEngine.UI
 		}
 		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
-		/// <summary>True while the pointer is down on it / it is the selected object (state only).</summary>
 		protected bool isPointerDown { get; private set; }
 		protected bool isPointerInside { get; private set; }
 		protected bool hasSelection { get; private set; }
@@ -87,7 +86,6 @@ namespace UnityEngine.UI
 
 		public ToggleGroup group { get { return m_Group; } set { SetToggleGroup(value, true); PlayEffect(true); } }
 
-		/// <summary>Setting a new value raises onValueChanged and turns the others in the group off, as in Unity.</summary>
 		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
 		public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 
@@ -229,7 +227,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		/// <summary>Setting a different value validates it, applies characterLimit and raises onValueChanged, as in Unity.</summary>
 		public string text { get { return m_Text; } set { SetText(value, true); } }
 		public void SetTextWithoutNotify(string value) { SetText(value, false); }
 
@@ -280,7 +277,6 @@ namespace UnityEngine.UI
 
 		public void ActivateInputField() { if (!readOnly && IsActive() && IsInteractable()) isFocused = true; }
 
-		/// <summary>Ends editing: raises onEndEdit with the text when the field was focused, as in Unity.</summary>
 		public void DeactivateInputField()
 		{
 			if (!isFocused) return;
@@ -316,7 +312,6 @@ namespace UnityEngine.UI
 
 		public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
 
-		/// <summary>Setting a new value clamps it to the options, refreshes the caption and raises onValueChanged.</summary>
 		public int value { get { return m_Value; } set { Set(value, true); } }
 		public void SetValueWithoutNotify(int input) { Set(input, false); }
 
@@ -359,7 +354,6 @@ namespace UnityEngine.UI
 		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
 		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
 
-		/// <summary>Clamped to minValue..maxValue (rounded with wholeNumbers); a change raises onValueChanged.</summary>
 		public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
 		public float normalizedValue
 		{
@@ -396,7 +390,6 @@ namespace UnityEngine.UI
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		[SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 
-		/// <summary>The scroll position (0..1 each axis; y = 1 is the top). Nothing moves; a change raises onValueChanged.</summary>
 		public Vector2 normalizedPosition
 		{
 			get { return m_NormalizedPosition; }

@@ -76,8 +76,6 @@ namespace UnityEngine
 		}
 		public static void Quit(int exitCode) { Quit(); }
 
-		/// <summary>As on Android: the callback gets the device's advertising id (kept in a file under
-		/// persistentDataPath) on the next frame.</summary>
 		public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
 		{
 			string file = Path.Combine(persistentDataPath, "advertising_id");

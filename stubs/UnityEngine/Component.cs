@@ -48,7 +48,6 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		internal bool enabledFlag = true;
-		// lifecycle state kept by EngineHost
 		internal bool awoken, onEnableCalled, started;
 
 		public bool enabled
@@ -70,7 +69,6 @@ namespace UnityEngine
 
 		public static void print(object message) { Debug.Log(message); }
 
-		// ---- coroutines ----
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
@@ -92,7 +90,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.methodName == methodName); }
 		public void StopAllCoroutines() { EngineHost.StopCoroutines(this, c => true); }
 
-		// ---- invokes ----
 		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{

@@ -71,7 +71,6 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return m_Predicate(); } }
 	}
 
-	/// <summary>An operation that completes later (scene load, unload of assets).</summary>
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool done;

@@ -13,38 +13,26 @@ namespace UnityEngine
 {
 	public static partial class EngineHost
 	{
-		// ---------------- host settings and state ----------------
 		static string s_ResourcesFolder, s_PersistentDataPath;
-		/// <summary>Folder that Resources.Load reads (default: "Resources" beside the running assembly).</summary>
 		public static string ResourcesFolder
 		{
 			get { return s_ResourcesFolder ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
 			set { s_ResourcesFolder = value; Resources.ClearCache(); }
 		}
-		/// <summary>Application.persistentDataPath (default: a folder under the temp dir). PlayerPrefs live there.</summary>
 		public static string PersistentDataPath
 		{
 			get { return s_PersistentDataPath ?? Path.Combine(Path.GetTempPath(), "com.dorbetor.beyondoasis"); }
 			set { s_PersistentDataPath = value; }
 		}
-		/// <summary>When true the machine counts as offline: internetReachability is NotReachable, WWW and Ping fail.</summary>
 		public static bool Offline;
-		/// <summary>Everything Debug.Log* printed (warnings, errors and exceptions prefixed with [Warning], [Error], [Exception]).</summary>
 		public static readonly List<string> Log = new List<string>();
-		/// <summary>Whether Debug output is also written to the console (default true).</summary>
 		public static bool EchoToConsole = true;
-		/// <summary>URLs that Application.OpenURL was asked to open.</summary>
 		public static readonly List<string> OpenedUrls = new List<string>();
-		/// <summary>Set when the game called Application.Quit().</summary>
 		public static bool QuitRequested;
-		/// <summary>Called for each MonoBehaviour just before its Awake (the Zenject stand-in fills [Inject] here).</summary>
 		public static Action<MonoBehaviour> BeforeAwake;
-		/// <summary>Raised at the start of each frame, after the time advanced (input stand-ins use it).</summary>
 		public static event Action FrameStarted;
-		/// <summary>Raised at the end of each frame (input stand-ins clear their per-frame state here).</summary>
 		public static event Action FrameEnded;
 
-		// ---------------- registry ----------------
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<Behaviour> s_Behaviours = new List<Behaviour>();
 		static int s_DeferDepth;
@@ -52,7 +40,6 @@ namespace UnityEngine
 		internal static void Register(GameObject g) { s_Objects.Add(g); }
 		internal static void Register(Behaviour b) { s_Behaviours.Add(b); }
 
-		/// <summary>Live (not destroyed, not asset) objects that are active in the hierarchy, in creation order.</summary>
 		internal static IEnumerable<GameObject> LiveObjects()
 		{
 			foreach (GameObject g in s_Objects.ToArray()) if (g.isLive) yield return g;
@@ -73,13 +60,11 @@ namespace UnityEngine
 			return -1;
 		}
 
-		// ---------------- scenes and prefabs ----------------
 		static readonly List<KeyValuePair<string, Action>> s_Scenes = new List<KeyValuePair<string, Action>>();
 		static string s_PendingScene;
 		static readonly List<AsyncOperation> s_PendingSceneOps = new List<AsyncOperation>();
 		internal static Scene s_ActiveScene = new Scene(null, -1);
 
-		/// <summary>Registers a scene builder; its build index is the registration order.</summary>
 		public static void RegisterScene(string name, Action build)
 		{
 			for (int i = 0; i < s_Scenes.Count; i++)
@@ -106,7 +91,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Loads a registered scene now (host side; the game's SceneManager.LoadScene loads at the end of the frame).</summary>
 		public static void LoadScene(string name)
 		{
 			if (SceneIndex(name) < 0) throw new ArgumentException("Scene '" + name + "' is not registered");
@@ -137,22 +121,18 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A GameObject that is an asset (a prefab): it and its children never run and survive scene loads;
-		/// Object.Instantiate of it gives a live clone.</summary>
 		public static GameObject NewPrefab(string name)
 		{
 			GameObject g = new GameObject(name);
 			g.isPrefabRoot = true;
 			return g;
 		}
-		/// <summary>Builds a prefab: the children and components that build adds under it get no Awake.</summary>
 		public static GameObject BuildPrefab(string name, Action<GameObject> build)
 		{
 			BeginDefer();
 			try { GameObject g = NewPrefab(name); build(g); return g; }
 			finally { EndDefer(); }
 		}
-		/// <summary>Runs build with Awake/OnEnable deferred until the whole tree is built (as a scene load does).</summary>
 		public static void Build(Action build)
 		{
 			BeginDefer();
@@ -168,7 +148,6 @@ namespace UnityEngine
 				if (g.isLive) foreach (Component c in g.components.ToArray()) if (c is Behaviour) Refresh((Behaviour)c);
 		}
 
-		// ---------------- lifecycle ----------------
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		internal static MethodInfo FindMethod(Type type, string name, Type[] args)
@@ -202,7 +181,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>Calls a parameterless lifecycle method by name if the type has one; a returned IEnumerator is run as a coroutine.</summary>
 		internal static void CallLifecycle(Behaviour b, string name)
 		{
 			MethodInfo m = FindMethod(b.GetType(), name, Type.EmptyTypes);
@@ -211,7 +189,6 @@ namespace UnityEngine
 			if (r is IEnumerator && b is MonoBehaviour && b.owner != null && b.owner.isLive) StartCoroutine((MonoBehaviour)b, (IEnumerator)r, null);
 		}
 
-		/// <summary>SendMessage: calls methodName (with no argument, or with value) on c. True when c has the method.</summary>
 		internal static bool CallMessage(Component c, string methodName, object value)
 		{
 			MethodInfo m = FindMethod(c.GetType(), methodName, null);
@@ -238,8 +215,6 @@ namespace UnityEngine
 			return Invoke(b, m, m.GetParameters().Length == 1 ? new object[] { value } : null) as IEnumerator;
 		}
 
-		/// <summary>Brings one behaviour's lifecycle in line with its state: Awake and OnEnable when it became live
-		/// (unless a scene/Instantiate is being built), OnDisable when it stopped being live or enabled.</summary>
 		internal static void Refresh(Behaviour b)
 		{
 			GameObject g = b.owner;
@@ -271,7 +246,6 @@ namespace UnityEngine
 			foreach (Transform t in g.transform.children.ToArray()) RefreshTree(t.gameObject);
 		}
 
-		// ---------------- destroy ----------------
 		struct PendingDestroy { public Object obj; public float time; }
 		static readonly List<PendingDestroy> s_PendingDestroys = new List<PendingDestroy>();
 
@@ -334,7 +308,6 @@ namespace UnityEngine
 			foreach (Transform t in g.transform.children) Collect(t.gameObject, list);
 		}
 
-		// ---------------- coroutines ----------------
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -398,7 +371,6 @@ namespace UnityEngine
 			s_Coroutines.RemoveAll(c => c.done);
 		}
 
-		// ---------------- invokes ----------------
 		class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float repeat; public bool cancelled; }
 		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 
@@ -436,13 +408,9 @@ namespace UnityEngine
 			s_Invokes.RemoveAll(e => e.cancelled || e.owner.isDestroyed);
 		}
 
-		// ---------------- time ----------------
 		internal static float s_Time, s_DeltaTime, s_UnscaledTime, s_UnscaledDeltaTime, s_Realtime, s_TimeScale = 1f, s_LevelLoadTime;
 		internal static int s_FrameCount;
 
-		// ---------------- the frame ----------------
-		/// <summary>Runs one frame: time advances by deltaTime (scaled by Time.timeScale), then Start, Update,
-		/// due Invokes, coroutines, LateUpdate, end-of-frame coroutines, destroys and a requested scene load.</summary>
 		public static void Frame(float deltaTime)
 		{
 			s_FrameCount++;
@@ -468,12 +436,9 @@ namespace UnityEngine
 			InputHost.EndFrame();
 		}
 
-		/// <summary>Key goes down during the next frame (forwards to InputHost.PressKey).</summary>
 		public static void PressKey(KeyCode key) { InputHost.PressKey(key); }
 
-		// ---------------- main-thread actions ----------------
 		static readonly List<Action> s_NextFrame = new List<Action>();
-		/// <summary>Runs action on the main thread during the next frame (after Update, before coroutines).</summary>
 		internal static void RunNextFrame(Action action) { lock (s_NextFrame) s_NextFrame.Add(action); }
 		static void RunQueued()
 		{
@@ -492,13 +457,11 @@ namespace UnityEngine
 				if (b.started && b.onEnableCalled && !b.isDestroyed) CallLifecycle(b, method);
 		}
 
-		/// <summary>Runs frames of step seconds until seconds of game time have passed.</summary>
 		public static void Run(float seconds, float step = 1f / 30f)
 		{
 			for (float t = 0; t < seconds - 1e-6f; t += step) Frame(step);
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every running behaviour.</summary>
 		public static void Pause(bool paused)
 		{
 			foreach (Behaviour b in s_Behaviours.ToArray())
@@ -509,7 +472,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The end of the app: OnApplicationQuit to every running behaviour, then PlayerPrefs are saved.</summary>
 		public static void Quit()
 		{
 			foreach (Behaviour b in s_Behaviours.ToArray())
@@ -517,9 +479,6 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		/// <summary>For tests: destroys every object (prefabs too), stops coroutines and invokes, resets time,
-		/// clears the active scene, sceneLoaded handlers, PlayerPrefs (memory and file), the log, OpenedUrls and
-		/// QuitRequested. Keeps scene registrations, folders, Offline and BeforeAwake.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject g in s_Objects.ToArray()) if (!g.isDestroyed && g.transform.parentT == null) DestroyGameObject(g);

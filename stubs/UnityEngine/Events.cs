@@ -16,7 +16,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		internal readonly List<Delegate> listeners = new List<Delegate>();
-		// The argument that a persistent call with an argument passes (UnityEventTools), by listener.
 		internal readonly Dictionary<Delegate, object> arguments = new Dictionary<Delegate, object>();
 
 		public void RemoveAllListeners() { listeners.Clear(); arguments.Clear(); }
@@ -83,7 +82,6 @@ namespace UnityEditor.Events
 {
 	using UnityEngine.Events;
 
-	/// <summary>Persistent calls with a fixed argument, as the inspector sets them on a scene or prefab.</summary>
 	public static class UnityEventTools
 	{
 		public static void AddStringPersistentListener(UnityEvent unityEvent, UnityAction<string> call, string argument) { Add(unityEvent, call, argument); }

@@ -44,9 +44,7 @@ namespace UnityEngine
 				return true;
 			}
 		}
-		/// <summary>True when this object is (part of) a prefab asset: it never runs.</summary>
 		internal bool isAsset { get { return transform.root.gameObject.isPrefabRoot; } }
-		/// <summary>True when scripts on it may run: alive, active in the hierarchy and not an asset.</summary>
 		internal bool isLive { get { return !isDestroyed && activeInHierarchy && !isAsset; } }
 
 		public void SetActive(bool value)
@@ -56,7 +54,6 @@ namespace UnityEngine
 			EngineHost.RefreshTree(this);
 		}
 
-		// ---- components ----
 		internal Component CreateComponent(Type type)
 		{
 			Component.s_PendingOwner = this;
@@ -166,7 +163,6 @@ namespace UnityEngine
 			foreach (Transform child in rectTransform.children.ToArray()) child.gameObject.CollectInto(list, type, includeInactive);
 		}
 
-		// ---- messages ----
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
@@ -189,7 +185,6 @@ namespace UnityEngine
 			foreach (MonoBehaviour m in GetComponentsInChildren<MonoBehaviour>()) EngineHost.CallMessage(m, methodName, value);
 		}
 
-		// ---- find ----
 		public static GameObject Find(string name)
 		{
 			if (name == null) return null;

@@ -107,7 +107,6 @@ namespace UnityEngine
 			Complete(target, 0);
 		}
 
-		/// <summary>As Unity's serializer: serializable class, list and array fields are never left null.</summary>
 		static void Complete(object target, int depth)
 		{
 			if (depth > 7) return;
@@ -126,7 +125,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Converts a JSON value to type t; ok is false when it does not fit (the field keeps its value).</summary>
 		static object Convert(JsonElement v, Type t, object current, out bool ok)
 		{
 			ok = true;
@@ -230,7 +228,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		// ---- ToJson ----
 		public static string ToJson(object obj) { return ToJson(obj, false); }
 		public static string ToJson(object obj, bool prettyPrint)
 		{

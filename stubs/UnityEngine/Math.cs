@@ -102,7 +102,6 @@ namespace UnityEngine
 			float s = (float)Math.Sin(r);
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(r));
 		}
-		/// <summary>Rotation by z degrees around z, then x around x, then y around y (Unity's order).</summary>
 		public static Quaternion Euler(float x, float y, float z)
 		{
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
@@ -275,9 +274,7 @@ namespace UnityEngine
 	public static class Random
 	{
 		static readonly System.Random s_Rng = new System.Random();
-		/// <summary>An int in [min, max); min when max &lt;= min.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }
-		/// <summary>A float in [min, max].</summary>
 		public static float Range(float min, float max) { return min + (float)s_Rng.NextDouble() * (max - min); }
 		public static float value { get { return (float)s_Rng.NextDouble(); } }
 	}

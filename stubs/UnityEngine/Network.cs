@@ -16,16 +16,13 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	/// <summary>Maps the host names and fixed IPs that the game names onto the local stub server.</summary>
 	public static class StubHosts
 	{
-		/// <summary>The stub server's ports; STUB_PORT_OFFSET moves them, so that two runs on one machine do not meet.</summary>
 		public static readonly int PortOffset = int.Parse(Environment.GetEnvironmentVariable("STUB_PORT_OFFSET") ?? "0");
 		public static readonly int HttpsPort = 47443 + PortOffset, HttpPort = 47080 + PortOffset;
 		static HashSet<string> s_Hosts;
 		static readonly object s_Lock = new object();
 
-		/// <summary>The listed hosts (read once from AppContext.BaseDirectory/hosts; '#' starts a comment).</summary>
 		public static HashSet<string> Hosts
 		{
 			get
@@ -52,11 +49,8 @@ namespace UnityEngine
 		static bool IsLocal(string host) { return host == "127.0.0.1" || string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase); }
 		public static bool IsListed(string host) { return host != null && (IsLocal(host) || Hosts.Contains(host)); }
 
-		/// <summary>"127.0.0.1" for a listed host or IP (or a local one), else null.</summary>
 		public static string Address(string hostOrIp) { return IsListed(hostOrIp) ? "127.0.0.1" : null; }
 
-		/// <summary>The URL with a listed (or local) host replaced by 127.0.0.1 and the port by the stub port of
-		/// its scheme; null when the host is not listed.</summary>
 		public static string Rewrite(string url)
 		{
 			Uri u;
@@ -68,7 +62,6 @@ namespace UnityEngine
 		}
 
 		static HttpClient s_Client;
-		/// <summary>The shared client: no proxy, certificates checked through ServicePointManager's callback when set.</summary>
 		internal static HttpClient Client
 		{
 			get
@@ -90,7 +83,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Sends a request to the stub server for url (GET when body is null). Throws when the host is not listed.</summary>
 		public static async Task<HttpResponseMessage> SendAsync(string url, string method, byte[] body, IDictionary<string, string> headers, CancellationToken token)
 		{
 			if (EngineHost.Offline) throw new HttpRequestException("Cannot resolve destination host");
@@ -247,7 +239,6 @@ namespace UnityEngine
 			m_Data.Add(contents ?? new byte[0]); m_Types.Add(mimeType ?? (png ? "image/png" : "application/octet-stream"));
 		}
 
-		/// <summary>A new dictionary each time, with the Content-Type of data.</summary>
 		public Dictionary<string, string> headers
 		{
 			get
@@ -258,7 +249,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The body: multipart/form-data when binary data was added, else url-encoded fields.</summary>
 		public byte[] data
 		{
 			get
@@ -297,7 +287,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>URL-encodes as Unity's WWW does: space as '+', letters, digits and "-_.!*'()" kept, the rest %XX.</summary>
 		internal static string UrlEncode(string s, Encoding e)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -312,8 +301,6 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>ICMP echo to the address (through StubHosts: a listed address pings 127.0.0.1). time is the
-	/// round trip in ms, -1 on failure.</summary>
 	public sealed class Ping
 	{
 		volatile bool m_Done;

@@ -45,7 +45,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
-		// ---- Instantiate ----
 		public static Object Instantiate(Object original) { return Clone(original, null, false, null, null); }
 		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, null); }
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, null, null); }
@@ -57,7 +56,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, false, position, rotation); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, false, position, rotation); }
 
-		// ---- Destroy ----
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t)
 		{
@@ -83,7 +81,6 @@ namespace UnityEngine
 			go.dontDestroyOnLoad = true;
 		}
 
-		// ---- Find ----
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T), false); }
 		public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)FindObjectOfType(typeof(T), includeInactive); }
 		public static Object FindObjectOfType(Type type) { return FindObjectOfType(type, false); }
@@ -101,7 +98,6 @@ namespace UnityEngine
 		}
 		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(EngineHost.FindAll(type, false)).ToArray(); }
 
-		// ---- cloning ----
 		static readonly object Skip = new object();
 
 		static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)

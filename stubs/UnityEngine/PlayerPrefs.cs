@@ -98,7 +98,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>EngineHost.Reset: forget every value and delete the file.</summary>
 		internal static void ResetAll()
 		{
 			lock (s_Lock)

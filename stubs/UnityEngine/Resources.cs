@@ -103,7 +103,6 @@ namespace UnityEngine
 
 	public static partial class EngineHost
 	{
-		/// <summary>Makes Resources.Load(path) return asset (e.g. a prefab made with NewPrefab).</summary>
 		public static void AddResource(string path, Object asset) { Resources.Add(path, asset); }
 	}
 }

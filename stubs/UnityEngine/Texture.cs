@@ -36,7 +36,6 @@ namespace UnityEngine
 
 		void Resize(int w, int h) { m_Width = w; m_Height = h; m_Pixels = new Color32[w * h]; }
 
-		/// <summary>Decodes PNG or JPEG data; the texture takes the image's size. On bad data: false and an 8x8 red texture.</summary>
 		public bool LoadImage(byte[] data) { return LoadImage(data, false); }
 		public bool LoadImage(byte[] data, bool markNonReadable)
 		{
@@ -130,7 +129,6 @@ namespace UnityEngine
 		public float pixelsPerUnit { get; private set; }
 		Sprite() { }
 
-		/// <summary>pivot is relative (0..1) to rect, as in Unity; the sprite's pivot property is in pixels.</summary>
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{

@@ -47,7 +47,6 @@ namespace UnityEngine
 			return new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
 		}
 
-		// ---- hierarchy ----
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
 		public int childCount { get { return children.Count; } }
@@ -96,7 +95,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		/// <summary>Finds a direct child by name, or a descendant by a path such as "a/b".</summary>
 		public Transform Find(string n)
 		{
 			if (n == null) return null;
