@@ -42,7 +42,6 @@ namespace Facebook.Unity
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
-		// ---- host ----
 		public static bool HostCancel;
 		public static string HostUserId = "local-fb-user-1";
 		public static readonly List<string> HostShared = new List<string>();
@@ -82,7 +81,6 @@ namespace Facebook.Unity
 
 		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
 
-		/// <summary>The share (invite) dialog: on a later frame the link is shared or the user cancels.</summary>
 		public static void ShareLink(Uri contentURL, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
 		{
 			MainThreadDispatcher.Post(() =>

@@ -24,7 +24,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 	public delegate void VideoError(MEDIAPLAYER_ERROR errorCode, MEDIAPLAYER_ERROR errorCodeExtra);
 	public delegate void VideoFirstFrameReady();
 
-	/// <summary>Host: how long each clip plays, in seconds of game time.</summary>
 	public static float HostClipSeconds = 1f;
 
 	public string m_strFileName;
@@ -47,7 +46,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 		if (!string.IsNullOrEmpty(m_strFileName) && loadFrame < 0 && state == MEDIAPLAYER_STATE.NOT_READY) Load(m_strFileName);
 	}
 
-	/// <summary>Starts loading; the answer (ready, or an error for a missing file) comes on a later frame.</summary>
 	public void Load(string strFileName)
 	{
 		m_strFileName = strFileName;
@@ -128,8 +126,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 		}
 	}
 
-	/// <summary>Clips live under StreamingAssets in the game; here under the engine's Resources folder
-	/// (as given, or in a StreamingAssets folder there). Without a Resources folder every path opens.</summary>
 	private static bool ClipExists(string path)
 	{
 		if (string.IsNullOrEmpty(path)) return false;

@@ -137,17 +137,13 @@ namespace OnePF
 		private static readonly Dictionary<string, SkuDetails> products = new Dictionary<string, SkuDetails>();
 		private static readonly Dictionary<string, string> skuMap = new Dictionary<string, string>();
 
-		// ---- host ----
 		public static bool HostBillingUnavailable;
 		public static readonly List<string> HostRequests = new List<string>();
 
-		/// <summary>Host: the next purchase request goes through (the player pays).</summary>
 		public static void HostGrantNextPurchase() { grantNext++; }
 
-		/// <summary>Host: the account already owns sku (e.g. bought on another device).</summary>
 		public static void HostOwn(string sku) { owned[sku] = NewPurchase(sku, ITEM_TYPE_INAPP, ""); }
 
-		/// <summary>Host: the store lists sku with this price.</summary>
 		public static void HostSetProduct(string sku, string price, string currencyCode, string priceValue)
 		{
 			products[sku] = new SkuDetails
@@ -165,7 +161,6 @@ namespace OnePF
 			OpenIABEventManager.ClearListeners();
 		}
 
-		// ---- plug-in API ----
 		public static void enableDebugLogging(bool enabled) { debugLogging = enabled; }
 		public static void enableDebugLogging(bool enabled, string tag) { debugLogging = enabled; }
 

@@ -8,7 +8,6 @@ using UnityEngine;
 
 public static class PTXPromo
 {
-	/// <summary>The full-screen placement while one exists, else null.</summary>
 	public static PTXPromoPlacement m_fullScreenPlacement;
 }
 
@@ -26,7 +25,6 @@ public class PTXPromoPlacement
 		IsShowing = true;
 	}
 
-	/// <summary>The close button (also the back key): hides the placement and reports it closed.</summary>
 	public void CloseButtonClicked()
 	{
 		if (!IsShowing) return;
@@ -44,13 +42,11 @@ public static class PTXPromoDataParser
 		return dic != null && key != null && dic.TryGetValue(key, out v) ? v : null;
 	}
 
-	/// <summary>The object under key, or null.</summary>
 	public static Dictionary<string, object> GetPropertyAsDic(Dictionary<string, object> dic, string key)
 	{
 		return Get(dic, key) as Dictionary<string, object>;
 	}
 
-	/// <summary>The array under key, or an empty list.</summary>
 	public static List<object> GetPropertyAsObjList(Dictionary<string, object> dic, string key)
 	{
 		return Get(dic, key) as List<object> ?? new List<object>();

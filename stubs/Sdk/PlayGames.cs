@@ -25,7 +25,6 @@ namespace GooglePlayGames
 
 		public static PlayGamesPlatform Activate() { return Instance; }
 
-		/// <summary>On a later frame: callback(true) with the local player signed in, or callback(false).</summary>
 		public void Authenticate(Action<bool> callback, bool silent = false)
 		{
 			Debug.Log("PlayGames: Authenticate" + (silent ? " (silent)" : ""));

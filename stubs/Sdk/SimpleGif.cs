@@ -21,7 +21,6 @@ namespace SimpleGif.Enums
 public class GifFrame
 {
 	public Texture2D Texture;
-	/// <summary>Seconds the frame is shown.</summary>
 	public float Delay;
 	public DisposalMethod DisposalMethod;
 
@@ -47,7 +46,6 @@ public class Gif
 		return new Gif(new List<GifFrame>(DecodeIterator(bytes, filterMode)));
 	}
 
-	/// <summary>Checks the data at once (throws for a bad GIF), then decodes one frame per step.</summary>
 	public static IEnumerable<GifFrame> DecodeIterator(byte[] bytes, FilterMode filterMode = FilterMode.Point)
 	{
 		if (bytes == null || bytes.Length < 6 || bytes[0] != 'G' || bytes[1] != 'I' || bytes[2] != 'F')

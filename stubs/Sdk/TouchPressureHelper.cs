@@ -9,7 +9,6 @@ public class TouchPressureHelper
 	private static TouchPressureHelper instance;
 	public static TouchPressureHelper Instance { get { if (instance == null) instance = new TouchPressureHelper(); return instance; } }
 
-	/// <summary>Host: the vibration ids asked for, in order.</summary>
 	public static readonly List<int> HostVibrations = new List<int>();
 
 	public bool touchPressureSupported { get { return Input.touchPressureSupported; } }
@@ -24,7 +23,6 @@ public class TouchPressureHelper
 		return false;
 	}
 
-	/// <summary>The helper's touch id of an EventSystem pointer (a touch's pointerId is its fingerId), or -1 if no such touch is down.</summary>
 	public int getTouchID(int pointerId)
 	{
 		Touch t;

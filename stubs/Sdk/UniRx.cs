@@ -32,13 +32,11 @@ namespace UniRx
 			return ((MonoBehaviour)Instance).StartCoroutine(routine);
 		}
 
-		/// <summary>Runs action on the main thread on the next frame.</summary>
 		public static void Post(Action action)
 		{
 			StartCoroutine(After(null, action));
 		}
 
-		/// <summary>Runs action on the main thread after seconds of game time (at least one frame later).</summary>
 		public static void PostDelayed(float seconds, Action action)
 		{
 			StartCoroutine(After(seconds, action));
@@ -132,7 +130,6 @@ namespace UniRx
 			return new WWWObservable<T>(create, result, progress);
 		}
 
-		/// <summary>Cold observable: each subscription starts its own request on the dispatcher.</summary>
 		private class WWWObservable<T> : IObservable<T>
 		{
 			private readonly Func<WWW> create;
@@ -223,7 +220,6 @@ namespace UniRx
 
 			public void OnError(Exception error)
 			{
-				// As in UniRx, an error without a handler is thrown (the engine logs it).
 				if (onError == null) throw error;
 				onError(error);
 			}

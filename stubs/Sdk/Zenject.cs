@@ -18,7 +18,6 @@ namespace Zenject
 	{
 		private static readonly Dictionary<Type, object> bindings = new Dictionary<Type, object>();
 
-		/// <summary>Hooks the container into the engine: every MonoBehaviour is injected just before its Awake.</summary>
 		public static void Install()
 		{
 			UnityEngine.EngineHost.BeforeAwake -= OnBeforeAwake;
@@ -30,7 +29,6 @@ namespace Zenject
 			Inject(mb);
 		}
 
-		/// <summary>Binds the instance under its concrete type and all its base types and interfaces (a later binding wins).</summary>
 		public static void Bind(object instance)
 		{
 			if (instance == null) throw new ArgumentNullException("instance");
@@ -56,7 +54,6 @@ namespace Zenject
 			object instance;
 			if (bindings.TryGetValue(type, out instance))
 			{
-				// A destroyed engine object no longer resolves.
 				UnityEngine.Object uo = instance as UnityEngine.Object;
 				if (!(uo is null) && uo == null) return null;
 				return instance;
@@ -69,7 +66,6 @@ namespace Zenject
 			return Resolve(typeof(T)) as T;
 		}
 
-		/// <summary>Fills the [Inject] fields, properties and methods of target (public and non-public, inherited) from the bindings; unbound members are left as they are.</summary>
 		public static void Inject(object target)
 		{
 			if (target == null) return;

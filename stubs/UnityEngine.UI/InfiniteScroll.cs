@@ -12,9 +12,7 @@ namespace UnityEngine.UI.Extensions
 		readonly List<RectTransform> items = new List<RectTransform>();
 		bool _isHorizontal, _isVertical;
 
-		/// <summary>The content children that the strip wraps, in order (stand-in inspection).</summary>
 		public List<RectTransform> Items { get { return items; } }
-		/// <summary>The last scroll position reported by the ScrollRect (stand-in inspection).</summary>
 		public Vector2 ScrollPosition { get; private set; }
 		public bool IsInitialized { get { return _scrollRect != null; } }
 
