@@ -26,22 +26,16 @@ namespace UnityEngine
 		}
 
 		public float length { get { return (float)m_Samples / m_Frequency; } }
-		public int samples { get { return m_Samples; } }
 		public int channels { get { return m_Channels; } }
 		public int frequency { get { return m_Frequency; } }
-		public bool LoadAudioData() { return true; }
-		public bool UnloadAudioData() { return true; }
 	}
 
 	public sealed class AudioSource : Behaviour
 	{
 		[SerializeField] AudioClip m_Clip;
 		[SerializeField] float m_Volume = 1f;
-		public float pitch = 1f;
-		public bool mute;
 		public bool loop;
 		public bool playOnAwake = true;
-		public float spatialBlend;
 		public int priority = 128;
 		public AudioMixerGroup outputAudioMixerGroup;
 
@@ -93,12 +87,6 @@ namespace UnityEngine
 			m_Paused = true;
 		}
 
-		public void UnPause()
-		{
-			if (!m_Paused) return;
-			m_Paused = false;
-			m_StartTime = Time.unscaledTime - m_PausedAt;
-		}
 
 		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 		public void PlayOneShot(AudioClip clip, float volumeScale)
@@ -125,23 +113,10 @@ namespace UnityEngine.Audio
 		public AudioMixerSnapshot currentSnapshot { get; internal set; }
 		public float lastTransitionTime { get; internal set; }
 
-		public AudioMixerSnapshot FindSnapshot(string name) { return m_Snapshots.Find(s => s.name == name); }
-		public AudioMixerGroup[] FindMatchingGroups(string subPath)
-		{
-			return m_Groups.FindAll(g => string.IsNullOrEmpty(subPath) || g.name.Contains(subPath)).ToArray();
-		}
 
 		public bool SetFloat(string name, float value) { m_Params[name] = value; return true; }
 		public bool GetFloat(string name, out float value) { return m_Params.TryGetValue(name, out value); }
-		public bool ClearFloat(string name) { return m_Params.Remove(name); }
 
-		public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach)
-		{
-			int best = -1;
-			for (int i = 0; i < snapshots.Length; i++)
-				if (best < 0 || weights[i] > weights[best]) best = i;
-			if (best >= 0) snapshots[best].TransitionTo(timeToReach);
-		}
 	}
 
 	public class AudioMixerSnapshot : Object

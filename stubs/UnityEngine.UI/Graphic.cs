@@ -9,17 +9,11 @@ namespace UnityEngine
 	public sealed class CanvasRenderer : Component
 	{
 		Color m_Color = Color.white;
-		public bool cull { get; set; }
 		public float GetAlpha() { return m_Color.a; }
-		public void SetAlpha(float alpha) { m_Color.a = alpha; }
 		public Color GetColor() { return m_Color; }
 		public void SetColor(Color color) { m_Color = color; }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum VerticalWrapMode { Truncate, Overflow }
 }
 
 namespace UnityEngine.UI
@@ -42,10 +36,8 @@ namespace UnityEngine.UI
 		int m_FadeId;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public virtual Material defaultMaterial { get { return defaultGraphicMaterial; } }
 		public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; } }
-		public virtual Material materialForRendering { get { return material; } }
 		public virtual Texture mainTexture { get { return null; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 
@@ -73,9 +65,6 @@ namespace UnityEngine.UI
 		}
 
 		public virtual void SetNativeSize() { }
-		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
-		public virtual void SetMaterialDirty() { }
 
 		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
 		{
@@ -85,13 +74,6 @@ namespace UnityEngine.UI
 			Fade(cr, target, duration, ignoreTimeScale);
 		}
 
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-		{
-			CanvasRenderer cr = canvasRenderer;
-			Color target = targetColor;
-			if (!useAlpha) target.a = cr.GetColor().a;
-			Fade(cr, target, duration, ignoreTimeScale);
-		}
 
 		void Fade(CanvasRenderer cr, Color target, float duration, bool ignoreTimeScale)
 		{
@@ -116,20 +98,11 @@ namespace UnityEngine.UI
 	public abstract class MaskableGraphic : Graphic
 	{
 		[SerializeField] bool m_Maskable = true;
-		public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
 	}
 
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] protected string m_Text = String.Empty;
-		public int fontSize = 14;
-		public FontStyle fontStyle = FontStyle.Normal;
-		public TextAnchor alignment = TextAnchor.UpperLeft;
-		public bool supportRichText = true;
-		public bool resizeTextForBestFit;
-		public float lineSpacing = 1f;
-		public HorizontalWrapMode horizontalOverflow = HorizontalWrapMode.Wrap;
-		public VerticalWrapMode verticalOverflow = VerticalWrapMode.Truncate;
 
 		public virtual string text
 		{
@@ -141,22 +114,15 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
 		[SerializeField] Sprite m_Sprite;
 		[SerializeField] float m_FillAmount = 1f;
 		Sprite m_OverrideSprite;
 
 		public Type type = Type.Simple;
-		public FillMethod fillMethod = FillMethod.Radial360;
-		public bool fillCenter = true;
-		public bool fillClockwise = true;
-		public int fillOrigin;
-		public bool preserveAspect;
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
-		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 		public override Texture mainTexture { get { Sprite s = overrideSprite; return s != null ? s.texture : null; } }
 
 		public override void SetNativeSize()
@@ -175,7 +141,6 @@ namespace UnityEngine.UI
 		[SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
 		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-		public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
 		public override Texture mainTexture { get { return m_Texture; } }
 
 		public override void SetNativeSize()

@@ -30,10 +30,6 @@ namespace UnityEngine
 
 		public static void Vibrate() { VibrateCount++; }
 
-		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style) { s_IndicatorStyle = (int)style; }
-		public static int GetActivityIndicatorStyle() { return s_IndicatorStyle; }
-		public static void StartActivityIndicator() { ActivityIndicatorShown = s_IndicatorStyle != (int)AndroidActivityIndicatorStyle.DontShow; }
-		public static void StopActivityIndicator() { ActivityIndicatorShown = false; }
 
 		internal static void ResetRecords()
 		{

@@ -30,7 +30,6 @@ namespace UnityEngine
 	{
 		public static bool GetKey(KeyCode key) { return InputHost.s_Held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return InputHost.s_Down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return InputHost.s_Up.Contains(key); }
 
 		static readonly Dictionary<string, KeyCode[]> s_Buttons = new Dictionary<string, KeyCode[]>
 		{
@@ -46,15 +45,10 @@ namespace UnityEngine
 			return keys;
 		}
 
-		public static bool GetButton(string buttonName) { return Array.Exists(Button(buttonName), GetKey); }
 		public static bool GetButtonDown(string buttonName) { return Array.Exists(Button(buttonName), GetKeyDown); }
-		public static bool GetButtonUp(string buttonName) { return Array.Exists(Button(buttonName), GetKeyUp); }
 
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static Vector3 mousePosition { get { return InputHost.s_MousePosition; } }
-		public static bool mousePresent { get { return true; } }
 
 		public static int touchCount { get { return InputHost.s_Touches.Count; } }
 		public static Touch[] touches { get { return InputHost.s_Touches.ToArray(); } }
@@ -63,17 +57,10 @@ namespace UnityEngine
 			if (index < 0 || index >= InputHost.s_Touches.Count) throw new ArgumentException("Index out of bounds.");
 			return InputHost.s_Touches[index];
 		}
-		public static bool touchSupported { get { return true; } }
 		public static bool touchPressureSupported { get { return InputHost.TouchPressureSupported; } }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
 		public static bool backButtonLeavesApp { get; set; }
 
-		public static bool anyKey { get { return InputHost.s_Held.Count > 0; } }
-		public static bool anyKeyDown { get { return InputHost.s_Down.Count > 0; } }
-		public static string inputString { get { return InputHost.s_InputString; } }
 
-		public static void ResetInputAxes() { InputHost.s_Held.Clear(); InputHost.s_Down.Clear(); InputHost.s_Up.Clear(); }
 	}
 
 	public static class InputHost
@@ -95,24 +82,9 @@ namespace UnityEngine
 			s_Tapped.Add(key);
 		}
 
-		public static void HoldKey(KeyCode key)
-		{
-			if (s_Held.Add(key)) s_Down.Add(key);
-			s_Tapped.Remove(key);
-		}
 
-		public static void ReleaseKey(KeyCode key)
-		{
-			if (s_Held.Remove(key)) s_Up.Add(key);
-			s_Tapped.Remove(key);
-		}
 
-		public static void PressMouseButton(int button) { PressKey(KeyCode.Mouse0 + button); }
-		public static void HoldMouseButton(int button) { HoldKey(KeyCode.Mouse0 + button); }
-		public static void ReleaseMouseButton(int button) { ReleaseKey(KeyCode.Mouse0 + button); }
-		public static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
 
-		public static void TypeText(string text) { s_InputString += text ?? ""; }
 
 		public static void SetTouches(params Touch[] touches)
 		{
@@ -122,11 +94,6 @@ namespace UnityEngine
 
 		public static void ClearTouches() { s_Touches.Clear(); }
 
-		public static void SetScreen(int width, int height, float dpi)
-		{
-			Screen.SetResolution(width, height, Screen.fullScreen);
-			Screen.s_Dpi = dpi;
-		}
 
 		public static void EndFrame()
 		{
@@ -176,15 +143,9 @@ namespace UnityEngine
 
 		public static int width { get { return s_Width; } }
 		public static int height { get { return s_Height; } }
-		public static float dpi { get { return s_Dpi; } }
 		public static bool fullScreen { get; set; } = true;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; } = true;
-		public static bool autorotateToLandscapeRight { get; set; } = true;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static Rect safeArea { get { return new Rect(0f, 0f, s_Width, s_Height); } }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{

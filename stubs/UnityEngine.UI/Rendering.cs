@@ -31,9 +31,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
-		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = value != null ? (Color[])value.Clone() : new Color[0]; } }
-		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
 
 		public void Clear() { Clear(true); }
 		public void Clear(bool keepVertexLayout)
@@ -45,21 +42,12 @@ namespace UnityEngine
 			m_Normals = new Vector3[0];
 		}
 
-		public void RecalculateBounds() { }
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			for (int i = 0; i < n.Length; i++) n[i] = new Vector3(0f, 0f, -1f);
-			m_Normals = n;
-		}
-		public void MarkDynamic() { }
 	}
 
 	public sealed class MeshFilter : Component
 	{
 		[SerializeField] Mesh m_Mesh;
 		public Mesh mesh { get { if (m_Mesh == null) m_Mesh = new Mesh(); return m_Mesh; } set { m_Mesh = value; } }
-		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -68,7 +56,6 @@ namespace UnityEngine
 		[SerializeField] Material[] m_Materials = new Material[0];
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
-		public int sortingLayerID;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
@@ -84,8 +71,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 	}
 
 	public class Shader : Object
@@ -106,7 +91,6 @@ namespace UnityEngine
 			return s;
 		}
 
-		public static int PropertyToID(string name) { return Animator.StringToHash(name); }
 	}
 
 	public class Material : Object
@@ -137,7 +121,6 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-		public bool HasProperty(string name) { return m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Textures.ContainsKey(name); }
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
 		public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
 		public void SetInt(string name, int value) { m_Floats[name] = value; }

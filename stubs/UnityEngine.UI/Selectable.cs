@@ -23,7 +23,6 @@ namespace UnityEngine.UI
 					EventSystem.current.SetSelectedGameObject(null);
 			}
 		}
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 		protected bool isPointerDown { get; private set; }
 		protected bool isPointerInside { get; private set; }
@@ -168,18 +167,7 @@ namespace UnityEngine.UI
 		public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
 		public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
 		public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.FindAll(t => t.isOn); }
 
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool old = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (Toggle t in m_Toggles.ToArray())
-			{
-				if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-			}
-			m_AllowSwitchOff = old;
-		}
 	}
 
 	public class InputField : Selectable, ISubmitHandler
@@ -228,7 +216,6 @@ namespace UnityEngine.UI
 		}
 
 		public string text { get { return m_Text; } set { SetText(value, true); } }
-		public void SetTextWithoutNotify(string value) { SetText(value, false); }
 
 		void SetText(string value, bool sendCallback)
 		{
@@ -333,7 +320,6 @@ namespace UnityEngine.UI
 		public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
 		public void AddOptions(List<string> options) { foreach (string s in options) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
 		public void AddOptions(List<Sprite> options) { foreach (Sprite s in options) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
-		public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
 	}
 
 	public class Slider : Selectable
@@ -346,13 +332,8 @@ namespace UnityEngine.UI
 		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] protected float m_Value;
 		public Direction direction = Direction.LeftToRight;
-		public RectTransform fillRect;
-		public RectTransform handleRect;
 		public SliderEvent onValueChanged = new SliderEvent();
 
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
 
 		public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
 		public float normalizedValue
@@ -378,15 +359,9 @@ namespace UnityEngine.UI
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
 		public RectTransform content;
-		public RectTransform viewport;
 		public bool horizontal = true;
 		public bool vertical = true;
 		public MovementType movementType = MovementType.Elastic;
-		public float elasticity = 0.1f;
-		public bool inertia = true;
-		public float decelerationRate = 0.135f;
-		public float scrollSensitivity = 1f;
-		public Vector2 velocity;
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		[SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 
@@ -402,9 +377,7 @@ namespace UnityEngine.UI
 				onValueChanged.Invoke(v);
 			}
 		}
-		public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); } }
 		public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); } }
 
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
 }

@@ -60,12 +60,10 @@ namespace UnityEngine
 				EngineHost.Refresh(this);
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledFlag && owner != null && owner.isLive; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
 
 		public static void print(object message) { Debug.Log(message); }
 

@@ -77,7 +77,6 @@ namespace UnityEngine
 		internal float progressValue;
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : progressValue; } }
-		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
 		internal void Complete()

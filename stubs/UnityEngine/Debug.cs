@@ -5,11 +5,9 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		static string S(object message) { return message == null ? "Null" : message.ToString(); }
 
 		public static void Log(object message) { EngineHost.AddLog(S(message)); }
@@ -43,7 +41,6 @@ namespace UnityEngine
 		public static float unscaledTime { get { return EngineHost.s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return EngineHost.s_UnscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return EngineHost.s_Realtime; } }
-		public static float timeSinceLevelLoad { get { return EngineHost.s_Time - EngineHost.s_LevelLoadTime; } }
 		public static int frameCount { get { return EngineHost.s_FrameCount; } }
 		public static float timeScale
 		{

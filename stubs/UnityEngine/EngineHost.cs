@@ -53,12 +53,6 @@ namespace UnityEngine
 				foreach (Component c in g.components.ToArray()) if (!c.isDestroyed && type.IsInstanceOfType(c)) yield return c;
 			}
 		}
-		internal static int RootIndex(Transform t)
-		{
-			int i = 0;
-			foreach (GameObject g in s_Objects) { if (g.transform == t) return i; if (!g.isDestroyed && g.transform.parentT == null) i++; }
-			return -1;
-		}
 
 		static readonly List<KeyValuePair<string, Action>> s_Scenes = new List<KeyValuePair<string, Action>>();
 		static string s_PendingScene;
@@ -77,7 +71,6 @@ namespace UnityEngine
 			return -1;
 		}
 		internal static string SceneName(int index) { return index >= 0 && index < s_Scenes.Count ? s_Scenes[index].Key : null; }
-		internal static int SceneCount { get { return s_Scenes.Count; } }
 
 		internal static bool RequestScene(string name, AsyncOperation op)
 		{

@@ -18,8 +18,6 @@ namespace UnityEngine.Events
 		internal readonly List<Delegate> listeners = new List<Delegate>();
 		internal readonly Dictionary<Delegate, object> arguments = new Dictionary<Delegate, object>();
 
-		public void RemoveAllListeners() { listeners.Clear(); arguments.Clear(); }
-		public int GetPersistentEventCount() { return listeners.Count; }
 		protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
 		protected void Remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
 		protected Delegate[] Snapshot() { return listeners.ToArray(); }
@@ -86,7 +84,6 @@ namespace UnityEditor.Events
 	{
 		public static void AddStringPersistentListener(UnityEvent unityEvent, UnityAction<string> call, string argument) { Add(unityEvent, call, argument); }
 		public static void AddBoolPersistentListener(UnityEvent unityEvent, UnityAction<bool> call, bool argument) { Add(unityEvent, call, argument); }
-		public static void AddIntPersistentListener(UnityEvent unityEvent, UnityAction<int> call, int argument) { Add(unityEvent, call, argument); }
 
 		static void Add(UnityEvent unityEvent, System.Delegate call, object argument)
 		{

@@ -210,12 +210,5 @@ namespace UnityEngine
 			foreach (GameObject g in EngineHost.LiveObjects()) if (g.tagValue == tag) return g;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject g in EngineHost.LiveObjects()) if (g.tagValue == tag) list.Add(g);
-			return list.ToArray();
-		}
 	}
 }

@@ -25,12 +25,6 @@ namespace UnityEngine
 			Overwrite(json, obj);
 			return obj;
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (string.IsNullOrEmpty(json)) return;
-			if (objectToOverwrite == null) throw new ArgumentNullException("objectToOverwrite");
-			Overwrite(json, objectToOverwrite);
-		}
 
 		static void Overwrite(string json, object obj)
 		{

@@ -170,8 +170,6 @@ namespace UnityEngine
 		public bool isDone { get { return m_Done; } }
 		public override bool keepWaiting { get { return !m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_Done ? 1f : 0f; } }
-		public int bytesDownloaded { get { return m_Done ? m_Bytes.Length : 0; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
 		public string text
@@ -328,6 +326,5 @@ namespace UnityEngine
 		}
 		public bool isDone { get { return m_Done; } }
 		public int time { get { return m_Done ? m_Time : -1; } }
-		public void DestroyPing() { }
 	}
 }

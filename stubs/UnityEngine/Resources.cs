@@ -98,7 +98,6 @@ namespace UnityEngine
 			op.Complete();
 			return op;
 		}
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
 	public static partial class EngineHost

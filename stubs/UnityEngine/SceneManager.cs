@@ -14,10 +14,7 @@ namespace UnityEngine.SceneManagement
 		readonly int m_Index;
 		internal Scene(string name, int index) { m_Name = name; m_Index = index; }
 		public string name { get { return m_Name; } }
-		public int buildIndex { get { return m_Index; } }
 		public string path { get { return m_Name == null ? null : "Assets/Scenes/" + m_Name + ".unity"; } }
-		public bool isLoaded { get { return m_Name != null && EngineHost.s_ActiveScene.m_Name == m_Name; } }
-		public bool IsValid() { return m_Name != null; }
 		public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name && a.m_Index == b.m_Index; }
 		public static bool operator !=(Scene a, Scene b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Scene && (Scene)o == this; }
@@ -28,13 +25,7 @@ namespace UnityEngine.SceneManagement
 	{
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-		public static int sceneCount { get { return EngineHost.s_ActiveScene.IsValid() ? 1 : 0; } }
-		public static int sceneCountInBuildSettings { get { return EngineHost.SceneCount; } }
 		public static Scene GetActiveScene() { return EngineHost.s_ActiveScene; }
-		public static Scene GetSceneByName(string name)
-		{
-			return EngineHost.s_ActiveScene.name == name ? EngineHost.s_ActiveScene : new Scene(null, -1);
-		}
 
 		public static void LoadScene(string sceneName) { EngineHost.RequestScene(sceneName, null); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineHost.RequestScene(sceneName, null); }

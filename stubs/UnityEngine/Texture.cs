@@ -22,7 +22,6 @@ namespace UnityEngine
 		int m_Width, m_Height;
 		Color32[] m_Pixels;
 		public TextureFormat format { get; private set; }
-		public int mipmapCount { get; private set; } = 1;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
@@ -93,30 +92,11 @@ namespace UnityEngine
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
-		public void SetPixels32(Color32[] colors)
-		{
-			if (colors == null || colors.Length != m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-			Array.Copy(colors, m_Pixels, m_Pixels.Length);
-		}
 		public Color[] GetPixels()
 		{
 			Color[] r = new Color[m_Pixels.Length];
 			for (int i = 0; i < r.Length; i++) r[i] = m_Pixels[i];
 			return r;
-		}
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-			for (int i = 0; i < colors.Length; i++) m_Pixels[i] = colors[i];
-		}
-		public Color GetPixel(int x, int y)
-		{
-			x = Math.Max(0, Math.Min(m_Width - 1, x)); y = Math.Max(0, Math.Min(m_Height - 1, y));
-			return m_Width == 0 ? Color.clear : (Color)m_Pixels[y * m_Width + x];
-		}
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = color;
 		}
 	}
 
@@ -124,7 +104,6 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect { get { return rect; } }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
 		Sprite() { }

@@ -19,9 +19,7 @@ namespace UnityEngine
 		internal Transform() { }
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
-		public Quaternion localRotation { get { return lr; } set { lr = value; } }
 		public Vector3 localScale { get { return ls; } set { ls = value; } }
-		public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -79,7 +77,6 @@ namespace UnityEngine
 			parentT = p;
 			if (p != null) p.children.Add(this);
 		}
-		public int GetSiblingIndex() { return parentT == null ? EngineHost.RootIndex(this) : parentT.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
 			if (parentT == null) return;
@@ -87,13 +84,7 @@ namespace UnityEngine
 			list.Remove(this);
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentT) if (t == p) return true;
-			return false;
-		}
 
 		public Transform Find(string n)
 		{
@@ -116,8 +107,6 @@ namespace UnityEngine
 
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
 		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 m_Pivot = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
@@ -127,7 +116,6 @@ namespace UnityEngine
 		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 		public Vector2 anchoredPosition { get { return new Vector2(lp.x, lp.y); } set { lp = new Vector3(value.x, value.y, lp.z); } }
-		public Vector3 anchoredPosition3D { get { return lp; } set { lp = value; } }
 
 		public Vector2 offsetMin
 		{
@@ -162,26 +150,6 @@ namespace UnityEngine
 				Vector2 size = Vector2.Scale(ParentSize(), anchorMax - anchorMin) + sizeDelta;
 				return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
 			}
-		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			int i = (int)axis;
-			Vector2 sd = sizeDelta;
-			sd[i] = size - ParentSize()[i] * (anchorMax[i] - anchorMin[i]);
-			sizeDelta = sd;
-		}
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin, 0f);
-			corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-			corners[2] = new Vector3(r.xMax, r.yMax, 0f);
-			corners[3] = new Vector3(r.xMax, r.yMin, 0f);
-		}
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			GetLocalCorners(corners);
-			for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
 		}
 
 		internal void CopyLocalFrom(RectTransform s)
