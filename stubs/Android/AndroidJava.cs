@@ -18,7 +18,6 @@ namespace UnityEngine
 		internal readonly Type javaType;
 		internal readonly object instance;
 
-		/// <summary>new JavaClass(args).</summary>
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			javaType = JavaRuntime.FindClass(className);
@@ -63,7 +62,6 @@ namespace UnityEngine
 
 namespace AndroidStubs
 {
-	/// <summary>Marks a C# class as the replacement of a Java class.</summary>
 	[AttributeUsage(AttributeTargets.Class)]
 	public class JavaClassAttribute : Attribute
 	{
@@ -183,7 +181,6 @@ namespace AndroidStubs
 			throw new UnityEngine.AndroidJavaException("java.lang.NoSuchFieldError: " + JavaName(type) + "." + name);
 		}
 
-		/// <summary>A Java result as the C# type asked for: Java objects come back wrapped, null stays null.</summary>
 		internal static T To<T>(object value)
 		{
 			if (typeof(T) == typeof(UnityEngine.AndroidJavaObject))

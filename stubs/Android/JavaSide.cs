@@ -17,7 +17,6 @@ namespace AndroidStubs
 		private static UnityPlayerActivity activity;
 		public static UnityPlayerActivity currentActivity { get { if (activity == null) activity = new UnityPlayerActivity(); return activity; } }
 
-		/// <summary>A message from Java to a GameObject, delivered on the main thread on the next frame.</summary>
 		public static void UnitySendMessage(string gameObject, string method, string message)
 		{
 			MainThreadDispatcher.Post(() =>
@@ -32,7 +31,6 @@ namespace AndroidStubs
 	[JavaClass("android.content.Context")]
 	public class Context
 	{
-		public string getPackageName() { return Application.identifier; }
 		public Context getApplicationContext() { return ApplicationContext.Instance; }
 
 		public object getSystemService(string name)
@@ -70,7 +68,6 @@ namespace AndroidStubs
 	{
 		public static int myPid() { return Environment.ProcessId; }
 
-		/// <summary>Records the kill and quits the application (the engine's Application.Quit).</summary>
 		public static void killProcess(int pid)
 		{
 			if (pid != myPid()) return;
@@ -85,7 +82,6 @@ namespace AndroidStubs
 	{
 		internal readonly Dictionary<string, string> values = new Dictionary<string, string>();
 		public void putString(string key, string value) { values[key] = value; }
-		public string getString(string key) { string v; return values.TryGetValue(key, out v) ? v : null; }
 		public override string ToString() { return "Bundle" + MiniJSON.Json.Serialize(values); }
 	}
 
@@ -98,8 +94,6 @@ namespace AndroidStubs
 		public int size() { return items.Count; }
 		public object get(int index) { return items[index]; }
 	}
-
-	// ---- Firebase ----
 
 	[JavaClass("com.google.firebase.FirebaseOptions")]
 	public class FirebaseOptions
@@ -118,7 +112,6 @@ namespace AndroidStubs
 		public FirebaseOptions build() { return options; }
 	}
 
-	/// <summary>As on a device with google-services.json, the default app is created when the process starts.</summary>
 	[JavaClass("com.google.firebase.FirebaseApp")]
 	public class FirebaseApp
 	{
@@ -177,7 +170,6 @@ namespace AndroidStubs
 		public string getToken() { return AndroidDevice.FirebaseToken; }
 	}
 
-	/// <summary>Topic changes run as tasks that nobody waits for: a bad name fails there (logged), it does not throw.</summary>
 	[JavaClass("com.google.firebase.messaging.FirebaseMessaging")]
 	public class FirebaseMessaging
 	{
@@ -202,8 +194,6 @@ namespace AndroidStubs
 		}
 	}
 
-	// ---- the maker's plug-ins ----
-
 	[JavaClass("net.caldeza.games.unity.plugins.pushnotification.NativeNotification")]
 	public class NativeNotification
 	{
@@ -221,7 +211,6 @@ namespace AndroidStubs
 		public static string getDeviceLanguage() { return AndroidDevice.Language; }
 	}
 
-	/// <summary>The region collector's own dialog; answers OnLocationPermissionGranted/Denied to AndroidDevice.LocationCallbackObject.</summary>
 	[JavaClass("net.caldeza.regioncollector.LocationAccessGranter")]
 	public class LocationAccessGranter
 	{
@@ -235,7 +224,6 @@ namespace AndroidStubs
 		}
 	}
 
-	/// <summary>The permission granter; answers permissionRequestCallbackInternal to "GameCore(Clone)". The int is AndroidPermissionGranter.Permission's ordinal.</summary>
 	[JavaClass("net.caldeza.regioncollector.LocationGranter")]
 	public class LocationGranter
 	{
@@ -247,7 +235,6 @@ namespace AndroidStubs
 			UnityPlayer.UnitySendMessage("GameCore(Clone)", "permissionRequestCallbackInternal", Answer());
 		}
 
-		/// <summary>The user's answer: granted at once if already granted, else AndroidDevice.PermissionAnswer.</summary>
 		internal static string Answer()
 		{
 			if (AndroidDevice.PermissionGranted) return "PERMISSION_GRANTED";

@@ -5,7 +5,6 @@ using UnityEngine;
 
 public static class AppsFlyer
 {
-	/// <summary>Host: every event sent, in order (name, values).</summary>
 	public static readonly List<KeyValuePair<string, Dictionary<string, string>>> SentEvents = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
 	private static string devKey;
@@ -20,9 +19,6 @@ public static class AppsFlyer
 	public static void init(string key, string callbackObject) { devKey = key; Debug.Log("AppsFlyer: init, callbacks to " + callbackObject); }
 	public static void setAppID(string id) { appId = id; Debug.Log("AppsFlyer: setAppID " + id); }
 	public static void setCustomerUserID(string id) { customerUserId = id; Debug.Log("AppsFlyer: setCustomerUserID " + id); }
-	public static string getAppsFlyerId() { return appsFlyerId; }
-
-	public static void trackAppLaunch() { trackRichEvent("af_app_launch", new Dictionary<string, string>()); }
 
 	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
 	{
@@ -40,8 +36,4 @@ public static class AppsFlyer
 
 public class AppsFlyerTrackerCallbacks : MonoBehaviour
 {
-	public void didReceiveConversionData(string conversionData) { Debug.Log("AppsFlyerTrackerCallbacks: conversion data " + conversionData); }
-	public void didReceiveConversionDataWithError(string error) { Debug.Log("AppsFlyerTrackerCallbacks: conversion data error " + error); }
-	public void onAppOpenAttribution(string validateResult) { Debug.Log("AppsFlyerTrackerCallbacks: app open attribution " + validateResult); }
-	public void onAppOpenAttributionFailure(string error) { Debug.Log("AppsFlyerTrackerCallbacks: app open attribution error " + error); }
 }

@@ -40,7 +40,6 @@ namespace Facebook.Unity
 	public static class FB
 	{
 		public static bool IsInitialized { get; private set; }
-		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
 		public static bool HostCancel;
 		public static string HostUserId = "local-fb-user-1";
@@ -61,25 +60,7 @@ namespace Facebook.Unity
 			});
 		}
 
-		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
-		{
-			MainThreadDispatcher.Post(() =>
-			{
-				Result r = new Result();
-				if (!IsInitialized) r.Error = "FB not initialized";
-				else if (HostCancel) { r.Cancelled = true; r.RawResult = "{\"cancelled\":true}"; }
-				else
-				{
-					AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), HostUserId);
-					r.AccessToken = AccessToken.CurrentAccessToken;
-					r.RawResult = "{\"user_id\":\"" + HostUserId + "\"}";
-				}
-				Debug.Log("Facebook: login " + (r.Error ?? (r.Cancelled ? "cancelled" : "ok")));
-				if (callback != null) callback(r);
-			});
-		}
 
-		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
 
 		public static void ShareLink(Uri contentURL, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
 		{

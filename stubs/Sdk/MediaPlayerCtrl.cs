@@ -81,17 +81,10 @@ public class MediaPlayerCtrl : MonoBehaviour
 		position = 0f;
 	}
 
-	public void UnLoad()
-	{
-		state = MEDIAPLAYER_STATE.NOT_READY;
-		loadFrame = -1;
-	}
 
 	public void SetVolume(float fVolume) { volume = Mathf.Clamp01(fVolume); }
 	public float GetVolume() { return volume; }
 	public MEDIAPLAYER_STATE GetCurrentState() { return state; }
-	public int GetSeekPosition() { return (int)(position * 1000f); }
-	public int GetDuration() { return (int)(HostClipSeconds * 1000f); }
 
 	void Update()
 	{

@@ -13,10 +13,7 @@ namespace OnePF
 
 	public class Options
 	{
-		public int discoveryTimeoutMs = 5000;
 		public bool checkInventory = true;
-		public int checkInventoryTimeoutMs = 10000;
-		public OptionsVerifyMode verifyMode = OptionsVerifyMode.VERIFY_EVERYTHING;
 		public Dictionary<string, string> storeKeys = new Dictionary<string, string>();
 		public string[] prefferedStoreNames = new string[] { };
 	}
@@ -77,12 +74,7 @@ namespace OnePF
 
 		public SkuDetails GetSkuDetails(string sku) { SkuDetails d; return sku != null && details.TryGetValue(sku, out d) ? d : null; }
 		public Purchase GetPurchase(string sku) { Purchase p; return sku != null && purchases.TryGetValue(sku, out p) ? p : null; }
-		public bool HasPurchase(string sku) { return sku != null && purchases.ContainsKey(sku); }
-		public bool HasDetails(string sku) { return sku != null && details.ContainsKey(sku); }
-		public void ErasePurchase(string sku) { if (sku != null) purchases.Remove(sku); }
 		public List<Purchase> GetAllPurchases() { return new List<Purchase>(purchases.Values); }
-		public List<string> GetAllOwnedSkus() { return new List<string>(purchases.Keys); }
-		public List<SkuDetails> GetAllAvailableSkus() { return new List<SkuDetails>(details.Values); }
 	}
 
 	public class OpenIABEventManager : MonoBehaviour
@@ -124,7 +116,6 @@ namespace OnePF
 		public const int USER_CANCELED = -1005;
 		public const int BILLING_UNAVAILABLE = 3;
 		public const int ITEM_ALREADY_OWNED = 7;
-		public const int ITEM_NOT_OWNED = 8;
 
 		private const string ITEM_TYPE_INAPP = "inapp";
 		private const string ITEM_TYPE_SUBS = "subs";
@@ -241,7 +232,6 @@ namespace OnePF
 			});
 		}
 
-		public static bool areSubscriptionsSupported() { return initialized; }
 
 		private static Purchase NewPurchase(string sku, string itemType, string payload)
 		{

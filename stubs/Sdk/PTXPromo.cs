@@ -87,13 +87,4 @@ public static class PTXPromoDataParser
 		return defaultValue;
 	}
 
-	public static float GetPropertyAsFloat(Dictionary<string, object> dic, string key, float defaultValue)
-	{
-		object v = Get(dic, key);
-		if (v is long) return (long)v;
-		if (v is double) return (float)(double)v;
-		float f;
-		if (v is string && float.TryParse(((string)v).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out f)) return f;
-		return defaultValue;
-	}
 }

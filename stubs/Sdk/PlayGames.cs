@@ -47,14 +47,7 @@ namespace GooglePlayGames
 
 		public bool IsAuthenticated() { return authenticated; }
 		public string GetServerAuthCode() { return authenticated ? authCode : null; }
-		public string GetUserId() { return authenticated ? HostPlayerId : "0"; }
-		public string GetUserDisplayName() { return authenticated ? HostPlayerName : ""; }
 
-		public void SignOut()
-		{
-			authenticated = false;
-			authCode = null;
-		}
 
 		public static void HostReset()
 		{

@@ -37,10 +37,6 @@ namespace UniRx
 			StartCoroutine(After(null, action));
 		}
 
-		public static void PostDelayed(float seconds, Action action)
-		{
-			StartCoroutine(After(seconds, action));
-		}
 
 		private static IEnumerator After(float? seconds, Action action)
 		{

@@ -10,7 +10,6 @@ namespace Zenject
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Parameter)]
 	public class InjectAttribute : Attribute
 	{
-		public bool Optional;
 		public object Id;
 	}
 

@@ -14,9 +14,7 @@ namespace StubServer
 	public class ShopItem
 	{
 		public string Sku;
-		/// <summary>Role the item grants (0 free, 1 ads removed for this game, 2 all games).</summary>
 		public int Role;
-		/// <summary>Listed by the active payment items call.</summary>
 		public bool Active = true;
 		public string Price;
 		public ShopItem(string sku, int role, string price) { Sku = sku; Role = role; Price = price; }
@@ -24,11 +22,8 @@ namespace StubServer
 
 	public static partial class Server
 	{
-		/// <summary>The store's items: role granted, listed as active, price (premium price call).</summary>
 		public static List<ShopItem> Items;
-		/// <summary>Role of a SKU that is not in Items.</summary>
 		public static int DefaultItemRole;
-		/// <summary>Premium price of a SKU that is not in Items (null: status 404).</summary>
 		public static string DefaultPremiumPrice;
 		public static string PriceCurrency;
 
@@ -43,8 +38,6 @@ namespace StubServer
 			PriceCurrency = "USD";
 		}
 
-		// ------------------------------------------------------------------ envelope helpers
-
 		static HttpReply Ok(JsonNode data, int status = 200)
 		{
 			return Envelope(status, 0, "OK", "data", data);
@@ -55,7 +48,6 @@ namespace StubServer
 			return Envelope(status, code, message, null, null);
 		}
 
-		/// <summary>The list key goes last so that the client's slicing (from the key to the last ']') works.</summary>
 		static HttpReply Envelope(int status, int code, string message, string dataKey, JsonNode data)
 		{
 			var o = new JsonObject { ["status"] = status, ["code"] = code, ["message"] = message };
@@ -85,7 +77,6 @@ namespace StubServer
 			return s != null && (s.Equals("true", StringComparison.OrdinalIgnoreCase) || s == "1");
 		}
 
-		/// <summary>The player of the bearer token, or null with the error reply (401 with code 401, 141 or 142).</summary>
 		static Player Authorize(HttpRequest r, out HttpReply error)
 		{
 			error = null;
@@ -115,8 +106,6 @@ namespace StubServer
 			HttpReply e;
 			return Authorize(r, out e);
 		}
-
-		// ------------------------------------------------------------------ sign-in and time
 
 		static HttpReply ServerTime(HttpRequest r, Match m)
 		{
@@ -161,11 +150,6 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>
-		/// The Google account an auth code is exchanged for. The sign-in stand-in's codes read
-		/// "local:&lt;player id&gt;:&lt;n&gt;" (n counts sign-ins), so every code of one player gives the same account;
-		/// any other code is its own account.
-		/// </summary>
 		static string AccountOfAuthCode(string code)
 		{
 			if (string.IsNullOrEmpty(code)) return code;
@@ -173,15 +157,12 @@ namespace StubServer
 			return first >= 0 && last > first + 1 ? code.Substring(first + 1, last - first - 1) : code;
 		}
 
-		// ------------------------------------------------------------------ payments
-
 		static int RoleOf(string sku)
 		{
 			ShopItem item = Items.Find(i => string.Equals(i.Sku, sku, StringComparison.OrdinalIgnoreCase));
 			return item != null ? item.Role : DefaultItemRole;
 		}
 
-		/// <summary>Verifies a store purchase and records it; the reply's data is the payment id.</summary>
 		static HttpReply CheckPayment(HttpRequest r, Match m)
 		{
 			lock (sync)
@@ -226,7 +207,6 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>The items on sale; with a valid token each says whether the player owns it.</summary>
 		static HttpReply ActivePaymentItems(HttpRequest r, Match m)
 		{
 			lock (sync)
@@ -265,10 +245,6 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>
-		/// Raises the player's role for a payment id (from the payment check) or an item SKU; the role only
-		/// rises. A payment of another player answers code 120 ("already used").
-		/// </summary>
 		static HttpReply ClampRole(HttpRequest r, Match m)
 		{
 			lock (sync)
@@ -293,8 +269,6 @@ namespace StubServer
 				return Ok(new JsonObject { ["playerId"] = p.Id, ["role"] = p.Role });
 			}
 		}
-
-		// ------------------------------------------------------------------ profile
 
 		static HttpReply Advertising(HttpRequest r, Match m)
 		{
@@ -344,10 +318,6 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>
-		/// Newsletter: data is a second JSON document as a string, a member with status "subscribed", or an
-		/// error with title and detail (invalid address, or already a member).
-		/// </summary>
 		static HttpReply Subscribe(HttpRequest r, Match m)
 		{
 			lock (sync)
@@ -398,7 +368,6 @@ namespace StubServer
 			});
 		}
 
-		/// <summary>The page an invite link opens: it hands the deep link to the app.</summary>
 		static HttpReply Invite(HttpRequest r, Match m)
 		{
 			string go = r.Q("goto") ?? string.Empty;
@@ -407,8 +376,6 @@ namespace StubServer
 			reply.Headers["X-Deep-Link"] = link;
 			return reply;
 		}
-
-		// ------------------------------------------------------------------ cloud save, older calls
 
 		static JsonObject GameDataJson(GameData g)
 		{
@@ -434,7 +401,6 @@ namespace StubServer
 			return cells.Find(c => c.Id == id && c.PlayerId == p.Id && c.NewFlow == newFlow);
 		}
 
-		/// <summary>One game data per player and gameInfoId: a second call answers the existing one.</summary>
 		static HttpReply CreateGameData(HttpRequest r, Match m)
 		{
 			lock (sync)
@@ -570,7 +536,6 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>Stores the file; an id the server does not know yet is created (the client has a fixed id).</summary>
 		static HttpReply UpdateControllerConfig(HttpRequest r, Match m)
 		{
 			lock (sync)
@@ -619,8 +584,6 @@ namespace StubServer
 			}
 		}
 
-		// ------------------------------------------------------------------ cloud save, newer calls
-
 		static JsonObject CellDto(Cell c)
 		{
 			return new JsonObject
@@ -654,7 +617,6 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>The form fields and target of the file upload: a one-time policy for this cell.</summary>
 		static HttpReply UploadHeader(HttpRequest r, Match m)
 		{
 			lock (sync)
@@ -675,7 +637,6 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>The storage's form upload: the policy and key handed out by the upload header call, then the file.</summary>
 		static HttpReply StorageUpload(HttpRequest r, Match m)
 		{
 			lock (sync)
@@ -754,8 +715,6 @@ namespace StubServer
 			}
 		}
 
-		// ------------------------------------------------------------------ lobby
-
 		static string lastLobbyRoom;
 
 		static JsonObject LobbyJson(Room room)
@@ -766,7 +725,6 @@ namespace StubServer
 			};
 		}
 
-		/// <summary>create: a new room; find: the given room (opened when LobbyFindOpensRoom); quick_join: any room of the game.</summary>
 		static HttpReply Lobby(HttpRequest r, Match m)
 		{
 			lock (sync)

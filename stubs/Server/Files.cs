@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 
 namespace StubServer
 {
-	/// <summary>One cross-promotion ad of RouterMeta.json and its GIF.</summary>
 	public class PromoAd
 	{
 		public string Key;
@@ -17,11 +16,8 @@ namespace StubServer
 		public string StoreLink;
 		public int Width = 8;
 		public int Height = 8;
-		/// <summary>The RGB of the ad's colour; frame n draws a different pattern with it.</summary>
 		public byte R, G, B;
-		/// <summary>Frame delays in hundredths of a second, one a frame.</summary>
 		public int[] DelaysCs;
-		/// <summary>The GIF URL serves bytes that are not an image.</summary>
 		public bool BadGif;
 
 		public int FrameCount { get { return DelaysCs.Length; } }
@@ -29,13 +25,10 @@ namespace StubServer
 
 	public static partial class Server
 	{
-		/// <summary>The router key of RouterMeta.json (ConfigString's XPromo_Router).</summary>
 		public static string PromoRouter;
 		public static string PromoVersion;
 		public static List<PromoAd> PromoAds;
-		/// <summary>When 404 or 500, RouterMeta.json answers that HTTP status.</summary>
 		public static int FailRouter;
-		/// <summary>RouterMeta.json answers text that is not JSON.</summary>
 		public static bool BadRouterJson;
 
 		static void ResetPromoSettings()
@@ -60,7 +53,6 @@ namespace StubServer
 			return PromoAds.Find(a => a.Key == key);
 		}
 
-		/// <summary>The GIF of an ad: palette black, the ad's colour, white, grey; each frame its own pattern.</summary>
 		public static byte[] PromoGifBytes(PromoAd ad)
 		{
 			byte[] palette = { 0, 0, 0, ad.R, ad.G, ad.B, 255, 255, 255, 128, 128, 128 };
@@ -85,9 +77,6 @@ namespace StubServer
 			return r.Scheme + "://" + r.Host + (r.Host == PromoStorageHost ? "/Standalone/Image/cpp/" : "/crosspromo/gif/");
 		}
 
-		/// <summary>
-		/// {"router":{"version":"1","ads":["k1",...]},"k1":{"url","storelink","enabled","width","height","name"},...}
-		/// </summary>
 		static HttpReply RouterMeta(HttpRequest r, Match m)
 		{
 			if (FailRouter != 0) return HttpReply.Text(FailRouter, FailRouter == 404 ? "Not Found" : "Internal Server Error");
@@ -118,8 +107,6 @@ namespace StubServer
 			if (ad.BadGif) return HttpReply.Bytes(System.Text.Encoding.ASCII.GetBytes("<html><body>not a gif</body></html>"), "image/gif");
 			return HttpReply.Bytes(PromoGifBytes(ad), "image/gif");
 		}
-
-		// ------------------------------------------------------------------ config files
 
 		const string ConfigBase = "https://prd.cloud-service.example/PhoenixStandalone/";
 

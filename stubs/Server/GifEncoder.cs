@@ -8,10 +8,6 @@ namespace StubServer
 {
 	public static class GifEncoder
 	{
-		/// <summary>
-		/// Encodes an animated GIF. palette: up to 256 RGB triples (rgb.Length = 3 * colours); frames: one
-		/// colour index a pixel, row by row; delays in hundredths of a second, one a frame.
-		/// </summary>
 		public static byte[] Encode(int width, int height, byte[] palette, IList<byte[]> frames, IList<int> delaysCs)
 		{
 			if (frames.Count == 0 || frames.Count != delaysCs.Count) throw new ArgumentException("one delay a frame");
@@ -28,7 +24,6 @@ namespace StubServer
 			w.Write((byte)0);
 			for (int i = 0; i < (1 << bits) * 3; i++) w.Write(i < palette.Length ? palette[i] : (byte)0);
 
-			// NETSCAPE2.0: loop forever
 			w.Write(new byte[] { 0x21, 0xFF, 0x0B });
 			w.Write(System.Text.Encoding.ASCII.GetBytes("NETSCAPE2.0"));
 			w.Write(new byte[] { 0x03, 0x01, 0x00, 0x00, 0x00 });
@@ -37,11 +32,9 @@ namespace StubServer
 			for (int f = 0; f < frames.Count; f++)
 			{
 				if (frames[f].Length != width * height) throw new ArgumentException("frame size");
-				// Graphic control extension: disposal 2 (restore to background), the delay, no transparency.
 				w.Write(new byte[] { 0x21, 0xF9, 0x04, 2 << 2 });
 				w.Write((ushort)delaysCs[f]);
 				w.Write(new byte[] { 0x00, 0x00 });
-				// Image descriptor: the whole canvas, no local table.
 				w.Write((byte)0x2C);
 				w.Write((ushort)0);
 				w.Write((ushort)0);
@@ -63,7 +56,6 @@ namespace StubServer
 			return ms.ToArray();
 		}
 
-		/// <summary>GIF's variable-width LZW (codes packed least significant bit first).</summary>
 		static byte[] Lzw(byte[] pixels, int minCodeSize)
 		{
 			int clear = 1 << minCodeSize, eoi = clear + 1;

@@ -9,24 +9,18 @@ using System.Text;
 
 namespace StubServer
 {
-	/// <summary>One received request, as the route handlers and the request log see it.</summary>
 	public class HttpRequest
 	{
 		public string Scheme;
-		/// <summary>The effective method: X-HTTP-Method-Override when present, else the request line's.</summary>
 		public string Method;
 		public string RawMethod;
-		/// <summary>Host header without the port, lower case.</summary>
 		public string Host;
-		/// <summary>Path without the query, percent-escapes kept as sent.</summary>
 		public string Path;
 		public string Query = string.Empty;
 		public Dictionary<string, string> QueryValues = new Dictionary<string, string>();
 		public Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		public byte[] BodyBytes = new byte[0];
-		/// <summary>Every form field (url-encoded or multipart text parts), values in order.</summary>
 		public Dictionary<string, List<string>> Form = new Dictionary<string, List<string>>();
-		/// <summary>Multipart parts that carry a file name.</summary>
 		public Dictionary<string, FormFile> Files = new Dictionary<string, FormFile>();
 
 		public string Body { get { return Encoding.UTF8.GetString(BodyBytes); } }
@@ -37,7 +31,6 @@ namespace StubServer
 			return Headers.TryGetValue(name, out v) ? v : null;
 		}
 
-		/// <summary>The first non-empty value of a form field (a field may be sent twice), or null.</summary>
 		public string F(string name)
 		{
 			List<string> values;
@@ -83,7 +76,6 @@ namespace StubServer
 		const int MaxHeaderBytes = 64 * 1024;
 		const int MaxBodyBytes = 32 * 1024 * 1024;
 
-		/// <summary>Reads one request from the stream; null when the peer closed before a request line.</summary>
 		public static HttpRequest Read(Stream s, string scheme)
 		{
 			string head = ReadHead(s);
@@ -273,11 +265,6 @@ namespace StubServer
 			list.Add(v);
 		}
 
-		/// <summary>
-		/// Fills Form and Files. The body is multipart when the content type says so or when it starts with a
-		/// boundary line (raw form bytes may be posted without their content type); else, unless the body is
-		/// JSON or plain text, url-encoded fields.
-		/// </summary>
 		static void ParseForm(HttpRequest r)
 		{
 			if (r.BodyBytes.Length == 0) return;

@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 
 namespace StubServer
 {
-	/// <summary>One entry of the request log.</summary>
 	public class LoggedRequest
 	{
 		public DateTime Time;
@@ -27,11 +26,9 @@ namespace StubServer
 		public string Query;
 		public string Body;
 		public Dictionary<string, string> Headers;
-		/// <summary>First value of each form field.</summary>
 		public Dictionary<string, string> Form;
 		public List<string> FileFields;
 		public int Status;
-		/// <summary>The envelope's status for API replies (0 for plain files).</summary>
 		public int ResultStatus;
 		public string Reply;
 
@@ -49,9 +46,7 @@ namespace StubServer
 		public static readonly int MachinePort = 47190 + UnityEngine.StubHosts.PortOffset;
 		public const string MachineHost = "127.0.0.1";
 
-		/// <summary>Cloud API and config files (PhoenixSDK's BASE_SERVER_* hosts).</summary>
 		public static readonly string[] CloudHosts = { "prd.cloud-service.example", "stg.cloud-service.example", "172.20.10.30", "localhost", "127.0.0.1" };
-		/// <summary>Cloud storage: lobby, save-file upload target and downloads (PhoenixSDK's BASE_CONFIG_* hosts).</summary>
 		public static readonly string[] StorageHosts = { "cloudsave-prod.storage.example", "cloudsave-staging.storage.example", "cloudsave-dev.storage.example" };
 		public const string PromoStorageHost = "promo-storage.example";
 		public const string PromoAssetsHost = "promo-assets.example";
@@ -62,18 +57,13 @@ namespace StubServer
 		static CancellationTokenSource cts;
 		static readonly List<LoggedRequest> requests = new List<LoggedRequest>();
 
-		/// <summary>Called with one line for each request and machine frame (e.g. the example prints them). Null: silent.</summary>
 		public static Action<string> Logger;
 
-		public static bool IsRunning { get { return cts != null; } }
-
-		/// <summary>Snapshot of every HTTP(S) request received since the last Reset.</summary>
 		public static List<LoggedRequest> Requests
 		{
 			get { lock (sync) return new List<LoggedRequest>(requests); }
 		}
 
-		/// <summary>The requests whose path contains the given text.</summary>
 		public static List<LoggedRequest> RequestsTo(string pathPart)
 		{
 			return Requests.FindAll(r => r.Path.IndexOf(pathPart, StringComparison.OrdinalIgnoreCase) >= 0);
@@ -111,7 +101,6 @@ namespace StubServer
 			}
 		}
 
-		/// <summary>Clears the stored state and the logs and puts every setting back to its default.</summary>
 		public static void Reset()
 		{
 			lock (sync)
@@ -131,10 +120,6 @@ namespace StubServer
 			return l;
 		}
 
-		/// <summary>
-		/// The certificate files sit beside the running assembly (Resources/cert_development.pem and
-		/// cert_development.key); in a source tree they are src/Resources/ and stubs/Server/.
-		/// </summary>
 		static X509Certificate2 LoadCertificate()
 		{
 			string dir = AppContext.BaseDirectory;
@@ -154,7 +139,6 @@ namespace StubServer
 		{
 			using (X509Certificate2 c = X509Certificate2.CreateFromPemFile(pem, key))
 			{
-				// Re-import so the private key is usable by SslStream on every platform.
 				return X509CertificateLoader.LoadPkcs12(c.Export(X509ContentType.Pkcs12), null);
 			}
 		}
@@ -208,8 +192,6 @@ namespace StubServer
 				try { l(line); } catch (Exception) { }
 			}
 		}
-
-		// ------------------------------------------------------------------ routing
 
 		delegate HttpReply Handler(HttpRequest r, Match m);
 
@@ -284,23 +266,19 @@ namespace StubServer
 			return m.Success && int.TryParse(m.Groups[1].Value, out status);
 		}
 
-		/// <summary>The route table: method, hosts, path pattern, handler.</summary>
 		static List<Route> Routes()
 		{
 			var t = new List<Route>();
 			string[] cloud = CloudHosts, storage = StorageHosts;
 			string[] pstore = { PromoStorageHost }, passets = { PromoAssetsHost };
 
-			// Sign-in and time (BASE_AUTHEN_URL = /gosso/, BASE_CLOUD_URL = /api/)
 			Add(t, "POST", cloud, "/api/common/time", ServerTime);
 			Add(t, "POST", cloud, "/gosso/api/auth/(google|facebook|apple)", SignIn);
-			// Payments
 			Add(t, "POST", cloud, "/gosso/api/payments/(google|apple)/(product|subscription)", CheckPayment);
 			Add(t, "POST", cloud, "/gosso/api/payments/apple/restore", RestoreApple);
 			Add(t, "GET", cloud, "/gosso/api/payments/google/items", ActivePaymentItems);
 			Add(t, "POST", cloud, "/gosso/payment/price", PremiumPriceOf);
 			Add(t, "PUT", cloud, "/api/games/players/me/payment/(google|apple)/([^/]+)", ClampRole);
-			// Profile
 			Add(t, "POST", cloud, "/api/games/players/advertising", Advertising);
 			Add(t, "GET", cloud, "/api/games/players/me", Me);
 			Add(t, "GET", cloud, "/api/games/players/me/age", GetAge);
@@ -308,7 +286,6 @@ namespace StubServer
 			Add(t, "GET", cloud, "/api/common/mailchimp/subscribed/(.*)", Subscribe);
 			Add(t, "GET", cloud, "/api/common/update/force/(\\d+)/(-?\\d+)", ForceUpdate);
 			Add(t, "GET", cloud, "/api/invite/([^/]+)", Invite);
-			// Cloud save, older calls
 			Add(t, "POST", cloud, "/api/createGameData", CreateGameData);
 			Add(t, "POST", cloud, "/api/gameDataInfo", GameDataInfo);
 			Add(t, "POST", cloud, "/api/createGameCell", CreateGameCell);
@@ -319,25 +296,21 @@ namespace StubServer
 			Add(t, "POST", cloud, "/api/createControllerConfig", CreateControllerConfig);
 			Add(t, "POST", cloud, "/api/updateControllerConfig", UpdateControllerConfig);
 			Add(t, "GET", cloud, "/api/getControllerConfig", GetControllerConfig);
-			// Cloud save, newer calls
 			Add(t, "POST", cloud, "/api/games/cloud/cells", CreateCellNew);
 			Add(t, "GET", cloud, "/api/games/cloud/upload/header/cells/([^/]+)", UploadHeader);
 			Add(t, "PUT", cloud, "/api/games/cloud/cells/([^/]+)", UpdateCellNew);
 			Add(t, "DELETE", cloud, "/api/games/cloud/cells/([^/]+)", DeleteCellNew);
 			Add(t, "GET", cloud, "/api/games/cloud/download/cells/data", ListCellsNew);
-			// Config files and pages (BASE_CONFIG_URL = /PhoenixStandalone/)
 			Add(t, "GET", cloud, "/PhoenixStandalone/config\\.txt", GameConfigFile);
 			Add(t, "GET", cloud, "/PhoenixStandalone/controller_mapping\\.txt", ControllerMappingFile);
 			Add(t, "GET", cloud, "/PhoenixStandalone/legal\\.txt", LegalIndexFile);
 			Add(t, "GET", cloud, "/PhoenixStandalone/country_regulation\\.txt", CountryRegulationFile);
 			Add(t, "GET", cloud, "/PhoenixStandalone/news\\.txt", NewsFile);
 			Add(t, "GET", cloud, "/PhoenixStandalone/(news|contact)\\.html", Page);
-			// Storage: lobby, save upload target, stored files
 			Add(t, "POST", storage, "/lobby/room/(create|find|quick_join)", Lobby);
 			Add(t, "POST", storage, "/upload", StorageUpload);
 			Add(t, "GET", storage, "/cells/([^/]+)", DownloadCellFile);
 			Add(t, "GET", storage, "/controllerconfigs/([^/]+)", DownloadControllerConfigFile);
-			// Cross-promotion storage (both routers)
 			Add(t, "GET", pstore, "/Standalone/Image/cpp/RouterMeta\\.json", RouterMeta);
 			Add(t, "GET", pstore, "/Standalone/Image/cpp/([A-Za-z0-9_-]+)\\.gif", PromoGif);
 			Add(t, "GET", passets, "/crosspromo/RouterMeta\\.json", RouterMeta);
