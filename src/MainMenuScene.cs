@@ -873,6 +873,7 @@ public class MainMenuScene : BaseGameScene
 			dialogDorbetorForever = gameManager.DIALOG_OPENER.OpenDialog(prefabDorbetorForever, "DorbetorForever") as DialogDorbetorForever;
             dialogDorbetorForever.SetupIAPManager(iapManager);
 			dialogDorbetorForever.RemoveAdsThisGame = RemoveAdsThisGame;
+			if (AgeGateGG.FirstTimeLauchGame) gameManager.DIALOG_OPENER.OpenDialog(prefabAgeGate, string.Empty);
 
 			// The first-launch flag is cleared right after opening the offer dialog, so the dialog
 			// appears once per install. Social and ads flags default to available.

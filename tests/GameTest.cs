@@ -38,9 +38,12 @@ public abstract class GameTest : IDisposable
 		EngineHost.LoadScene(scene);
 	}
 
-	/// <summary>Runs frames of 1/30 s until the condition holds or the seconds run out.</summary>
+	/// <summary>Runs frames of 1/30 s until the condition holds or the seconds of game time run out;
+	/// then, while fewer seconds of real time have passed, frames that take no game time, so that
+	/// answers of the stub server can arrive on a slow machine.</summary>
 	protected bool RunUntil(Func<bool> condition, float seconds)
 	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		for (float t = 0; t < seconds; t += 1f / 30f)
 		{
 			if (condition())
@@ -49,6 +52,11 @@ public abstract class GameTest : IDisposable
 			}
 			EngineHost.Frame(1f / 30f);
 			System.Threading.Thread.Sleep(1);
+		}
+		while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+		{
+			EngineHost.Frame(0f);
+			System.Threading.Thread.Sleep(5);
 		}
 		return condition();
 	}

@@ -44,6 +44,7 @@ public class PurchaseTests : GameTest
 	void OpenMenu(bool declineOffer = true)
 	{
 		GameConfigs.isNotCompletedCrossPromo = true;
+		AgeGateGG.FirstTimeLauchGame = false;
 		Start("MainMenu");
 		menu = Object.FindObjectOfType<MainMenuScene>();
 		Assert.True(RunUntil(() => Top is DialogDorbetorForever, 5));

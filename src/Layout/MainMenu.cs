@@ -33,6 +33,12 @@ public static partial class GameLayout
 		UnityEventTools.AddStringPersistentListener(scene.btnNoAds.onClick, scene.OnNoAdsButtonClicked, string.Empty);
 		scene.noAdText = Label("Text", scene.btnNoAds.transform, "NO ADS");
 		scene.alertNoAds = Node("Alert", scene.btnNoAds.transform);
+		Image glow = Node<Image>("Glow", scene.btnNoAds.transform);
+		glow.color = new Color(1f, 1f, 1f, 0f);
+		glow.gameObject.AddComponent<CustomGlow>();
+		MyImageLoader logo = Node<Image>("Logo", root).gameObject.AddComponent<MyImageLoader>();
+		logo.m_Type = LoaderType.IMAGE;
+		logo.m_Path = "Textures/MainMenu/Logo.png";
 		Button signUp = MakeButton("SignUp", root, null, "SIGN UP");
 		UnityEventTools.AddStringPersistentListener(signUp.onClick, scene.OnBtnSignUpPressed, string.Empty);
 		scene.signUpButton = signUp.gameObject;

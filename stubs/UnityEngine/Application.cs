@@ -43,19 +43,24 @@ namespace UnityEngine
 		}
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
+		static int s_ReachabilityFrame = -1;
+		static NetworkReachability s_Reachability;
 		public static NetworkReachability internetReachability
 		{
 			get
 			{
 				if (EngineHost.Offline) return NetworkReachability.NotReachable;
+				if (s_ReachabilityFrame == Time.frameCount) return s_Reachability;
+				s_ReachabilityFrame = Time.frameCount;
+				s_Reachability = NetworkReachability.NotReachable;
 				try
 				{
 					foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
 						if (ni.OperationalStatus == OperationalStatus.Up && ni.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-							return NetworkReachability.ReachableViaLocalAreaNetwork;
+							s_Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 				}
 				catch (Exception) { }
-				return NetworkReachability.NotReachable;
+				return s_Reachability;
 			}
 		}
 
