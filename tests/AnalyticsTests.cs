@@ -39,6 +39,9 @@ public class AnalyticsTests : GameTest
 	[Fact]
 	public void TheStartBringsUpFirebaseAppsFlyerASessionAndThePushTopics()
 	{
+		System.IO.Directory.CreateDirectory(GameConfigs.SETTING_PATH);
+		System.IO.File.WriteAllText(GameConfigs.SETTING_PATH + "/country_regulation.txt", "{\"GDPR\":[\"DE\"]}");
+		GameConfigs.UpdateGDPR();
 		Start();
 		Assert.True(RealTime(() => AndroidDevice.Topics.Count == 2));
 		FirebaseManager started = GameObject.Find("GameCore(Clone)").GetComponent<FirebaseManager>();
