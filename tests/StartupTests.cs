@@ -1,4 +1,7 @@
+using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -16,6 +19,21 @@ public class StartupTests : GameTest
 		return StubServer.Server.Requests.Exists(r => r.Path.EndsWith("/PhoenixStandalone/" + file));
 	}
 
+	/// <summary>
+	/// Runs frames until the condition holds: the stub server answers in real time, so a busy
+	/// machine is given up to 8 s of wall time.
+	/// </summary>
+	internal static bool WaitFor(Func<bool> condition)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition() && clock.Elapsed.TotalSeconds < 8)
+		{
+			EngineHost.Frame(1f / 30f);
+			Thread.Sleep(1);
+		}
+		return condition();
+	}
+
 	static void StoreRegulation(string json)
 	{
 		Directory.CreateDirectory(GameConfigs.SETTING_PATH);
@@ -27,8 +45,9 @@ public class StartupTests : GameTest
 	public void OnlineStartDownloadsTheLegalFilesThenOpensTheMainMenu()
 	{
 		Start();
-		Assert.True(RunUntil(() => Scene() == "MainMenu", 30));
+		Assert.True(WaitFor(() => Scene() == "MainMenu"));
 		Assert.True(Served("legal.txt") && Served("country_regulation.txt"));
+		Assert.Contains(StubServer.Server.Requests, r => r.Path == "/api/common/time");
 		Assert.True(File.Exists(GameConfigs.SETTING_PATH + "/legal.txt"));
 		Assert.Equal(StubServer.Server.LegalVersion, GameConfigs.LegalReferenceVersion);
 		Assert.Equal(StubServer.Server.CountryVersion, GameConfigs.CountryReferenceVersion);
@@ -40,7 +59,7 @@ public class StartupTests : GameTest
 	{
 		AndroidDevice.Country = "DE";
 		Start();
-		Assert.True(RunUntil(() => Scene() == "AgeGate", 30));
+		Assert.True(WaitFor(() => Scene() == "AgeGate"));
 		Assert.True(GameConfigs.IsInGDPRRegion);
 	}
 
@@ -53,7 +72,7 @@ public class StartupTests : GameTest
 		GameConfigs.CountryReferenceVersion = 1;
 		StubServer.Server.LegalVersion = 2;
 		Start();
-		Assert.True(RunUntil(() => Scene() == "AgeGate", 30));
+		Assert.True(WaitFor(() => Scene() == "AgeGate"));
 		Assert.False(GameConfigs.ConsentAccepted);
 		Assert.Equal(2, GameConfigs.LegalReferenceVersion);
 	}
@@ -66,7 +85,7 @@ public class StartupTests : GameTest
 		GameConfigs.LegalReferenceVersion = 1;
 		GameConfigs.CountryReferenceVersion = 1;
 		Start();
-		Assert.True(RunUntil(() => Scene() == "MainMenu", 30));
+		Assert.True(WaitFor(() => Scene() == "MainMenu"));
 	}
 
 	[Fact]
@@ -74,30 +93,31 @@ public class StartupTests : GameTest
 	{
 		EngineHost.Offline = true;
 		Start();
-		LogoDorbetor logo = Object.FindObjectOfType<LogoDorbetor>();
-		Assert.True(RunUntil(() => GameConfigs.isInitGameCompleted, 30));
+		LogoDorbetor logo = UnityEngine.Object.FindObjectOfType<LogoDorbetor>();
+		Assert.True(RunUntil(() => GameConfigs.isInitGameCompleted, 10));
 		Assert.Equal(1f, logo.slider.value);
 		Assert.False(Served("legal.txt") || Served("country_regulation.txt"));
 		Assert.True(RunUntil(() => Scene() == "AgeGate", 1));
 	}
 
 	[Fact]
-	public void RepeatLaunchOutsideGdprStartsAdsDuringTheSplash()
+	public void RepeatLaunchOutsideGdprStartsAdsAndPushDuringTheSplash()
 	{
 		GameConfigs.FirstLaunch = false;
 		StoreRegulation("{\"GDPR\":[\"DE\"]}");
 		Start();
-		Assert.True(RunUntil(() => MoPubAndroid.IsSdkInitialized, 5));
+		Assert.True(RunUntil(() => MoPubAndroid.IsSdkInitialized && AndroidDevice.NotificationReceiverEnabled == true, 5));
 		Assert.Equal("Splash", Scene());
 	}
 
 	[Fact]
-	public void FirstLaunchInAGdprRegionStartsNoAdsDuringTheSplash()
+	public void FirstLaunchInAGdprRegionStartsNeitherAdsNorPushDuringTheSplash()
 	{
-		StoreRegulation("{\"GDPR\":[\"US\"]}");
+		AndroidDevice.Country = "DE";
 		Start();
 		RunUntil(() => false, 2);
 		Assert.False(MoPubAndroid.IsSdkInitialized);
+		Assert.Null(AndroidDevice.NotificationReceiverEnabled);
 	}
 
 	[Fact]
@@ -106,7 +126,7 @@ public class StartupTests : GameTest
 		StoreRegulation("{\"GDPR\":[\"DE\"]}");
 		Start();
 		EngineHost.Frame(1f / 30f);
-		Object.FindObjectOfType<Logo>().PlayIntroVideo();
+		UnityEngine.Object.FindObjectOfType<Logo>().PlayIntroVideo();
 		Assert.True(RunUntil(() => Scene() == "MainMenu", 1));
 		Assert.Contains("Dorbetor_720.mp4", Handheld.PlayedMovies);
 		Assert.False(GameConfigs.isInitGameCompleted);
