@@ -55,9 +55,10 @@ public class ConnectionManager {
         msgLen = -1;
         receivedByte = 0;
 
-        doConnect (false);
+        // Set before the attempt: its callback may end on another thread before doConnect returns.
         state = NetworkStatus.CONNECTING;
         _netEvent = NetworkEvent.CONNECTING;
+        doConnect (false);
         PhoenixDebug.Log("Connect Multi server start...............");
     }
 
@@ -210,7 +211,15 @@ public class ConnectionManager {
                 if (msgLen < 0)
                 {
                     // Protobuf: may be message is fragmented. Figure out the length first
-                    Serializer.TryReadLengthPrefix (ms, PrefixStyle.Base128, out msgLen);
+                    try
+                    {
+                        Serializer.TryReadLengthPrefix (ms, PrefixStyle.Base128, out msgLen);
+                    }
+                    catch (System.IO.EndOfStreamException)
+                    {
+                        // The length prefix itself is split: its bytes stay for the next read.
+                        msgLen = -1;
+                    }
                     if (msgLen < 0)
                         break;
 

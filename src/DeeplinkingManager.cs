@@ -62,6 +62,7 @@ public class DeeplinkingManager : MonoBehaviour
 		PhoenixDebug.Log ("MultiPlay", "*** OnDeepLinkCallBack : " + message);
 
 		string universalLink = message;
+		DeepLinkRequest = Deeplink.NONE; // a link that is not a room link must not repeat the previous one
 		PhoenixDebug.Log ("MultiPlay", "*** universalLink : " + universalLink);
 		string strGoto = string.Empty;
 
@@ -112,6 +113,7 @@ public class DeeplinkingManager : MonoBehaviour
 	{
 		PhoenixDebug.Log ("MultiPlay", "OnDeepLinkCallBack : " + message);
 		string message_android = message;
+		DeepLinkRequest = Deeplink.NONE; // a link that is not a room link must not repeat the previous one
 		string strGoto = string.Empty;
 		string customMessage = string.Empty;
 		// Custom-scheme form: the scheme plus the app identifier, one separator character, then

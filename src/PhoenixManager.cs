@@ -11,7 +11,8 @@ public class PhoenixManager : MonoBehaviour
 
 	void Start()
 	{
-		PhoenixDebug.Log("PHX", "Emulator start: rom=" + GameConfigs.selectedRomName + " save=" + (GameSave.Instance != null ? GameSave.Instance.CurFilePath : null));
+		GameManager gameManager = FindObjectOfType<GameManager>();
+		PhoenixDebug.Log("PHX", "Emulator start: mode=" + (gameManager != null ? gameManager.ModePlay.ToString() : null) + " rom=" + GameConfigs.selectedRomName + " save=" + (GameSave.Instance != null ? GameSave.Instance.CurFilePath : null));
 	}
 
 	void Update()

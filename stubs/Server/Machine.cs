@@ -154,7 +154,8 @@ namespace StubServer
 				catch (Exception) { return; }
 				lock (sync) machineClients.Add(client);
 				Log("[machine] client connected");
-				_ = Task.Run(() => ServeMachine(client));
+				// Its own thread: a connection blocks on reads and must not hold up the thread pool.
+				new Thread(() => ServeMachine(client)) { IsBackground = true }.Start();
 			}
 		}
 
