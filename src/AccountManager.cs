@@ -80,15 +80,7 @@ public class AccountManager : MonoBehaviour
 	{
 		get
 		{
-			if (_phoenixSDK == null)
-			{
-				_phoenixSDK = GetComponent<PhoenixSDK>();
-			}
-			if (_phoenixSDK == null)
-			{
-				_phoenixSDK = FindObjectOfType<PhoenixSDK>();
-			}
-			return _phoenixSDK;
+			return MyClasses.MyUtilities.FindBeside(this, ref _phoenixSDK);
 		}
 	}
 
@@ -96,15 +88,7 @@ public class AccountManager : MonoBehaviour
 	{
 		get
 		{
-			if (_iapManager == null)
-			{
-				_iapManager = GetComponent<IAPManager>();
-			}
-			if (_iapManager == null)
-			{
-				_iapManager = FindObjectOfType<IAPManager>();
-			}
-			return _iapManager;
+			return MyClasses.MyUtilities.FindBeside(this, ref _iapManager);
 		}
 	}
 

@@ -819,15 +819,7 @@ public class AdsManager : MonoBehaviour
 
 	private GameManager GetGameManager()
 	{
-		if (_gameManager == null)
-		{
-			_gameManager = GetComponent<GameManager>();
-		}
-		if (_gameManager == null)
-		{
-			_gameManager = FindObjectOfType<GameManager>();
-		}
-		return _gameManager;
+		return MyClasses.MyUtilities.FindBeside(this, ref _gameManager);
 	}
 
 	private MainMenuScene MainMenu()

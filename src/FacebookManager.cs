@@ -129,14 +129,6 @@ public class FacebookManager : MonoBehaviour
 
 	private GameManager GetGameManager()
 	{
-		if (_gameManager == null)
-		{
-			_gameManager = GetComponent<GameManager>();
-		}
-		if (_gameManager == null)
-		{
-			_gameManager = FindObjectOfType<GameManager>();
-		}
-		return _gameManager;
+		return MyClasses.MyUtilities.FindBeside(this, ref _gameManager);
 	}
 }

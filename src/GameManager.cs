@@ -71,15 +71,7 @@ public class GameManager : MonoBehaviour
 	{
 		get
 		{
-			if (firebaseManager == null)
-			{
-				firebaseManager = GetComponent<FirebaseManager>();
-			}
-			if (firebaseManager == null)
-			{
-				firebaseManager = FindObjectOfType<FirebaseManager>();
-			}
-			return firebaseManager;
+			return MyClasses.MyUtilities.FindBeside(this, ref firebaseManager);
 		}
 	}
 

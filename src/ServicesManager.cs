@@ -51,15 +51,7 @@ public class ServicesManager : MonoBehaviour
 	{
 		get
 		{
-			if (_phoenixSDK == null)
-			{
-				_phoenixSDK = GetComponent<PhoenixSDK>();
-			}
-			if (_phoenixSDK == null)
-			{
-				_phoenixSDK = FindObjectOfType<PhoenixSDK>();
-			}
-			return _phoenixSDK;
+			return MyClasses.MyUtilities.FindBeside(this, ref _phoenixSDK);
 		}
 	}
 
@@ -249,15 +241,7 @@ public class ServicesManager : MonoBehaviour
 
 	private GameManager GetGameManager()
 	{
-		if (_gameManager == null)
-		{
-			_gameManager = GetComponent<GameManager>();
-		}
-		if (_gameManager == null)
-		{
-			_gameManager = FindObjectOfType<GameManager>();
-		}
-		return _gameManager;
+		return MyClasses.MyUtilities.FindBeside(this, ref _gameManager);
 	}
 
 	#endregion

@@ -9,6 +9,22 @@ namespace MyClasses
 	public static class MyUtilities
 	{
 		/// <summary>
+		/// The cached component, else the one beside self, else any in the scene.
+		/// </summary>
+		public static T FindBeside<T>(Component self, ref T cached) where T : Component
+		{
+			if (cached == null)
+			{
+				cached = self.GetComponent<T>();
+			}
+			if (cached == null)
+			{
+				cached = Object.FindObjectOfType<T>();
+			}
+			return cached;
+		}
+
+		/// <summary>
 		/// The first descendant of root with that name, depth first; null when there is none.
 		/// </summary>
 		public static GameObject FindObject(GameObject root, string name)
