@@ -150,7 +150,7 @@ namespace StubServer
 				TcpClient client;
 				try { client = await listener.AcceptTcpClientAsync(token); }
 				catch (Exception) { return; }
-				_ = Task.Run(() => ServeHttp(client, tls));
+				new Thread(() => ServeHttp(client, tls)) { IsBackground = true }.Start();
 			}
 		}
 
