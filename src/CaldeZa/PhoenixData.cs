@@ -144,19 +144,8 @@ public class GameCellDTO
 /// One entry of the cloud save list: the cell and where to download its data.
 /// </summary>
 [Serializable]
-public class GameCellDownloadDTO
+public class GameCellDownloadDTO : GameCellDTO
 {
-	public string gameCellId;
-	public string status;
-	public string lang;
-	public bool cheat;
-	public int category;
-	public int platform;
-	public string checksum;
-	public int hoursNumber;
-	public long updateDate;
-	public int size;
-	public string fileUrl;
 }
 
 [Serializable]

@@ -77,6 +77,16 @@ namespace StubServer
 			return s != null && (s.Equals("true", StringComparison.OrdinalIgnoreCase) || s == "1");
 		}
 
+		static HttpReply Authed(HttpRequest r, Func<Player, HttpReply> handle)
+		{
+			lock (sync)
+			{
+				HttpReply e;
+				Player p = Authorize(r, out e);
+				return p == null ? e : handle(p);
+			}
+		}
+
 		static Player Authorize(HttpRequest r, out HttpReply error)
 		{
 			error = null;
@@ -165,11 +175,8 @@ namespace StubServer
 
 		static HttpReply CheckPayment(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				string platform = m.Groups[1].Value.ToLowerInvariant(), type = m.Groups[2].Value.ToLowerInvariant();
 				string sku = platform == "google" ? r.F("sku") : (r.F("productId") ?? r.F("receiptData"));
 				string purchaseToken = platform == "google" ? r.F("purchaseToken") : r.F("receiptData");
@@ -188,23 +195,20 @@ namespace StubServer
 				};
 				payments.Add(pay);
 				return Ok(JsonValue.Create(pay.Id));
-			}
+			});
 		}
 
 		static HttpReply RestoreApple(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				var list = new JsonArray();
 				foreach (Payment pay in payments.FindAll(x => x.PlayerId == p.Id && x.Platform == "apple"))
 				{
 					list.Add(new JsonObject { ["paymentId"] = pay.Id, ["sku"] = pay.Sku, ["type"] = pay.Type, ["role"] = pay.Role });
 				}
 				return Ok(list);
-			}
+			});
 		}
 
 		static HttpReply ActivePaymentItems(HttpRequest r, Match m)
@@ -247,11 +251,8 @@ namespace StubServer
 
 		static HttpReply ClampRole(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				if (ForceClampError != 0) return Fail(400, ForceClampError, "Cannot update the user's role");
 				string platform = m.Groups[1].Value.ToLowerInvariant();
 				string id = Http.Unescape(m.Groups[2].Value);
@@ -267,55 +268,43 @@ namespace StubServer
 				pay.Clamped = true;
 				p.Role = Math.Max(p.Role, pay.Role);
 				return Ok(new JsonObject { ["playerId"] = p.Id, ["role"] = p.Role });
-			}
+			});
 		}
 
 		static HttpReply Advertising(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				p.AdvertisingId = r.F("advertisingId") ?? string.Empty;
 				return Ok(JsonValue.Create(p.AdvertisingId));
-			}
+			});
 		}
 
 		static HttpReply Me(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				return Ok(new JsonObject { ["playerId"] = p.Id, ["role"] = p.Role, ["age"] = p.Age, ["name"] = p.Name });
-			}
+			});
 		}
 
 		static HttpReply GetAge(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				return Ok(JsonValue.Create(p.Age));
-			}
+			});
 		}
 
 		static HttpReply PutAge(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				int age = Int(r.F("age"), -1);
 				if (age < 0 || age > 150) return Fail(400, 400, "Invalid age");
 				p.Age = age;
 				return Ok(JsonValue.Create(p.Age));
-			}
+			});
 		}
 
 		static HttpReply Subscribe(HttpRequest r, Match m)
@@ -403,11 +392,8 @@ namespace StubServer
 
 		static HttpReply CreateGameData(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				string info = r.F("gameInfoId") ?? string.Empty;
 				GameData g = gameDatas.Find(x => x.PlayerId == p.Id && x.GameInfoId == info);
 				if (g == null)
@@ -416,45 +402,36 @@ namespace StubServer
 					gameDatas.Add(g);
 				}
 				return Ok(GameDataJson(g));
-			}
+			});
 		}
 
 		static HttpReply GameDataInfo(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				string info = r.F("gameInfoId") ?? string.Empty;
 				var list = new JsonArray();
 				foreach (GameData g in gameDatas.FindAll(x => x.PlayerId == p.Id && x.GameInfoId == info)) list.Add(GameDataJson(g));
 				return Envelope(200, 0, "OK", "datas", list);
-			}
+			});
 		}
 
 		static HttpReply CreateGameCell(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				GameData g = OwnGameData(p, r.F("gameDataId"));
 				if (g == null) return Fail(404, 404, "Game data not found");
 				var c = new Cell { Id = NewId(), PlayerId = p.Id, GameKey = r.Header("X-Game"), GameDataId = g.Id, Status = "CREATED", UpdatedAt = Ms(Now) };
 				cells.Add(c);
 				return Ok(CellJson(c));
-			}
+			});
 		}
 
 		static HttpReply SaveGameCell(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				Cell c = OwnCell(p, r.F("gameCellId"), false);
 				if (c == null) return Fail(404, 404, "Game cell not found");
 				FormFile f;
@@ -466,50 +443,41 @@ namespace StubServer
 				c.UpdatedAt = Ms(Now);
 				c.Status = "UPLOADED";
 				return Ok(new JsonObject { ["_id"] = c.Id, ["gameCellId"] = c.Id, ["size"] = c.File.Length, ["fileUrl"] = StorageBase + "/cells/" + c.Id });
-			}
+			});
 		}
 
 		static HttpReply ListGameCells(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				GameData g = OwnGameData(p, r.Q("gameDataId"));
 				if (g == null) return Fail(404, 404, "Game data not found");
 				var list = new JsonArray();
 				foreach (Cell c in cells.FindAll(x => x.GameDataId == g.Id && !x.NewFlow)) list.Add(CellJson(c));
 				return Envelope(200, 0, "OK", "datas", list);
-			}
+			});
 		}
 
 		static HttpReply GetGameCell(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				Cell c = OwnCell(p, r.Q("gameCellId"), false);
 				if (c == null) return Fail(404, 404, "Game cell not found");
 				return Ok(CellJson(c));
-			}
+			});
 		}
 
 		static HttpReply DeleteGameCell(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				Cell c = OwnCell(p, r.F("gameCellId"), false);
 				if (c == null) return Fail(404, 404, "Game cell not found");
 				cells.Remove(c);
 				GameData g = gameDatas.Find(x => x.Id == c.GameDataId);
 				return Ok(g != null ? GameDataJson(g) : new JsonObject { ["_id"] = c.GameDataId });
-			}
+			});
 		}
 
 		static JsonObject ControllerConfigJson(ControllerConfigFile c)
@@ -523,26 +491,20 @@ namespace StubServer
 
 		static HttpReply CreateControllerConfig(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				GameData g = OwnGameData(p, r.F("gameDataId"));
 				if (g == null) return Fail(404, 404, "Game data not found");
 				var c = new ControllerConfigFile { Id = NewId(), PlayerId = p.Id, GameDataId = g.Id, UpdatedAt = Ms(Now) };
 				controllerConfigs.Add(c);
 				return Ok(ControllerConfigJson(c));
-			}
+			});
 		}
 
 		static HttpReply UpdateControllerConfig(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				string id = r.F("controllerConfigId");
 				if (string.IsNullOrEmpty(id)) return Fail(400, 400, "No controllerConfigId");
 				FormFile f;
@@ -558,20 +520,17 @@ namespace StubServer
 				c.File = f.Data;
 				c.UpdatedAt = Ms(Now);
 				return Ok(new JsonObject { ["_id"] = c.Id, ["size"] = c.File.Length, ["fileUrl"] = StorageBase + "/controllerconfigs/" + c.Id });
-			}
+			});
 		}
 
 		static HttpReply GetControllerConfig(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				ControllerConfigFile c = controllerConfigs.Find(x => x.Id == r.Q("controllerConfigId") && x.PlayerId == p.Id);
 				if (c == null) return Fail(404, 404, "Controller config not found");
 				return Ok(ControllerConfigJson(c));
-			}
+			});
 		}
 
 		static HttpReply DownloadControllerConfigFile(HttpRequest r, Match m)
@@ -605,25 +564,19 @@ namespace StubServer
 
 		static HttpReply CreateCellNew(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				var c = new Cell { Id = NewId(), PlayerId = p.Id, GameKey = r.Header("X-Game"), NewFlow = true, Status = "CREATED", UpdatedAt = Ms(Now) };
 				ReadCellFields(r, c);
 				cells.Add(c);
 				return Ok(CellDto(c), 201);
-			}
+			});
 		}
 
 		static HttpReply UploadHeader(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				Cell c = OwnCell(p, m.Groups[1].Value, true);
 				if (c == null) return Fail(404, 404, "Game cell not found");
 				c.UploadPolicy = Guid.NewGuid().ToString("N");
@@ -634,7 +587,7 @@ namespace StubServer
 					["policy"] = c.UploadPolicy,
 					["success_action_status"] = "200",
 				});
-			}
+			});
 		}
 
 		static HttpReply StorageUpload(HttpRequest r, Match m)
@@ -656,11 +609,8 @@ namespace StubServer
 
 		static HttpReply UpdateCellNew(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				Cell c = OwnCell(p, m.Groups[1].Value, true);
 				if (c == null) return Fail(404, 404, "Game cell not found");
 				ReadCellFields(r, c);
@@ -670,31 +620,25 @@ namespace StubServer
 				c.Status = c.File != null ? "UPLOADED" : "CREATED";
 				c.UpdatedAt = Ms(Now);
 				return Ok(CellDto(c));
-			}
+			});
 		}
 
 		static HttpReply DeleteCellNew(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				Cell c = OwnCell(p, m.Groups[1].Value, true);
 				if (c == null) return Fail(404, 404, "Game cell not found");
 				cells.Remove(c);
 				c.Status = "DELETED";
 				return Ok(CellDto(c));
-			}
+			});
 		}
 
 		static HttpReply ListCellsNew(HttpRequest r, Match m)
 		{
-			lock (sync)
+			return Authed(r, p =>
 			{
-				HttpReply e;
-				Player p = Authorize(r, out e);
-				if (p == null) return e;
 				string game = r.Header("X-Game");
 				var list = new JsonArray();
 				foreach (Cell c in cells.FindAll(x => x.PlayerId == p.Id && x.NewFlow && (game == null || x.GameKey == null || x.GameKey == game)))
@@ -702,7 +646,7 @@ namespace StubServer
 					list.Add(CellDto(c));
 				}
 				return Ok(list);
-			}
+			});
 		}
 
 		static HttpReply DownloadCellFile(HttpRequest r, Match m)
