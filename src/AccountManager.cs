@@ -275,14 +275,15 @@ public class AccountManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Grants the bought item on this device, then asks the server to raise the player's role for
-	/// it. The callback gets the SKU on success, or "ERROR:&lt;code&gt;". An item the store does not
+	/// Grants the bought item on this device, then has the server check the store's purchase and
+	/// raise the player's role for it. The callback gets the SKU on success, or "ERROR:&lt;code&gt;". An item the store does not
 	/// own (and that was not granted before) is not granted: "ERROR:404".
 	/// </summary>
 	public void setKeyIsEnableLocalIAP(string paymentId, Action<string> callback)
 	{
 		int index = Array.IndexOf(IAPManager.SKU_REMOVEADS_ITEM, paymentId);
-		bool owned = Store != null && Store.GetPurchase(paymentId) != null;
+		Purchase purchase = Store != null ? Store.GetPurchase(paymentId) : null;
+		bool owned = purchase != null;
 		bool grantedBefore = index >= 0 && IsLocalPaidUser(index);
 		PhoenixDebug.Log(PhoenixDebug.TAG_IAP, "setKeyIsEnableLocalIAP " + paymentId + " index " + index + " owned " + owned);
 
@@ -308,7 +309,15 @@ public class AccountManager : MonoBehaviour
 			}
 			return;
 		}
-		mPhoenixSDK.ClampUserRole(paymentId,
+		PhoenixSDK.OnFailed onFailed = (int errorCode, string message) =>
+		{
+			PhoenixDebug.LogError(PhoenixDebug.TAG_IAP, "ClampUserRole failed: " + errorCode + " " + message);
+			if (callback != null)
+			{
+				callback("ERROR:" + errorCode);
+			}
+		};
+		Action clamp = () => mPhoenixSDK.ClampUserRole(paymentId,
 			(string playerId) =>
 			{
 				PhoenixDebug.Log(PhoenixDebug.TAG_IAP, "ClampUserRole ok for player " + playerId + ", role " + mPhoenixSDK.UserRole);
@@ -316,15 +325,16 @@ public class AccountManager : MonoBehaviour
 				{
 					callback(paymentId);
 				}
-			},
-			(int errorCode, string message) =>
-			{
-				PhoenixDebug.LogError(PhoenixDebug.TAG_IAP, "ClampUserRole failed: " + errorCode + " " + message);
-				if (callback != null)
-				{
-					callback("ERROR:" + errorCode);
-				}
-			});
+			}, onFailed);
+		if (!owned)
+		{
+			clamp();
+			return;
+		}
+		// The server raises the role only for a payment it has checked: the store's purchase goes first.
+		string packageName = string.IsNullOrEmpty(purchase.PackageName) ? GameConfigs.android_BundleID : purchase.PackageName;
+		mPhoenixSDK.CheckPaymentGG(false, packageName, purchase.Sku, purchase.Token, purchase.OrderId, CurrencyOf(purchase.Sku),
+			(string checkedPaymentId) => clamp(), onFailed);
 	}
 
 	/// <summary>

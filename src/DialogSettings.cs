@@ -47,27 +47,11 @@ public class DialogSettings : BaseGameDialog
 	}
 
 	/// <summary>
-	/// Listed entries are shown; the social ones only while the age policy allows social networks.
+	/// The listed entries are shown.
 	/// </summary>
 	private static bool IsEntryShown(string entryName, List<EnumCollection.SettingsType> enabledEntries)
 	{
-		if (enabledEntries == null)
-		{
-			return false;
-		}
-		for (int i = 0; i < enabledEntries.Count; i++)
-		{
-			EnumCollection.SettingsType type = enabledEntries[i];
-			if (type.ToString() != entryName)
-			{
-				continue;
-			}
-			bool social = type == EnumCollection.SettingsType.Invite
-				|| type == EnumCollection.SettingsType.GameCenter
-				|| type == EnumCollection.SettingsType.GooglePlus;
-			return !social || AgeGatePolicy.IsSocialNetworksAvailable;
-		}
-		return false;
+		return enabledEntries != null && enabledEntries.Exists(type => type.ToString() == entryName);
 	}
 
 	/// <summary>

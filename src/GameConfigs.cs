@@ -16,21 +16,14 @@ public static class GameConfigs
 	public static string gameName;
 	public static string gameAlias;
 	public static string[] romLanguages;
-	public static string[] romNames;
 	public static string[] Android_NoAdsItem;
 	public static string Android_Subscription;
 	public static string android_BundleID;
-	public static string android_WebClientID;
 	public static string xpromo_router;
 	public static string[] Android_Banner;
 	public static string Android_Fullscreen;
 	public static string Android_RewardVideo;
 	public static string Android_XPromo;
-	public static string Android_NativeAd_Phone;
-	public static string Android_NativeAd_Tablet;
-	public static string Android_Fyber_App_Id;
-	public static string FacebookAppID;
-	public static string FacebookAppLinkURL;
 	public static string FacebookAppImageURL;
 
 	// Index of this game in the per-game arrays (SKUs, purchases, production flags).
@@ -90,21 +83,14 @@ public static class GameConfigs
 		gameName = ReadString(config, "gameName");
 		gameAlias = ReadString(config, "gameAlias");
 		romLanguages = ReadList(config, "selectedRomLanguages");
-		romNames = ReadList(config, "selectedRomName");
 		Android_NoAdsItem = ReadList(config, "android_NoAds");
 		Android_Subscription = ReadString(config, "android_Subscription");
 		android_BundleID = ReadString(config, "android_BundleID");
-		android_WebClientID = ReadString(config, "android_WebClientID");
 		xpromo_router = ReadString(config, "XPromo_Router");
 		Android_Banner = ReadList(config, "Android_Banner");
 		Android_Fullscreen = ReadString(config, "Android_Fullscreen");
 		Android_RewardVideo = ReadString(config, "Android_RewardVideo");
 		Android_XPromo = ReadString(config, "Android_XPromo");
-		Android_NativeAd_Phone = ReadString(config, "Android_NativeAd_Phone");
-		Android_NativeAd_Tablet = ReadString(config, "Android_NativeAd_Tablet");
-		Android_Fyber_App_Id = ReadString(config, "Android_Fyber_App_Id");
-		FacebookAppID = ReadString(config, "FacebookAppID");
-		FacebookAppLinkURL = ReadString(config, "FacebookAppLinkURL");
 		FacebookAppImageURL = ReadString(config, "FacebookAppImageURL");
 	}
 

@@ -40,14 +40,6 @@ public class MultiplayerManager : MonoBehaviour
 	private LoobyDataResult room;
 	private NetworkEvent lastEvent = NetworkEvent.NONE;
 
-	/// <summary>
-	/// The room of the last lobby result.
-	/// </summary>
-	public LoobyDataResult Room
-	{
-		get { return room; }
-	}
-
 	public void addListeners(Action<MultiEvent, object> listener, params MultiEvent[] events)
 	{
 		if (listener == null)
@@ -112,19 +104,6 @@ public class MultiplayerManager : MonoBehaviour
 		login.clientVersion = clientVersion;
 		login.roomId = room != null ? room.roomId : null;
 		connection.sendMessage(SocketMessage.GROUP_SYSTEM, SocketMessage.CMD_LOGIN, login);
-	}
-
-	/// <summary>
-	/// Closes the connection without a CONNECTION_LOST.
-	/// </summary>
-	public void Disconnect()
-	{
-		if (connection != null)
-		{
-			connection.Disconnect(false);
-			connection = null;
-		}
-		lastEvent = NetworkEvent.NONE;
 	}
 
 	void Update()

@@ -39,14 +39,6 @@ public class PhoenixManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Seconds of play since the game started, less what was rewound.
-	/// </summary>
-	public float PlayTime
-	{
-		get { return playTime; }
-	}
-
-	/// <summary>
 	/// Rewinds the emulation by the rewind duration (not before its start).
 	/// </summary>
 	public void PlayReWindVideo()

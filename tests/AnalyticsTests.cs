@@ -141,7 +141,7 @@ public class AnalyticsTests : GameTest
 	[Fact]
 	public void APurchaseIsReportedWithItsPriceInDigits()
 	{
-		OnePF.OpenIAB.HostSetProduct("beyondoasis_removeads", "US$ 3.49", "USD", "3.49");
+		OnePF.OpenIAB.HostSetProduct("beyondoasis_removeads", "US$ 3.49", "USD");
 		Boot();
 		Assert.True(RunUntil(() => IAPManager.getInventoryInstance() != null
 			&& IAPManager.getInventoryInstance().GetSkuDetails("beyondoasis_removeads").Price == "US$ 3.49", 1f));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using CaldeZa;
+using OnePF;
 using StubServer;
 using UnityEngine;
 using Xunit;
@@ -96,10 +97,13 @@ public class CloudTests : GameTest
 	{
 		SignIn();
 		Server.Items.Add(new ShopItem("beyondoasis_vip", 2, "$9.99"));
-		string product = Call<string>((ok, no) => sdk.CheckPaymentGG(false, Application.identifier, "beyondoasis_removeads", "tok-1", "order-1", "USD", ok, no));
-		string sub = Call<string>((ok, no) => sdk.CheckPaymentGG(true, Application.identifier, "beyondoasis_vip", "tok-2", "order-2", "USD", ok, no));
-		string apple = Call<string>((ok, no) => sdk.CheckPaymentApple(false, "receipt-1", "USD", ok, no));
-		Call<string>((ok, no) => sdk.CheckPaymentApple(true, "receipt-2", "USD", ok, no));
+		Call<string>((ok, no) => sdk.CheckPaymentGG(false, Application.identifier, "beyondoasis_removeads", "tok-1", "order-1", "USD", ok, no), 400);
+		Call<string>((ok, no) => sdk.ClampUserRole("beyondoasis_removeads", ok, no), 404);
+		Assert.Equal(0, Server.Players[0].Role);
+		string product = Call<string>((ok, no) => sdk.CheckPaymentGG(false, Application.identifier, "beyondoasis_removeads", OpenIAB.HostOwn("beyondoasis_removeads").Token, "order-1", "USD", ok, no));
+		string sub = Call<string>((ok, no) => sdk.CheckPaymentGG(true, Application.identifier, "beyondoasis_vip", OpenIAB.HostOwn("beyondoasis_vip").Token, "order-2", "USD", ok, no));
+		string apple = Call<string>((ok, no) => sdk.CheckPaymentApple(false, OpenIAB.HostOwn("receipt-1").Token, "USD", ok, no));
+		Call<string>((ok, no) => sdk.CheckPaymentApple(true, OpenIAB.HostOwn("receipt-2").Token, "USD", ok, no));
 		Assert.Equal(new[] { "product", "subscription", "product", "subscription" }, Server.Payments.ConvertAll(p => p.Type));
 		List<IOSRestorePurchaseItemData> restored = Call<List<IOSRestorePurchaseItemData>>((ok, no) => sdk.RestorePurchaseApple("receipt-1", "USD", ok, no));
 		Assert.Equal(2, restored.Count);

@@ -12,6 +12,7 @@ public abstract class GameTest : IDisposable
 		EngineHost.Reset();
 		EngineHost.EchoToConsole = false;
 		EngineHost.Offline = false;
+		MyClasses.MyLogger.ENABLE_LOG = false;
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		StubServer.Server.Reset();
 		SdkHost.Reset();

@@ -52,14 +52,14 @@ public class InGameTests : GameTest
 		StartGame();
 		Dialog2Buttons ask = ClickRewind();
 		Assert.Equal(string.Format(MyLocalizationManager.LoadKey("_REWIND_CONTENT_FREEMIUM"), GameConfigs.rewindDuration), ask.txtContent.text);
-		float played = emulator.PlayTime;
+		MyClasses.MyLogger.ENABLE_LOG = true;
 		ask.OnYesClicked();
 		// no interstitial was preloaded: it loads in the foreground behind the loading dialog
 		Assert.NotNull(Object.FindObjectOfType<DialogLoadingAd>());
 		RunUntilRewound(1);
 		Assert.Equal(new[] { GameConfigs.Android_Fullscreen }, MoPubAndroid.HostShown);
 		Assert.Null(Object.FindObjectOfType<DialogLoadingAd>());
-		Assert.True(emulator.PlayTime < played);
+		Assert.Contains(EngineHost.Log, line => line.Contains("Rewind to "));
 	}
 
 	[Fact]

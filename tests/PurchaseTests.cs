@@ -71,7 +71,7 @@ public class PurchaseTests : GameTest
 
 	void BuyAndConfirm()
 	{
-		OpenIAB.HostSetProduct(Sku, "$1.99", "USD", "1.99");
+		OpenIAB.HostSetProduct(Sku, "$1.99", "USD");
 		OpenMenu();
 		BuyThisGame(true);
 		Assert.True(RunUntil(() => TopTitle == Key("_DIALOG_TITLE_PURCHASE_NO_ADS_SUCCESS"), 5));
@@ -201,7 +201,7 @@ public class PurchaseTests : GameTest
 	[Fact]
 	public void PremiumOfferShowsTheStorePrice()
 	{
-		OpenIAB.HostSetProduct(Sku, "$0.99", "USD", "0.99");
+		OpenIAB.HostSetProduct(Sku, "$0.99", "USD");
 		OpenMenu(false);
 		Text buy = ((DialogDorbetorForever)Top).mBuyFor.text;
 		Assert.True(RunUntil(() => buy.text == "Buy for $0.99", 2));
@@ -230,7 +230,7 @@ public class PurchaseTests : GameTest
 	[Fact]
 	public void PaidPremiumOfferClosesItself()
 	{
-		OpenIAB.HostSetProduct(Sku, "$1.99", "USD", "1.99");
+		OpenIAB.HostSetProduct(Sku, "$1.99", "USD");
 		OpenMenu(false);
 		OpenIAB.HostGrantNextPurchase();
 		ClickOnTop("Buy");

@@ -34,24 +34,16 @@ public class TokenResult
 public class IOSRestorePurchaseItemData
 {
 	public string paymentId;
-	public string sku;
-	public string type;
-	public int role;
 }
 
 /// <summary>
-/// A purchase that the server holds for the player. platform is "google" or "apple", type is
-/// "product" or "subscription".
+/// A purchase that the server holds for the player.
 /// </summary>
 [Serializable]
 public class PaymentItemDTO
 {
 	public string paymentId;
 	public string sku;
-	public string platform;
-	public string type;
-	public int role;
-	public bool active;
 }
 
 /// <summary>
@@ -61,9 +53,6 @@ public class PaymentItemDTO
 public class CloudGameDataResult
 {
 	public string _id;
-	public string gameInfoId;
-	public string playerId;
-	public long createdAt;
 }
 
 [Serializable]
@@ -79,11 +68,8 @@ public class CloudGameDataCollection
 public class CloudCellDataResult
 {
 	public string _id;
-	public string gameDataId;
 	public int hoursNumber;
 	public string platformOs;
-	public long updatedAt;
-	public int size;
 	public string fileUrl;
 }
 
@@ -97,9 +83,6 @@ public class CloudCellCollection
 public class CloudCellUploadResult
 {
 	public string _id;
-	public string gameCellId;
-	public int size;
-	public string fileUrl;
 }
 
 [Serializable]
@@ -108,16 +91,12 @@ public class CloudControllerConfigResult
 	public string _id;
 	public string gameDataId;
 	public int size;
-	public long updatedAt;
-	public string fileUrl;
 }
 
 [Serializable]
 public class CloudControllerConfigUploadResult
 {
 	public string _id;
-	public int size;
-	public string fileUrl;
 }
 
 /// <summary>
@@ -131,17 +110,13 @@ public class GameCellDTO
 	public string status;
 	public string lang;
 	public bool cheat;
-	public int category;
-	public int platform;
 	public string checksum;
 	public int hoursNumber;
 	public long updateDate;
-	public int size;
-	public string fileUrl;
 }
 
 /// <summary>
-/// One entry of the cloud save list: the cell and where to download its data.
+/// One entry of the cloud save list.
 /// </summary>
 [Serializable]
 public class GameCellDownloadDTO : GameCellDTO
@@ -160,21 +135,16 @@ public class GameCellDownloadDTOCollection
 [Serializable]
 public class PremiumPrice
 {
-	public string itemSku;
-	public int platform;
 	public string price;
-	public string currencyCode;
 }
 
 /// <summary>
-/// The answer to the version check: whether a newer version exists, whether it must be
-/// installed, the newest version number and where to get it.
+/// The answer to the version check: whether a newer version exists and whether it must be
+/// installed.
 /// </summary>
 [Serializable]
 public class ForceUpdateResponse
 {
 	public bool isNewVersion;
 	public bool forceUpdate;
-	public int latestVersion;
-	public string storeUrl;
 }

@@ -1,10 +1,9 @@
-// Stand-in for InControl: the attached devices and the active one (the device last used), each
-// device's controls and which of them went down this frame, set by the host or read from the keys
+// Stand-in for InControl: the active device (the device last used), each
+// device's controls and which of them went down this frame, read from the keys
 // and joystick buttons of UnityEngine.Input as InControl's keyboard and gamepad profiles map them;
 // and InControlInputModule, which moves the UI selection with the d-pad and submits with Action1.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -27,28 +26,22 @@ namespace InControl
 
 	public class InputControl
 	{
-		public static readonly InputControl Null = new InputControl(InputControlType.None, "None", null);
+		public static readonly InputControl Null = new InputControl("None", null);
 
 		private readonly InputDevice device;
 		private int pressFrame = -10;
 
-		public InputControlType Target { get; private set; }
 		public string Handle { get; private set; }
 
-		public InputControl(InputControlType target, string handle, InputDevice device)
+		public InputControl(string handle, InputDevice device)
 		{
-			Target = target;
 			Handle = handle;
 			this.device = device;
 		}
 
-		/// <summary>True during the frame the host pressed it for.</summary>
+		/// <summary>True during the frame its key or button went down.</summary>
 		public bool IsPressed { get { return device != null && Time.frameCount == pressFrame; } }
 		public bool WasPressed { get { return IsPressed; } }
-		public bool WasReleased { get { return device != null && Time.frameCount == pressFrame + 1; } }
-		public float Value { get { return IsPressed ? 1f : 0f; } }
-
-		public static implicit operator bool(InputControl control) { return control != null && control.IsPressed; }
 
 		internal void HostPress(int frame) { pressFrame = frame; }
 	}
@@ -58,7 +51,6 @@ namespace InControl
 		public static readonly InputDevice Null = new InputDevice("None", true);
 
 		private readonly Dictionary<InputControlType, InputControl> controls = new Dictionary<InputControlType, InputControl>();
-		private readonly List<InputControl> controlList = new List<InputControl>();
 
 		public string Name { get; private set; }
 
@@ -70,13 +62,10 @@ namespace InControl
 			foreach (InputControlType t in Enum.GetValues(typeof(InputControlType)))
 			{
 				if (t == InputControlType.None) continue;
-				InputControl c = new InputControl(t, t.ToString(), isNull ? null : this);
+				InputControl c = new InputControl(t.ToString(), isNull ? null : this);
 				controls[t] = c;
-				controlList.Add(c);
 			}
 		}
-
-		public ReadOnlyCollection<InputControl> Controls { get { return controlList.AsReadOnly(); } }
 
 		/// <summary>Never null: InputControl.Null for None.</summary>
 		public InputControl GetControl(InputControlType type)
@@ -85,54 +74,17 @@ namespace InControl
 			return controls.TryGetValue(type, out c) ? c : InputControl.Null;
 		}
 
-		private static bool IsButton(InputControlType t)
-		{
-			string n = t.ToString();
-			if (n.EndsWith("StickButton")) return true;
-			return !n.Contains("Stick") && !n.StartsWith("DPad");
-		}
-
-		/// <summary>The first button control down this frame, else InputControl.Null.</summary>
-		public InputControl AnyButton
-		{
-			get
-			{
-				foreach (InputControl c in controlList) if (IsButton(c.Target) && c.IsPressed) return c;
-				return InputControl.Null;
-			}
-		}
-
-		public bool AnyButtonWasPressed { get { return AnyButton.WasPressed; } }
-		public bool AnyButtonIsPressed { get { return AnyButton.IsPressed; } }
-
 		public InputControl Action1 { get { return GetControl(InputControlType.Action1); } }
-		public InputControl Action2 { get { return GetControl(InputControlType.Action2); } }
-		public InputControl Action3 { get { return GetControl(InputControlType.Action3); } }
-		public InputControl Action4 { get { return GetControl(InputControlType.Action4); } }
-		public InputControl LeftBumper { get { return GetControl(InputControlType.LeftBumper); } }
-		public InputControl RightBumper { get { return GetControl(InputControlType.RightBumper); } }
-		public InputControl Command { get { return GetControl(InputControlType.Command); } }
 		public InputControl DPadUp { get { return GetControl(InputControlType.DPadUp); } }
 		public InputControl DPadDown { get { return GetControl(InputControlType.DPadDown); } }
 		public InputControl DPadLeft { get { return GetControl(InputControlType.DPadLeft); } }
 		public InputControl DPadRight { get { return GetControl(InputControlType.DPadRight); } }
-
-		/// <summary>Host: the control is down during the next frame (WasPressed and IsPressed that frame
-		/// only); the device becomes the active one, as InControl makes the last used device active.</summary>
-		public void HostPress(InputControlType type)
-		{
-			if (this == Null) return;
-			InputControl c = GetControl(type);
-			if (c != InputControl.Null) c.HostPress(Time.frameCount + 1);
-			InputManager.HostSetActiveDevice(this);
-		}
 
 		public override string ToString() { return Name; }
 	}
 
 	public static class InputManager
 	{
-		private static readonly List<InputDevice> devices = new List<InputDevice>();
 		private static InputDevice activeDevice;
 
 		// The keyboard profile's keys; JoystickButton0.. map to the gamepad's controls in this order.
@@ -152,13 +104,8 @@ namespace InControl
 		private static InputDevice keyboard, gamepad, touch;
 		private static int readFrame = -1;
 
-		public static event Action<InputDevice> OnActiveDeviceChanged;
-		public static event Action<InputDevice> OnDeviceAttached;
-
 		/// <summary>Never null: InputDevice.Null (named "None") when no device is active.</summary>
 		public static InputDevice ActiveDevice { get { ReadInput(); return activeDevice ?? InputDevice.Null; } }
-
-		public static ReadOnlyCollection<InputDevice> Devices { get { ReadInput(); return devices.AsReadOnly(); } }
 
 		/// <summary>Once a frame: a key or joystick button that went down presses its control on the
 		/// keyboard ("Keyboard/Mouse") or the gamepad ("Gamepad") for this frame, and a tap (a touch
@@ -178,44 +125,21 @@ namespace InControl
 			for (int i = 0; i < joystickButtons.Length; i++)
 				if (Input.GetKeyDown(KeyCode.JoystickButton0 + i)) Press(gamepad, joystickButtons[i]);
 			if (Input.GetMouseButtonDown(0) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began))
-				HostSetActiveDevice(touch);
+				activeDevice = touch;
 		}
 
 		private static void Press(InputDevice device, InputControlType type)
 		{
 			device.GetControl(type).HostPress(Time.frameCount);
-			HostSetActiveDevice(device);
-		}
-
-		// ---- host ----
-
-		/// <summary>Host: attaches the device (once).</summary>
-		public static void HostAttach(InputDevice device)
-		{
-			if (device == null || device == InputDevice.Null || devices.Contains(device)) return;
-			devices.Add(device);
-			if (OnDeviceAttached != null) OnDeviceAttached(device);
-		}
-
-		/// <summary>Host: attaches the device if needed and makes it the active one.</summary>
-		public static void HostSetActiveDevice(InputDevice device)
-		{
-			HostAttach(device);
-			if (device == InputDevice.Null) device = null;
-			if (device == activeDevice) return;
 			activeDevice = device;
-			if (OnActiveDeviceChanged != null) OnActiveDeviceChanged(ActiveDevice);
 		}
 
-		/// <summary>Host: no devices, no active device, no listeners.</summary>
+		/// <summary>Host: no active device.</summary>
 		public static void HostReset()
 		{
-			devices.Clear();
 			activeDevice = null;
 			keyboard = gamepad = touch = null;
 			readFrame = -1;
-			OnActiveDeviceChanged = null;
-			OnDeviceAttached = null;
 		}
 	}
 

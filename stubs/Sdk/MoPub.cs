@@ -23,16 +23,12 @@ public class MoPubAndroid
 	public static event Action<string> OnInterstitialClickedEvent;
 	public static event Action<string> OnRewardedVideoLoadedEvent;
 	public static event Action<string, string> OnRewardedVideoFailedEvent;
-	public static event Action<string, string> OnRewardedVideoFailedToPlayEvent;
-	public static event Action<string> OnRewardedVideoShownEvent;
-	public static event Action<string, string, float> OnRewardedVideoReceivedRewardEvent;
-	public static event Action<string> OnRewardedVideoClosedEvent;
 	public static event Action<string, float> OnAdLoadedEvent;
 	public static event Action<string, string> OnAdFailedEvent;
 
 	// ---- host ----
 	public static bool HostFailLoads;
-	/// <summary>Host: the ad unit ids shown (interstitials and rewarded videos), in order.</summary>
+	/// <summary>Host: the ad unit ids of the interstitials shown, in order.</summary>
 	public static readonly List<string> HostShown = new List<string>();
 
 	public static bool HostBannerVisible(string adUnitId)
@@ -47,13 +43,12 @@ public class MoPubAndroid
 		interstitials.Clear(); rewarded.Clear(); banners.Clear(); generation++;
 		OnSdkInitializedEvent = null; OnInterstitialLoadedEvent = null; OnInterstitialFailedEvent = null;
 		OnInterstitialShownEvent = null; OnInterstitialDismissedEvent = null; OnInterstitialClickedEvent = null;
-		OnRewardedVideoLoadedEvent = null; OnRewardedVideoFailedEvent = null; OnRewardedVideoFailedToPlayEvent = null;
-		OnRewardedVideoShownEvent = null; OnRewardedVideoReceivedRewardEvent = null; OnRewardedVideoClosedEvent = null;
+		OnRewardedVideoLoadedEvent = null; OnRewardedVideoFailedEvent = null;
 		OnAdLoadedEvent = null; OnAdFailedEvent = null;
 	}
 
 	private enum AdState { Loading, Ready, Showing }
-	private class Banner { public bool Loaded; public bool Visible; public AdPosition Position; }
+	private class Banner { public bool Loaded; public bool Visible; }
 
 	private static readonly Dictionary<string, AdState> interstitials = new Dictionary<string, AdState>();
 	private static readonly Dictionary<string, AdState> rewarded = new Dictionary<string, AdState>();
@@ -74,6 +69,34 @@ public class MoPubAndroid
 		return null;
 	}
 
+	/// <summary>Loads an interstitial or a rewarded video on a later frame, unless one is showing.</summary>
+	private static void Request(Dictionary<string, AdState> ads, string adUnitId, Action loaded, Action<string> failed)
+	{
+		AdState s;
+		if (ads.TryGetValue(adUnitId, out s) && s == AdState.Showing) return;
+		ads[adUnitId] = AdState.Loading;
+		Later(() =>
+		{
+			AdState now;
+			if (!ads.TryGetValue(adUnitId, out now) || now != AdState.Loading) return;
+			string error = LoadError();
+			if (error != null)
+			{
+				ads.Remove(adUnitId);
+				failed(error);
+				return;
+			}
+			ads[adUnitId] = AdState.Ready;
+			loaded();
+		});
+	}
+
+	private static bool IsReady(Dictionary<string, AdState> ads, string adUnitId)
+	{
+		AdState s;
+		return ads.TryGetValue(adUnitId, out s) && s == AdState.Ready;
+	}
+
 	// ---- SDK ----
 	public static void InitializeSdk(string anyAdUnitId)
 	{
@@ -89,29 +112,14 @@ public class MoPubAndroid
 	public static void RequestInterstitialAd(string adUnitId)
 	{
 		Debug.Log("MoPub: RequestInterstitialAd " + adUnitId);
-		AdState s;
-		if (interstitials.TryGetValue(adUnitId, out s) && s == AdState.Showing) return;
-		interstitials[adUnitId] = AdState.Loading;
-		Later(() =>
-		{
-			AdState now;
-			if (!interstitials.TryGetValue(adUnitId, out now) || now != AdState.Loading) return;
-			string error = LoadError();
-			if (error != null)
-			{
-				interstitials.Remove(adUnitId);
-				if (OnInterstitialFailedEvent != null) OnInterstitialFailedEvent(adUnitId, error);
-				return;
-			}
-			interstitials[adUnitId] = AdState.Ready;
-			if (OnInterstitialLoadedEvent != null) OnInterstitialLoadedEvent(adUnitId);
-		});
+		Request(interstitials, adUnitId,
+			() => { if (OnInterstitialLoadedEvent != null) OnInterstitialLoadedEvent(adUnitId); },
+			error => { if (OnInterstitialFailedEvent != null) OnInterstitialFailedEvent(adUnitId, error); });
 	}
 
 	public static bool IsInterstitialReady(string adUnitId)
 	{
-		AdState s;
-		return interstitials.TryGetValue(adUnitId, out s) && s == AdState.Ready;
+		return IsReady(interstitials, adUnitId);
 	}
 
 	public static void ShowInterstitialAd(string adUnitId)
@@ -133,59 +141,18 @@ public class MoPubAndroid
 		});
 	}
 
-	public static void DestroyInterstitialAd(string adUnitId)
-	{
-		AdState s;
-		if (interstitials.TryGetValue(adUnitId, out s) && s != AdState.Showing) interstitials.Remove(adUnitId);
-	}
-
 	// ---- rewarded videos ----
 	public static void RequestRewardedVideo(string adUnitId)
 	{
 		Debug.Log("MoPub: RequestRewardedVideo " + adUnitId);
-		AdState s;
-		if (rewarded.TryGetValue(adUnitId, out s) && s == AdState.Showing) return;
-		rewarded[adUnitId] = AdState.Loading;
-		Later(() =>
-		{
-			AdState now;
-			if (!rewarded.TryGetValue(adUnitId, out now) || now != AdState.Loading) return;
-			string error = LoadError();
-			if (error != null)
-			{
-				rewarded.Remove(adUnitId);
-				if (OnRewardedVideoFailedEvent != null) OnRewardedVideoFailedEvent(adUnitId, error);
-				return;
-			}
-			rewarded[adUnitId] = AdState.Ready;
-			if (OnRewardedVideoLoadedEvent != null) OnRewardedVideoLoadedEvent(adUnitId);
-		});
+		Request(rewarded, adUnitId,
+			() => { if (OnRewardedVideoLoadedEvent != null) OnRewardedVideoLoadedEvent(adUnitId); },
+			error => { if (OnRewardedVideoFailedEvent != null) OnRewardedVideoFailedEvent(adUnitId, error); });
 	}
 
 	public static bool HasRewardedVideo(string adUnitId)
 	{
-		AdState s;
-		return rewarded.TryGetValue(adUnitId, out s) && s == AdState.Ready;
-	}
-
-	public static void ShowRewardedVideo(string adUnitId)
-	{
-		if (!HasRewardedVideo(adUnitId))
-		{
-			Debug.Log("MoPub: ShowRewardedVideo " + adUnitId + ": not ready");
-			if (OnRewardedVideoFailedToPlayEvent != null) OnRewardedVideoFailedToPlayEvent(adUnitId, "Rewarded video not ready");
-			return;
-		}
-		Debug.Log("MoPub: ShowRewardedVideo " + adUnitId);
-		rewarded[adUnitId] = AdState.Showing;
-		HostShown.Add(adUnitId);
-		if (OnRewardedVideoShownEvent != null) OnRewardedVideoShownEvent(adUnitId);
-		Later(() =>
-		{
-			rewarded.Remove(adUnitId);
-			if (OnRewardedVideoReceivedRewardEvent != null) OnRewardedVideoReceivedRewardEvent(adUnitId, "reward", 1f);
-			if (OnRewardedVideoClosedEvent != null) OnRewardedVideoClosedEvent(adUnitId);
-		});
+		return IsReady(rewarded, adUnitId);
 	}
 
 	// ---- banners ----
@@ -194,7 +161,7 @@ public class MoPubAndroid
 	{
 		AdPosition at = (AdPosition)Convert.ToInt32(position);
 		Debug.Log("MoPub: CreateBanner " + adUnitId + " at " + at);
-		Banner b = new Banner { Position = at, Visible = true };
+		Banner b = new Banner { Visible = true };
 		banners[adUnitId] = b;
 		Later(() =>
 		{

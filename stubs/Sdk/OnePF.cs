@@ -9,8 +9,6 @@ using UniRx;
 
 namespace OnePF
 {
-	public enum OptionsVerifyMode { VERIFY_EVERYTHING = 0, VERIFY_SKIP = 1, VERIFY_ONLY_KNOWN = 2 }
-
 	public class Options
 	{
 		public bool checkInventory = true;
@@ -29,13 +27,8 @@ namespace OnePF
 		public string OrderId { get; internal set; }
 		public string PackageName { get; internal set; }
 		public string Sku { get; internal set; }
-		public long PurchaseTime { get; internal set; }
-		public int PurchaseState { get; internal set; }
-		public string DeveloperPayload { get; internal set; }
 		public string Token { get; internal set; }
 		public string OriginalJson { get; internal set; }
-		public string Signature { get; internal set; }
-		public string AppstoreName { get; internal set; }
 
 		public override string ToString()
 		{
@@ -47,13 +40,8 @@ namespace OnePF
 	{
 		public string ItemType { get; internal set; }
 		public string Sku { get; internal set; }
-		public string Type { get; internal set; }
 		public string Price { get; internal set; }
-		public string Title { get; internal set; }
-		public string Description { get; internal set; }
-		public string Json { get; internal set; }
 		public string CurrencyCode { get; internal set; }
-		public string PriceValue { get; internal set; }
 
 		public override string ToString()
 		{
@@ -87,15 +75,11 @@ namespace OnePF
 		public static event Action<int, string> purchaseFailedEvent;
 		public static event Action<Purchase> consumePurchaseSucceededEvent;
 		public static event Action<string> consumePurchaseFailedEvent;
-		public static event Action<string> transactionRestoredEvent;
-		public static event Action restoreSucceededEvent;
-		public static event Action<string> restoreFailedEvent;
 
 		internal static void ClearListeners()
 		{
 			billingSupportedEvent = null; billingNotSupportedEvent = null; queryInventorySucceededEvent = null; queryInventoryFailedEvent = null;
 			purchaseSucceededEvent = null; purchaseFailedEvent = null; consumePurchaseSucceededEvent = null; consumePurchaseFailedEvent = null;
-			transactionRestoredEvent = null; restoreSucceededEvent = null; restoreFailedEvent = null;
 		}
 
 		internal static void BillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
@@ -106,9 +90,6 @@ namespace OnePF
 		internal static void PurchaseFailed(int c, string e) { if (purchaseFailedEvent != null) purchaseFailedEvent(c, e); }
 		internal static void ConsumeSucceeded(Purchase p) { if (consumePurchaseSucceededEvent != null) consumePurchaseSucceededEvent(p); }
 		internal static void ConsumeFailed(string e) { if (consumePurchaseFailedEvent != null) consumePurchaseFailedEvent(e); }
-		internal static void TransactionRestored(string s) { if (transactionRestoredEvent != null) transactionRestoredEvent(s); }
-		internal static void RestoreSucceeded() { if (restoreSucceededEvent != null) restoreSucceededEvent(); }
-		internal static void RestoreFailed(string e) { if (restoreFailedEvent != null) restoreFailedEvent(e); }
 	}
 
 	public static class OpenIAB
@@ -121,39 +102,38 @@ namespace OnePF
 		private const string ITEM_TYPE_SUBS = "subs";
 
 		private static bool initialized;
-		private static bool debugLogging;
 		private static int orderCount;
 		private static int grantNext;
 		private static readonly Dictionary<string, Purchase> owned = new Dictionary<string, Purchase>();
 		private static readonly Dictionary<string, SkuDetails> products = new Dictionary<string, SkuDetails>();
 		private static readonly Dictionary<string, string> skuMap = new Dictionary<string, string>();
+		private static readonly HashSet<string> issuedTokens = new HashSet<string>();
 
 		public static bool HostBillingUnavailable;
 		public static readonly List<string> HostRequests = new List<string>();
 
 		public static void HostGrantNextPurchase() { grantNext++; }
 
-		public static void HostOwn(string sku) { owned[sku] = NewPurchase(sku, ITEM_TYPE_INAPP, ""); }
+		public static Purchase HostOwn(string sku) { return owned[sku] = NewPurchase(sku, ITEM_TYPE_INAPP, ""); }
 
-		public static void HostSetProduct(string sku, string price, string currencyCode, string priceValue)
+		// The stub server records a payment only for a token issued here for a granted purchase.
+		internal static bool HostIssued(string token) { lock (issuedTokens) return token != null && issuedTokens.Contains(token); }
+
+		public static void HostSetProduct(string sku, string price, string currencyCode)
 		{
 			products[sku] = new SkuDetails
 			{
-				ItemType = ITEM_TYPE_INAPP, Type = ITEM_TYPE_INAPP, Sku = sku, Price = price, CurrencyCode = currencyCode, PriceValue = priceValue,
-				Title = sku, Description = sku,
-				Json = MiniJSON.Json.Serialize(new Dictionary<string, object> { { "productId", sku }, { "type", ITEM_TYPE_INAPP }, { "price", price }, { "price_currency_code", currencyCode } }),
+				ItemType = ITEM_TYPE_INAPP, Sku = sku, Price = price, CurrencyCode = currencyCode,
 			};
 		}
 
 		public static void HostReset()
 		{
-			initialized = false; debugLogging = false; orderCount = 0; grantNext = 0; HostBillingUnavailable = false;
+			initialized = false; orderCount = 0; grantNext = 0; HostBillingUnavailable = false;
 			owned.Clear(); products.Clear(); skuMap.Clear(); HostRequests.Clear();
+			lock (issuedTokens) issuedTokens.Clear();
 			OpenIABEventManager.ClearListeners();
 		}
-
-		public static void enableDebugLogging(bool enabled) { debugLogging = enabled; }
-		public static void enableDebugLogging(bool enabled, string tag) { debugLogging = enabled; }
 
 		public static void mapSku(string sku, string storeName, string storeSku)
 		{
@@ -162,7 +142,6 @@ namespace OnePF
 
 		public static void init(Options options)
 		{
-			Log("init");
 			MainThreadDispatcher.Post(() =>
 			{
 				if (HostBillingUnavailable)
@@ -180,7 +159,6 @@ namespace OnePF
 
 		public static void queryInventory(string[] skus)
 		{
-			Log("queryInventory");
 			MainThreadDispatcher.Post(() =>
 			{
 				if (!initialized) { OpenIABEventManager.QueryInventoryFailed("Billing service unavailable on device"); return; }
@@ -193,7 +171,6 @@ namespace OnePF
 
 		private static void DoPurchase(string sku, string itemType, string payload)
 		{
-			Log("purchase " + sku);
 			HostRequests.Add("purchase " + sku);
 			MainThreadDispatcher.Post(() =>
 			{
@@ -210,7 +187,6 @@ namespace OnePF
 		public static void consumeProduct(Purchase purchase)
 		{
 			string sku = purchase != null ? purchase.Sku : null;
-			Log("consume " + sku);
 			HostRequests.Add("consume " + sku);
 			MainThreadDispatcher.Post(() =>
 			{
@@ -221,24 +197,13 @@ namespace OnePF
 			});
 		}
 
-		public static void restoreTransactions()
-		{
-			Log("restoreTransactions");
-			MainThreadDispatcher.Post(() =>
-			{
-				if (!initialized) { OpenIABEventManager.RestoreFailed("Billing service unavailable on device"); return; }
-				foreach (string sku in new List<string>(owned.Keys)) OpenIABEventManager.TransactionRestored(sku);
-				OpenIABEventManager.RestoreSucceeded();
-			});
-		}
-
-
 		private static Purchase NewPurchase(string sku, string itemType, string payload)
 		{
 			orderCount++;
 			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			string orderId = "GPA.0000-0000-0000-" + orderCount.ToString("D5");
 			string token = Guid.NewGuid().ToString("N");
+			lock (issuedTokens) issuedTokens.Add(token);
 			string json = MiniJSON.Json.Serialize(new Dictionary<string, object>
 			{
 				{ "orderId", orderId }, { "packageName", Application.identifier }, { "productId", sku },
@@ -246,15 +211,8 @@ namespace OnePF
 			});
 			return new Purchase
 			{
-				ItemType = itemType, OrderId = orderId, PackageName = Application.identifier, Sku = sku, PurchaseTime = now,
-				PurchaseState = 0, DeveloperPayload = payload ?? "", Token = token, OriginalJson = json, Signature = "",
-				AppstoreName = OpenIAB_Android.STORE_GOOGLE,
+				ItemType = itemType, OrderId = orderId, PackageName = Application.identifier, Sku = sku, Token = token, OriginalJson = json,
 			};
-		}
-
-		private static void Log(string s)
-		{
-			if (debugLogging) Debug.Log("OpenIAB: " + s);
 		}
 	}
 }

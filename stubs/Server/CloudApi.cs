@@ -15,7 +15,6 @@ namespace StubServer
 	{
 		public string Sku;
 		public int Role;
-		public bool Active = true;
 		public string Price;
 		public ShopItem(string sku, int role, string price) { Sku = sku; Role = role; Price = price; }
 	}
@@ -25,7 +24,6 @@ namespace StubServer
 		public static List<ShopItem> Items;
 		public static int DefaultItemRole;
 		public static string DefaultPremiumPrice;
-		public static string PriceCurrency;
 
 		const string ExpireFormat = "dd/MM/yyyy HH:mm:ss";
 		const string StorageBase = "https://cloudsave-prod.storage.example";
@@ -35,7 +33,6 @@ namespace StubServer
 			Items = new List<ShopItem> { new ShopItem("beyondoasis_removeads", 1, "$1.99") };
 			DefaultItemRole = 1;
 			DefaultPremiumPrice = "$4.99";
-			PriceCurrency = "USD";
 		}
 
 		static HttpReply Ok(JsonNode data, int status = 200)
@@ -180,7 +177,7 @@ namespace StubServer
 				string platform = m.Groups[1].Value.ToLowerInvariant(), type = m.Groups[2].Value.ToLowerInvariant();
 				string sku = platform == "google" ? r.F("sku") : (r.F("productId") ?? r.F("receiptData"));
 				string purchaseToken = platform == "google" ? r.F("purchaseToken") : r.F("receiptData");
-				if (string.IsNullOrEmpty(sku) || string.IsNullOrEmpty(purchaseToken)) return Fail(400, 400, "Invalid purchase");
+				if (string.IsNullOrEmpty(sku) || !OnePF.OpenIAB.HostIssued(purchaseToken)) return Fail(400, 400, "Invalid purchase");
 
 				Payment pay = payments.Find(x => x.Platform == platform && x.PurchaseToken == purchaseToken);
 				if (pay != null)
@@ -190,8 +187,7 @@ namespace StubServer
 				}
 				pay = new Payment
 				{
-					Id = NewId(), PlayerId = p.Id, Platform = platform, Type = type, Sku = sku, PurchaseToken = purchaseToken,
-					OrderId = r.F("orderId"), PackageName = r.F("packageName"), CurrencyCode = r.F("currencyCode"), Role = RoleOf(sku),
+					Id = NewId(), PlayerId = p.Id, Platform = platform, Type = type, Sku = sku, PurchaseToken = purchaseToken, Role = RoleOf(sku),
 				};
 				payments.Add(pay);
 				return Ok(JsonValue.Create(pay.Id));
@@ -205,7 +201,7 @@ namespace StubServer
 				var list = new JsonArray();
 				foreach (Payment pay in payments.FindAll(x => x.PlayerId == p.Id && x.Platform == "apple"))
 				{
-					list.Add(new JsonObject { ["paymentId"] = pay.Id, ["sku"] = pay.Sku, ["type"] = pay.Type, ["role"] = pay.Role });
+					list.Add(new JsonObject { ["paymentId"] = pay.Id });
 				}
 				return Ok(list);
 			});
@@ -219,18 +215,11 @@ namespace StubServer
 				var list = new JsonArray();
 				foreach (ShopItem item in Items)
 				{
-					if (!item.Active) continue;
 					Payment owned = p == null ? null : payments.Find(x => x.PlayerId == p.Id && x.Clamped && string.Equals(x.Sku, item.Sku, StringComparison.OrdinalIgnoreCase));
 					list.Add(new JsonObject
 					{
 						["paymentId"] = owned != null ? owned.Id : string.Empty,
 						["sku"] = item.Sku,
-						["platform"] = "google",
-						["type"] = "product",
-						["role"] = item.Role,
-						["active"] = true,
-						["owned"] = owned != null,
-						["price"] = item.Price,
 					});
 				}
 				return Ok(list);
@@ -245,7 +234,7 @@ namespace StubServer
 				ShopItem item = Items.Find(i => string.Equals(i.Sku, sku, StringComparison.OrdinalIgnoreCase));
 				string price = item != null && item.Price != null ? item.Price : DefaultPremiumPrice;
 				if (price == null) return Fail(404, 404, "Item not found");
-				return Ok(new JsonObject { ["itemSku"] = sku, ["platform"] = Int(r.F("platform")), ["price"] = price, ["currencyCode"] = PriceCurrency });
+				return Ok(new JsonObject { ["price"] = price });
 			}
 		}
 
@@ -259,11 +248,7 @@ namespace StubServer
 
 				Payment pay = payments.Find(x => x.Id == id) ?? payments.Find(x => x.Platform == platform && x.PurchaseToken == id);
 				if (pay == null) pay = payments.Find(x => x.PlayerId == p.Id && string.Equals(x.Sku, id, StringComparison.OrdinalIgnoreCase));
-				if (pay == null)
-				{
-					pay = new Payment { Id = NewId(), PlayerId = p.Id, Platform = platform, Type = "product", Sku = id, Role = RoleOf(id) };
-					payments.Add(pay);
-				}
+				if (pay == null) return Fail(404, 404, "Payment not found");
 				if (pay.PlayerId != p.Id) return Fail(409, 120, "Payment already used");
 				pay.Clamped = true;
 				p.Role = Math.Max(p.Role, pay.Role);
@@ -352,8 +337,6 @@ namespace StubServer
 			{
 				["isNewVersion"] = newer,
 				["forceUpdate"] = newer && ForceUpdateRequired,
-				["latestVersion"] = LatestVersion,
-				["storeUrl"] = StoreUrl,
 			});
 		}
 
@@ -368,15 +351,15 @@ namespace StubServer
 
 		static JsonObject GameDataJson(GameData g)
 		{
-			return new JsonObject { ["_id"] = g.Id, ["gameInfoId"] = g.GameInfoId, ["playerId"] = g.PlayerId, ["createdAt"] = g.CreatedAt };
+			return new JsonObject { ["_id"] = g.Id };
 		}
 
 		static JsonObject CellJson(Cell c)
 		{
 			return new JsonObject
 			{
-				["_id"] = c.Id, ["gameDataId"] = c.GameDataId, ["hoursNumber"] = c.HoursNumber, ["platformOs"] = c.PlatformOs ?? string.Empty,
-				["updatedAt"] = c.UpdatedAt, ["size"] = c.File != null ? c.File.Length : 0, ["fileUrl"] = StorageBase + "/cells/" + c.Id,
+				["_id"] = c.Id, ["hoursNumber"] = c.HoursNumber, ["platformOs"] = c.PlatformOs ?? string.Empty,
+				["fileUrl"] = StorageBase + "/cells/" + c.Id,
 			};
 		}
 
@@ -398,7 +381,7 @@ namespace StubServer
 				GameData g = gameDatas.Find(x => x.PlayerId == p.Id && x.GameInfoId == info);
 				if (g == null)
 				{
-					g = new GameData { Id = NewId(), PlayerId = p.Id, GameInfoId = info, CreatedAt = Ms(Now) };
+					g = new GameData { Id = NewId(), PlayerId = p.Id, GameInfoId = info };
 					gameDatas.Add(g);
 				}
 				return Ok(GameDataJson(g));
@@ -422,7 +405,7 @@ namespace StubServer
 			{
 				GameData g = OwnGameData(p, r.F("gameDataId"));
 				if (g == null) return Fail(404, 404, "Game data not found");
-				var c = new Cell { Id = NewId(), PlayerId = p.Id, GameKey = r.Header("X-Game"), GameDataId = g.Id, Status = "CREATED", UpdatedAt = Ms(Now) };
+				var c = new Cell { Id = NewId(), PlayerId = p.Id, GameKey = r.Header("X-Game"), GameDataId = g.Id, Status = "CREATED" };
 				cells.Add(c);
 				return Ok(CellJson(c));
 			});
@@ -440,9 +423,8 @@ namespace StubServer
 				c.FileName = f.FileName;
 				c.HoursNumber = Int(r.F("hoursNumber"));
 				c.PlatformOs = r.F("platformOs");
-				c.UpdatedAt = Ms(Now);
 				c.Status = "UPLOADED";
-				return Ok(new JsonObject { ["_id"] = c.Id, ["gameCellId"] = c.Id, ["size"] = c.File.Length, ["fileUrl"] = StorageBase + "/cells/" + c.Id });
+				return Ok(new JsonObject { ["_id"] = c.Id });
 			});
 		}
 
@@ -484,8 +466,7 @@ namespace StubServer
 		{
 			return new JsonObject
 			{
-				["_id"] = c.Id, ["gameDataId"] = c.GameDataId, ["size"] = c.File != null ? c.File.Length : 0, ["updatedAt"] = c.UpdatedAt,
-				["fileUrl"] = StorageBase + "/controllerconfigs/" + c.Id,
+				["_id"] = c.Id, ["gameDataId"] = c.GameDataId, ["size"] = c.File != null ? c.File.Length : 0,
 			};
 		}
 
@@ -495,7 +476,7 @@ namespace StubServer
 			{
 				GameData g = OwnGameData(p, r.F("gameDataId"));
 				if (g == null) return Fail(404, 404, "Game data not found");
-				var c = new ControllerConfigFile { Id = NewId(), PlayerId = p.Id, GameDataId = g.Id, UpdatedAt = Ms(Now) };
+				var c = new ControllerConfigFile { Id = NewId(), PlayerId = p.Id, GameDataId = g.Id };
 				controllerConfigs.Add(c);
 				return Ok(ControllerConfigJson(c));
 			});
@@ -518,8 +499,7 @@ namespace StubServer
 					controllerConfigs.Add(c);
 				}
 				c.File = f.Data;
-				c.UpdatedAt = Ms(Now);
-				return Ok(new JsonObject { ["_id"] = c.Id, ["size"] = c.File.Length, ["fileUrl"] = StorageBase + "/controllerconfigs/" + c.Id });
+				return Ok(new JsonObject { ["_id"] = c.Id });
 			});
 		}
 
@@ -533,40 +513,26 @@ namespace StubServer
 			});
 		}
 
-		static HttpReply DownloadControllerConfigFile(HttpRequest r, Match m)
-		{
-			lock (sync)
-			{
-				ControllerConfigFile c = controllerConfigs.Find(x => x.Id == m.Groups[1].Value);
-				if (c == null || c.File == null) return HttpReply.Text(404, "Not Found");
-				return HttpReply.Bytes(c.File, "application/octet-stream");
-			}
-		}
-
 		static JsonObject CellDto(Cell c)
 		{
 			return new JsonObject
 			{
 				["gameCellId"] = c.Id, ["status"] = c.Status, ["lang"] = c.Lang ?? string.Empty, ["cheat"] = c.Cheat,
-				["category"] = c.Category, ["platform"] = c.Platform, ["checksum"] = c.Checksum ?? string.Empty,
-				["hoursNumber"] = c.HoursNumber, ["updateDate"] = c.UpdateDate, ["size"] = c.File != null ? c.File.Length : 0,
-				["fileUrl"] = StorageBase + "/cells/" + c.Id,
+				["checksum"] = c.Checksum ?? string.Empty, ["hoursNumber"] = c.HoursNumber, ["updateDate"] = c.UpdateDate,
 			};
 		}
 
 		static void ReadCellFields(HttpRequest r, Cell c)
 		{
-			if (r.F("platform") != null) c.Platform = Int(r.F("platform"));
 			if (r.F("lang") != null) c.Lang = r.F("lang");
 			if (r.F("cheat") != null) c.Cheat = Bool(r.F("cheat"));
-			if (r.F("category") != null) c.Category = Int(r.F("category"));
 		}
 
 		static HttpReply CreateCellNew(HttpRequest r, Match m)
 		{
 			return Authed(r, p =>
 			{
-				var c = new Cell { Id = NewId(), PlayerId = p.Id, GameKey = r.Header("X-Game"), NewFlow = true, Status = "CREATED", UpdatedAt = Ms(Now) };
+				var c = new Cell { Id = NewId(), PlayerId = p.Id, GameKey = r.Header("X-Game"), NewFlow = true, Status = "CREATED" };
 				ReadCellFields(r, c);
 				cells.Add(c);
 				return Ok(CellDto(c), 201);
@@ -602,7 +568,6 @@ namespace StubServer
 				c.File = f.Data;
 				c.FileName = f.FileName;
 				c.UploadPolicy = null;
-				c.UpdatedAt = Ms(Now);
 				return HttpReply.Text(Int(r.F("success_action_status"), 204) == 200 ? 200 : 204, string.Empty);
 			}
 		}
@@ -618,7 +583,6 @@ namespace StubServer
 				if (r.F("hoursNumber") != null) c.HoursNumber = Int(r.F("hoursNumber"));
 				if (r.F("updateDate") != null) c.UpdateDate = Long(r.F("updateDate"));
 				c.Status = c.File != null ? "UPLOADED" : "CREATED";
-				c.UpdatedAt = Ms(Now);
 				return Ok(CellDto(c));
 			});
 		}

@@ -36,40 +36,18 @@ namespace StubServer
 		[ProtoMember(1)] public string Reason;
 	}
 
-	public class MachineFrame
-	{
-		public DateTime Time;
-		/// <summary>True for a frame the machine received, false for one it sent.</summary>
-		public bool Received;
-		/// <summary>-1 for an empty frame (L = 0).</summary>
-		public int Group;
-		public int Command;
-		public byte[] Payload;
-		public string Text;
-
-		public override string ToString()
-		{
-			return (Received ? "recv " : "sent ") + Text;
-		}
-	}
-
 	public static partial class Server
 	{
 		public const int GroupSystem = 0;
 		public const int CmdLogin = 1;
 		public const int CmdMachineStatus = 2;
 		public const int CmdLoginFailed = 3;
-		public const int MachineNone = 0;
 		public const int MachineIdle = 1;
-		public const int MachineBusy = 2;
 
 		/// <summary>The machine answers a login with LOGIN_FAILED (reason RefuseReason).</summary>
 		public static bool RefuseLogin;
 		public static string RefuseReason;
-		/// <summary>MachineStatusCode answered to a login (default MACHINE_IDLE = 1).</summary>
-		public static int MachineStatusOnLogin;
 
-		static readonly List<MachineFrame> machineFrames = new List<MachineFrame>();
 		static readonly List<MachineLogin> machineLogins = new List<MachineLogin>();
 		static readonly List<TcpClient> machineClients = new List<TcpClient>();
 
@@ -77,18 +55,14 @@ namespace StubServer
 		{
 			RefuseLogin = false;
 			RefuseReason = "_MESSAGE_LOGIN_REFUSED";
-			MachineStatusOnLogin = MachineIdle;
 		}
 
 		static void ResetMachine()
 		{
-			machineFrames.Clear();
 			machineLogins.Clear();
 		}
 
-		public static List<MachineFrame> MachineFrames { get { lock (sync) return new List<MachineFrame>(machineFrames); } }
 		public static List<MachineLogin> MachineLogins { get { lock (sync) return new List<MachineLogin>(machineLogins); } }
-		public static int MachineConnections { get { lock (sync) return machineClients.Count; } }
 
 		/// <summary>A frame as ConnectionManager reads it: varint(1 + payload length), tag, payload.</summary>
 		public static byte[] Frame(int group, int command, byte[] payload)
@@ -114,21 +88,9 @@ namespace StubServer
 			return ms.ToArray();
 		}
 
-		/// <summary>Writes raw bytes to every connected machine client (for framing tests).</summary>
-		public static void SendMachineRaw(byte[] bytes)
-		{
-			foreach (TcpClient c in MachineClientList()) Write(c, bytes);
-		}
-
 		public static void SendMachineFrame(int group, int command, byte[] payload)
 		{
 			foreach (TcpClient c in MachineClientList()) SendFrame(c, group, command, payload);
-		}
-
-		/// <summary>Closes every machine connection (the client sees the connection lost).</summary>
-		public static void DropMachineConnections()
-		{
-			CloseMachineClients();
 		}
 
 		static List<TcpClient> MachineClientList()
@@ -213,7 +175,7 @@ namespace StubServer
 		{
 			if (frame.Length == 0)
 			{
-				Record(true, -1, 0, new byte[0], "empty frame");
+				Record(true, "empty frame");
 				return;
 			}
 			int group = frame[0] >> 4, command = frame[0] & 0x0F;
@@ -223,13 +185,13 @@ namespace StubServer
 			if (group == GroupSystem && command == CmdLogin)
 			{
 				MachineLogin login = Serializer.Deserialize<MachineLogin>(new MemoryStream(payload));
-				Record(true, group, command, payload, "LOGIN gameCode=" + login.GameCode + " clientVersion=" + login.ClientVersion + " room=" + login.RoomId);
+				Record(true, "LOGIN gameCode=" + login.GameCode + " clientVersion=" + login.ClientVersion + " room=" + login.RoomId);
 				lock (sync) machineLogins.Add(login);
 				if (RefuseLogin || string.IsNullOrEmpty(login.GameCode))
 				{
 					var failed = new MachineLoginFailed { Reason = RefuseReason };
 					SendFrame(client, GroupSystem, CmdLoginFailed, Proto(failed));
-					Record(false, GroupSystem, CmdLoginFailed, Proto(failed), "LOGIN_FAILED reason=" + failed.Reason);
+					Record(false, "LOGIN_FAILED reason=" + failed.Reason);
 				}
 				else
 				{
@@ -240,13 +202,13 @@ namespace StubServer
 						room = login.RoomId ?? lastLobbyRoom;
 						count = machineClients.Count;
 					}
-					var status = new MachineStatusReply { Status = MachineStatusOnLogin, RoomId = room, Players = count };
+					var status = new MachineStatusReply { Status = MachineIdle, RoomId = room, Players = count };
 					SendFrame(client, GroupSystem, CmdMachineStatus, Proto(status));
-					Record(false, GroupSystem, CmdMachineStatus, Proto(status), "MACHINE_STATUS status=" + status.Status + " room=" + room + " players=" + count);
+					Record(false, "MACHINE_STATUS status=" + status.Status + " room=" + room + " players=" + count);
 				}
 				return;
 			}
-			Record(true, group, command, payload, "group=" + group + " command=" + command + " payload=" + payload.Length + " bytes");
+			Record(true, "group=" + group + " command=" + command + " payload=" + payload.Length + " bytes");
 		}
 
 		static void SendFrame(TcpClient client, int group, int command, byte[] payload)
@@ -271,11 +233,9 @@ namespace StubServer
 			}
 		}
 
-		static void Record(bool received, int group, int command, byte[] payload, string text)
+		static void Record(bool received, string text)
 		{
-			var f = new MachineFrame { Time = DateTime.UtcNow, Received = received, Group = group, Command = command, Payload = payload, Text = text };
-			lock (sync) machineFrames.Add(f);
-			Log("[machine] " + f);
+			Log("[machine] " + (received ? "recv " : "sent ") + text);
 		}
 	}
 }

@@ -310,7 +310,6 @@ namespace StubServer
 			Add(t, "POST", storage, "/lobby/room/(create|find|quick_join)", Lobby);
 			Add(t, "POST", storage, "/upload", StorageUpload);
 			Add(t, "GET", storage, "/cells/([^/]+)", DownloadCellFile);
-			Add(t, "GET", storage, "/controllerconfigs/([^/]+)", DownloadControllerConfigFile);
 			Add(t, "GET", pstore, "/Standalone/Image/cpp/RouterMeta\\.json", RouterMeta);
 			Add(t, "GET", pstore, "/Standalone/Image/cpp/([A-Za-z0-9_-]+)\\.gif", PromoGif);
 			Add(t, "GET", passets, "/crosspromo/RouterMeta\\.json", RouterMeta);

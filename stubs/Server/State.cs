@@ -34,9 +34,6 @@ namespace StubServer
 		public string Type;
 		public string Sku;
 		public string PurchaseToken;
-		public string OrderId;
-		public string PackageName;
-		public string CurrencyCode;
 		public int Role;
 		public bool Clamped;
 	}
@@ -46,7 +43,6 @@ namespace StubServer
 		public string Id;
 		public string PlayerId;
 		public string GameInfoId;
-		public long CreatedAt;
 	}
 
 	public class Cell
@@ -58,13 +54,10 @@ namespace StubServer
 		public string GameDataId;
 		public byte[] File;
 		public string FileName;
-		public long UpdatedAt;
 		public int HoursNumber;
 		public string PlatformOs;
-		public int Platform;
 		public string Lang;
 		public bool Cheat;
-		public int Category;
 		public string Checksum;
 		public long UpdateDate;
 		public string Status;
@@ -77,7 +70,6 @@ namespace StubServer
 		public string PlayerId;
 		public string GameDataId;
 		public byte[] File;
-		public long UpdatedAt;
 	}
 
 	public class Room
@@ -108,7 +100,6 @@ namespace StubServer
 
 		public static int LatestVersion;
 		public static bool ForceUpdateRequired;
-		public static string StoreUrl;
 		public static List<string> GdprCountries;
 		public static int LegalVersion;
 		public static int CountryVersion;
@@ -129,7 +120,6 @@ namespace StubServer
 		{
 			LatestVersion = 0;
 			ForceUpdateRequired = true;
-			StoreUrl = "https://play.google.com/store/apps/details?id=com.dorbetor.beyondoasis";
 			GdprCountries = new List<string> {
 				"AT", "BE", "BG", "HR", "CY", "CZ", "DK", "EE", "FI", "FR", "DE", "GR", "HU", "IE", "IT", "LV", "LT",
 				"LU", "MT", "NL", "PL", "PT", "RO", "SK", "SI", "ES", "SE", "IS", "LI", "NO", "GB" };

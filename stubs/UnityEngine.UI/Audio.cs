@@ -24,48 +24,19 @@ namespace UnityEngine
 			clip.m_Frequency = frequency;
 			return clip;
 		}
-
-		public float length { get { return (float)m_Samples / m_Frequency; } }
-		public int channels { get { return m_Channels; } }
-		public int frequency { get { return m_Frequency; } }
 	}
 
 	public sealed class AudioSource : Behaviour
 	{
 		[SerializeField] AudioClip m_Clip;
 		[SerializeField] float m_Volume = 1f;
-		public bool loop;
 		public bool playOnAwake = true;
-		public int priority = 128;
-		public AudioMixerGroup outputAudioMixerGroup;
 
 		bool m_Playing, m_Paused;
-		float m_StartTime, m_PausedAt;
+		float m_StartTime;
 
 		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-
-		float Elapsed { get { return m_Paused ? m_PausedAt : Time.unscaledTime - m_StartTime; } }
-
-		public bool isPlaying
-		{
-			get
-			{
-				if (!m_Playing || m_Paused || m_Clip == null) return false;
-				return loop || Elapsed < m_Clip.length;
-			}
-		}
-
-		public float time
-		{
-			get
-			{
-				if (!m_Playing || m_Clip == null || m_Clip.length <= 0f) return 0f;
-				float t = Elapsed;
-				return loop ? t % m_Clip.length : Mathf.Min(t, m_Clip.length);
-			}
-			set { m_StartTime = Time.unscaledTime - value; m_PausedAt = value; }
-		}
 
 		void OnEnable() { if (playOnAwake) Play(); }
 		void OnDisable() { Stop(); }
@@ -79,23 +50,6 @@ namespace UnityEngine
 		}
 
 		public void Stop() { m_Playing = false; m_Paused = false; }
-
-		public void Pause()
-		{
-			if (!m_Playing || m_Paused) return;
-			m_PausedAt = Elapsed;
-			m_Paused = true;
-		}
-
-
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
-			lastOneShot = clip;
-		}
-
-		public AudioClip lastOneShot { get; private set; }
 	}
 }
 
@@ -104,19 +58,11 @@ namespace UnityEngine.Audio
 	public class AudioMixer : Object
 	{
 		internal readonly List<AudioMixerSnapshot> m_Snapshots = new List<AudioMixerSnapshot>();
-		internal readonly List<AudioMixerGroup> m_Groups = new List<AudioMixerGroup>();
-		readonly Dictionary<string, float> m_Params = new Dictionary<string, float>();
 
 		public AudioMixer(string name) { this.name = name; }
 
-		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public AudioMixerSnapshot currentSnapshot { get; internal set; }
 		public float lastTransitionTime { get; internal set; }
-
-
-		public bool SetFloat(string name, float value) { m_Params[name] = value; return true; }
-		public bool GetFloat(string name, out float value) { return m_Params.TryGetValue(name, out value); }
-
 	}
 
 	public class AudioMixerSnapshot : Object
@@ -136,17 +82,5 @@ namespace UnityEngine.Audio
 			audioMixer.currentSnapshot = this;
 			audioMixer.lastTransitionTime = timeToReach;
 		}
-	}
-
-	public class AudioMixerGroup : Object
-	{
-		public AudioMixerGroup(AudioMixer mixer, string name)
-		{
-			this.name = name;
-			audioMixer = mixer;
-			if (mixer != null) mixer.m_Groups.Add(this);
-		}
-
-		public AudioMixer audioMixer { get; private set; }
 	}
 }

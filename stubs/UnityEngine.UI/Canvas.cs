@@ -8,34 +8,7 @@ namespace UnityEngine
 		float m_ScaleFactor = 1f;
 
 		public Camera worldCamera { get; set; }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value > 0f ? value : m_ScaleFactor; } }
-
-		public bool isRootCanvas
-		{
-			get
-			{
-				for (Transform t = transform.parent; t != null; t = t.parent)
-					if (t.GetComponent<Canvas>() != null) return false;
-				return true;
-			}
-		}
-
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				for (Transform t = transform.parent; t != null; t = t.parent)
-				{
-					Canvas c = t.GetComponent<Canvas>();
-					if (c != null) root = c;
-				}
-				return root;
-			}
-		}
-
 	}
 
 	public sealed class Camera : Behaviour
@@ -60,6 +33,5 @@ namespace UnityEngine
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)pixelWidth / pixelHeight; } set { m_Aspect = value; } }
-		public float depth { get; set; }
 	}
 }

@@ -53,16 +53,9 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		[SerializeField] bool m_Enabled = true;
-		[SerializeField] Material[] m_Materials = new Material[0];
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
-		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = value != null ? new[] { value } : new Material[0]; } }
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-		public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; } }
-		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -70,7 +63,6 @@ namespace UnityEngine
 	public sealed class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class Shader : Object
@@ -95,12 +87,9 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
 		public Shader shader;
-		public int renderQueue = 2000;
 
 		public Material(Shader shader)
 		{
@@ -108,26 +97,9 @@ namespace UnityEngine
 			name = "";
 		}
 
-		public Material(Material source)
-		{
-			shader = source.shader;
-			renderQueue = source.renderQueue;
-			name = source.name;
-			foreach (var p in source.m_Floats) m_Floats[p.Key] = p.Value;
-			foreach (var p in source.m_Colors) m_Colors[p.Key] = p.Value;
-			foreach (var p in source.m_Textures) m_Textures[p.Key] = p.Value;
-		}
-
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-		public void SetFloat(string name, float value) { m_Floats[name] = value; }
-		public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
-		public void SetInt(string name, int value) { m_Floats[name] = value; }
-		public int GetInt(string name) { return (int)GetFloat(name); }
 		public void SetColor(string name, Color value) { m_Colors[name] = value; }
 		public Color GetColor(string name) { Color v; return m_Colors.TryGetValue(name, out v) ? v : Color.white; }
-		public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
-		public Texture GetTexture(string name) { Texture v; return m_Textures.TryGetValue(name, out v) ? v : null; }
 	}
 }

@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
 	{
 		[SerializeField] bool m_Interactable = true;
 		[SerializeField] Graphic m_TargetGraphic;
@@ -25,7 +25,6 @@ namespace UnityEngine.UI
 		}
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 		protected bool isPointerDown { get; private set; }
-		protected bool isPointerInside { get; private set; }
 		protected bool hasSelection { get; private set; }
 
 		public virtual bool IsInteractable() { return m_Interactable; }
@@ -44,8 +43,6 @@ namespace UnityEngine.UI
 			isPointerDown = true;
 		}
 		public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false; }
-		public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
 		public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
 		public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
 	}
@@ -196,25 +193,6 @@ namespace UnityEngine.UI
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 
-		public ContentType contentType
-		{
-			get { return m_ContentType; }
-			set
-			{
-				m_ContentType = value;
-				switch (value)
-				{
-					case ContentType.IntegerNumber: case ContentType.Pin: characterValidation = CharacterValidation.Integer; break;
-					case ContentType.DecimalNumber: characterValidation = CharacterValidation.Decimal; break;
-					case ContentType.Alphanumeric: characterValidation = CharacterValidation.Alphanumeric; break;
-					case ContentType.Name: characterValidation = CharacterValidation.Name; break;
-					case ContentType.EmailAddress: characterValidation = CharacterValidation.EmailAddress; break;
-					case ContentType.Custom: break;
-					default: characterValidation = CharacterValidation.None; break;
-				}
-			}
-		}
-
 		public string text { get { return m_Text; } set { SetText(value, true); } }
 
 		void SetText(string value, bool sendCallback)
@@ -277,71 +255,20 @@ namespace UnityEngine.UI
 		protected override void OnDisable() { isFocused = false; base.OnDisable(); }
 	}
 
-	public class Dropdown : Selectable
-	{
-		[Serializable]
-		public class OptionData
-		{
-			public string text;
-			public Sprite image;
-			public OptionData() { }
-			public OptionData(string text) { this.text = text; }
-			public OptionData(Sprite image) { this.image = image; }
-			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-		}
-		[Serializable] public class DropdownEvent : UnityEvent<int> { }
-
-		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
-		[SerializeField] int m_Value;
-		public Text captionText;
-		public Image captionImage;
-		public DropdownEvent onValueChanged = new DropdownEvent();
-
-		public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
-
-		public int value { get { return m_Value; } set { Set(value, true); } }
-		public void SetValueWithoutNotify(int input) { Set(input, false); }
-
-		void Set(int v, bool sendCallback)
-		{
-			if (v == m_Value || m_Options.Count == 0) return;
-			m_Value = Mathf.Clamp(v, 0, m_Options.Count - 1);
-			RefreshShownValue();
-			if (sendCallback) onValueChanged.Invoke(m_Value);
-		}
-
-		public void RefreshShownValue()
-		{
-			OptionData data = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
-			if (captionText != null) captionText.text = data != null && data.text != null ? data.text : "";
-			if (captionImage != null) { captionImage.sprite = data != null ? data.image : null; captionImage.enabled = captionImage.sprite != null; }
-		}
-
-		public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-		public void AddOptions(List<string> options) { foreach (string s in options) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
-		public void AddOptions(List<Sprite> options) { foreach (Sprite s in options) m_Options.Add(new OptionData(s)); RefreshShownValue(); }
-	}
+	public class Dropdown : Selectable { }
 
 	public class Slider : Selectable
 	{
-		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 
 		[SerializeField] float m_MinValue;
 		[SerializeField] float m_MaxValue = 1f;
 		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] protected float m_Value;
-		public Direction direction = Direction.LeftToRight;
 		public SliderEvent onValueChanged = new SliderEvent();
 
 
 		public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
-		public float normalizedValue
-		{
-			get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-		}
-		public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
 		protected virtual void Set(float input, bool sendCallback)
 		{

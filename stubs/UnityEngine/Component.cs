@@ -21,7 +21,6 @@ namespace UnityEngine
 		public bool CompareTag(string tag) { return owner.CompareTag(tag); }
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public bool TryGetComponent<T>(out T component) { return owner.TryGetComponent(out component); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
@@ -37,12 +36,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>(bool includeInactive) { return owner.GetComponentInParent<T>(includeInactive); }
 		public T[] GetComponentsInParent<T>() { return owner.GetComponentsInParent<T>(); }
 		public T[] GetComponentsInParent<T>(bool includeInactive) { return owner.GetComponentsInParent<T>(includeInactive); }
-
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component

@@ -5,10 +5,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -220,62 +218,6 @@ namespace UnityEngine
 			else if (u == typeof(ushort)) { ushort x; if (v.TryGetUInt16(out x)) r = x; }
 			if (r != null && t.IsEnum) r = Enum.ToObject(t, r);
 			return r;
-		}
-
-		public static string ToJson(object obj) { return ToJson(obj, false); }
-		public static string ToJson(object obj, bool prettyPrint)
-		{
-			if (obj == null) return "";
-			using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
-			{
-				using (Utf8JsonWriter w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-					WriteObject(w, obj, 0);
-				return Encoding.UTF8.GetString(ms.ToArray());
-			}
-		}
-
-		static void WriteObject(Utf8JsonWriter w, object obj, int depth)
-		{
-			w.WriteStartObject();
-			Type t = obj.GetType();
-			if (t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Quaternion) || t == typeof(Color) || t == typeof(Color32) || t == typeof(Rect))
-			{
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					string n = f.Name.StartsWith("m_") ? f.Name.Substring(2).ToLowerInvariant() : f.Name;
-					if (t == typeof(Rect) && n == "w") n = "width";
-					if (t == typeof(Rect) && n == "h") n = "height";
-					w.WritePropertyName(n);
-					WriteValue(w, f.GetValue(obj), f.FieldType, depth + 1);
-				}
-			}
-			else foreach (FieldInfo f in SerializedFields(t))
-			{
-				w.WritePropertyName(f.Name);
-				WriteValue(w, f.GetValue(obj), f.FieldType, depth + 1);
-			}
-			w.WriteEndObject();
-		}
-
-		static void WriteValue(Utf8JsonWriter w, object v, Type t, int depth)
-		{
-			if (t == typeof(string)) { w.WriteStringValue((string)v ?? ""); return; }
-			if (t == typeof(bool)) { w.WriteBooleanValue((bool)v); return; }
-			if (t.IsEnum) { w.WriteNumberValue(System.Convert.ToInt64(v)); return; }
-			if (t == typeof(float)) { w.WriteRawValue(((float)v).ToString("R", CultureInfo.InvariantCulture)); return; }
-			if (t == typeof(double)) { w.WriteRawValue(((double)v).ToString("R", CultureInfo.InvariantCulture)); return; }
-			if (t == typeof(char)) { w.WriteStringValue(v.ToString()); return; }
-			if (t.IsPrimitive || t == typeof(decimal)) { w.WriteRawValue(System.Convert.ToString(v, CultureInfo.InvariantCulture)); return; }
-			if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
-			{
-				Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-				w.WriteStartArray();
-				if (v != null) foreach (object o in (IEnumerable)v) WriteValue(w, o, et, depth + 1);
-				w.WriteEndArray();
-				return;
-			}
-			if (depth > 10) { w.WriteStartObject(); w.WriteEndObject(); return; }
-			WriteObject(w, v ?? New(t), depth);
 		}
 	}
 }

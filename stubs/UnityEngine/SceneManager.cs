@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
 		readonly int m_Index;
 		internal Scene(string name, int index) { m_Name = name; m_Index = index; }
 		public string name { get { return m_Name; } }
-		public string path { get { return m_Name == null ? null : "Assets/Scenes/" + m_Name + ".unity"; } }
 		public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name && a.m_Index == b.m_Index; }
 		public static bool operator !=(Scene a, Scene b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Scene && (Scene)o == this; }
@@ -28,18 +27,6 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetActiveScene() { return EngineHost.s_ActiveScene; }
 
 		public static void LoadScene(string sceneName) { EngineHost.RequestScene(sceneName, null); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineHost.RequestScene(sceneName, null); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(SceneName(sceneBuildIndex)); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(SceneName(sceneBuildIndex)); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
-		{
-			AsyncOperation op = new AsyncOperation();
-			return EngineHost.RequestScene(sceneName, op) ? op : null;
-		}
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(SceneName(sceneBuildIndex)); }
-
-		static string SceneName(int index) { return EngineHost.SceneName(index) ?? ("#" + index); }
 
 		internal static void RaiseSceneLoaded(Scene scene)
 		{
