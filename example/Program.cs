@@ -1,9 +1,11 @@
 // The start: it does the engine's part and no more. It registers the scenes of src/Layout, creates
 // GameCore, starts the stub server, loads Splash, runs frames in real time and reads typed commands:
-// click NAME, text NAME VALUE, key KEYCODE, send OBJECT METHOD ARG, wait SECONDS, quit.
+// click NAME, drag NAME DX DY, text NAME VALUE, key KEYCODE, send OBJECT METHOD ARG, pause, resume,
+// wait SECONDS, quit. AD_NO_FILL=1 makes the ad stand-in find no ad to load.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -12,6 +14,9 @@ using UnityEngine.UI;
 public static class Program
 {
 	public const float FrameTime = 1f / 30f;
+
+	/// <summary>The app is in the background: the engine runs no frames.</summary>
+	static bool paused;
 
 	/// <summary>Sets up the engine stand-in, the stub server and GameCore, then loads Splash.</summary>
 	public static void Boot()
@@ -31,11 +36,17 @@ public static class Program
 		{
 			StubServer.Server.LatestVersion = int.Parse(latest);
 		}
+		string legal = Environment.GetEnvironmentVariable("SERVER_LEGAL_VERSION");
+		if (legal != null)
+		{
+			StubServer.Server.LegalVersion = int.Parse(legal);
+		}
 		string news = Environment.GetEnvironmentVariable("SERVER_NEWS_VERSION");
 		if (news != null)
 		{
 			StubServer.Server.NewsUpdate = int.Parse(news);
 		}
+		MoPubAndroid.HostFailLoads = Environment.GetEnvironmentVariable("AD_NO_FILL") == "1";
 		StubServer.Server.Logger = Console.WriteLine;
 		StubServer.Server.Start();
 		Zenject.StubContainer.Install();
@@ -57,16 +68,29 @@ public static class Program
 		case "quit":
 			return false;
 		case "wait":
-			wait(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
+			wait(float.Parse(parts[1], CultureInfo.InvariantCulture));
 			break;
 		case "click":
-			GameObject target = GameObject.Find(parts[1]);
-			if (target == null)
+			GameObject target = Find(parts[1]);
+			if (target != null)
 			{
-				Console.WriteLine("no active object " + parts[1]);
+				ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			}
+			break;
+		case "drag":
+			GameObject dragged = Find(parts[1]);
+			if (dragged == null)
+			{
 				break;
 			}
-			ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			Vector2 delta = new Vector2(float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
+			ExecuteEvents.ExecuteHierarchy(dragged, new PointerEventData(EventSystem.current) { delta = delta }, ExecuteEvents.dragHandler);
+			Console.WriteLine(parts[1] + " at " + dragged.transform.position);
+			break;
+		case "pause":
+		case "resume":
+			paused = parts[0] == "pause";
+			EngineHost.Pause(paused);
 			break;
 		case "text":
 			InputField field = GameObject.Find(parts[1]).GetComponent<InputField>();
@@ -84,6 +108,16 @@ public static class Program
 			break;
 		}
 		return true;
+	}
+
+	static GameObject Find(string name)
+	{
+		GameObject found = GameObject.Find(name);
+		if (found == null)
+		{
+			Console.WriteLine("no active object " + name);
+		}
+		return found;
 	}
 
 	public static void Main(string[] args)
@@ -116,7 +150,10 @@ public static class Program
 				Console.WriteLine("> " + command);
 				running = Execute(command, seconds => waitUntil = clock.Elapsed.TotalSeconds + seconds);
 			}
-			EngineHost.Frame(FrameTime);
+			if (!paused)
+			{
+				EngineHost.Frame(FrameTime);
+			}
 			double sleep = FrameTime - (clock.Elapsed.TotalSeconds - now);
 			if (sleep > 0)
 			{

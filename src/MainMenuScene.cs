@@ -781,6 +781,7 @@ public class MainMenuScene : BaseGameScene
 		CrossPromoManager crossPromo = FindObjectOfType<CrossPromoManager>();
 		if (crossPromo != null)
 			crossPromo.pane.gameObject.SetActive(AccountManager.Instance.ShowCrossPromotionOnStartUp && !GameConfigs.isNotCompletedCrossPromo);
+		UpdateSignUpButtonVisibility();
 	}
 
 	public void OnBtnNewsClicked(string data)

@@ -7,12 +7,6 @@ using Xunit;
 /// <summary>Issue 4: the keypad age gate of the main menu and the birth-date panel of the AgeGate scene.</summary>
 public class AgeGateTests : GameTest
 {
-	static void Click(string name)
-	{
-		ExecuteEvents.Execute(GameObject.Find(name), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-		EngineHost.Frame(1f / 30f);
-	}
-
 	static void EnterBirthDate(int day, int month, int year)
 	{
 		GameObject.Find("lbDay").GetComponent<InputField>().text = day.ToString();
@@ -62,6 +56,7 @@ public class AgeGateTests : GameTest
 		Assert.Equal("male", AndroidDevice.UserProperties["sex"]);
 		Assert.Contains("Equal_Or_Greater_Than_13", AndroidDevice.Topics);
 		Assert.DoesNotContain("Under_13", AndroidDevice.Topics);
+		Assert.NotNull(GameObject.Find("SignUp"));
 		Assert.False(AgeSent());
 	}
 
@@ -76,10 +71,10 @@ public class AgeGateTests : GameTest
 		OpenKeypad();
 		bool? signedIn = null;
 		ServicesManager.Instance.SignIn(ok => signedIn = ok, true);
-		StartupTests.WaitFor(() => signedIn != null);
+		RunUntil(() => signedIn != null, 8);
 		Assert.True(signedIn);
 		EnterAge("15");
-		Assert.True(StartupTests.WaitFor(AgeSent));
+		Assert.True(RunUntil(AgeSent, 8));
 	}
 
 	[Fact]
@@ -92,6 +87,7 @@ public class AgeGateTests : GameTest
 		Assert.False(AccountManager.Instance.ShowCrossPromotionOnStartUp);
 		Assert.False(GameObject.Find("CrossPromoBar") != null);
 		Assert.Contains("Under_13", AndroidDevice.Topics);
+		Assert.Null(GameObject.Find("SignUp"));
 
 		MainMenuScene menu = UnityEngine.Object.FindObjectOfType<MainMenuScene>();
 		BaseGameDialog gate = menu.GameManager.DIALOG_OPENER.OpenDialog(menu.prefabAgeGate, string.Empty);
@@ -99,6 +95,7 @@ public class AgeGateTests : GameTest
 		Assert.True(gate.transform.Find("btnClose").gameObject.activeSelf);
 		EnterAge("15");
 		Assert.True(AgeGatePolicy.IsAdsAvailable);
+		Assert.NotNull(GameObject.Find("SignUp"));
 		Assert.Contains("Equal_Or_Greater_Than_13", AndroidDevice.Topics);
 		Assert.DoesNotContain("Under_13", AndroidDevice.Topics);
 	}
@@ -158,25 +155,33 @@ public class AgeGateTests : GameTest
 	}
 
 	[Fact]
-	public void ImpossibleDateClearsTheFields()
+	public void InAGdprCountryThePlayButtonGivesConsentAndStartsAppsFlyer()
+	{
+		AndroidDevice.Country = "DE";
+		Start();
+		Assert.True(RunUntil(() => GameObject.Find("btnAgeEnter") != null, 8));
+		EngineHost.Frame(1f / 30f);
+		DateTime birth = DateTime.Now.AddYears(-20);
+		EnterBirthDate(birth.Day, birth.Month, birth.Year);
+		Assert.DoesNotContain("AppsFlyer: init", EngineHost.Log);
+		Click("btnPlay");
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<MainMenuScene>() != null && EngineHost.Log.Contains("AppsFlyer: init"), 3));
+		Assert.True(GameConfigs.ConsentAccepted);
+		Assert.False(GameConfigs.LegalReferenceUpdated);
+	}
+
+	[Fact]
+	public void AnImpossibleOrTooRecentBirthDateClearsTheFields()
 	{
 		Start("AgeGate");
 		EngineHost.Frame(1f / 30f);
 		EnterBirthDate(31, 2, 2000);
 		Assert.True(BirthDateCleared());
-		Assert.False(AgeGate.IsAgeAvaliable);
-		Assert.Null(GameObject.Find("Menu"));
-	}
-
-	[Fact]
-	public void BirthDateTwoYearsAgoIsTooRecent()
-	{
-		Start("AgeGate");
-		EngineHost.Frame(1f / 30f);
 		DateTime birth = DateTime.Now.AddYears(-2);
 		EnterBirthDate(birth.Day, birth.Month, birth.Year);
 		Assert.True(BirthDateCleared());
 		Assert.False(AgeGate.IsAgeAvaliable);
+		Assert.Null(GameObject.Find("Menu"));
 	}
 
 	[Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using MyClasses;
 using UnityEngine;
@@ -25,17 +24,6 @@ public class AnalyticsTests : GameTest
 		Assert.Equal(consent, RunUntil(() => SessionID != string.Empty && firebase.IsFBinit == 1, 2f));
 	}
 
-	/// <summary>Runs frames in real time until the condition holds, for at most 6 s (pings are real).</summary>
-	static bool RealTime(Func<bool> condition)
-	{
-		for (int i = 0; i < 180 && !condition(); i++)
-		{
-			EngineHost.Frame(1f / 30f);
-			System.Threading.Thread.Sleep(33);
-		}
-		return condition();
-	}
-
 	[Fact]
 	public void TheStartBringsUpFirebaseAppsFlyerASessionAndThePushTopics()
 	{
@@ -43,7 +31,7 @@ public class AnalyticsTests : GameTest
 		System.IO.File.WriteAllText(GameConfigs.SETTING_PATH + "/country_regulation.txt", "{\"GDPR\":[\"DE\"]}");
 		GameConfigs.UpdateGDPR();
 		Start();
-		Assert.True(RealTime(() => AndroidDevice.Topics.Count == 2));
+		Assert.True(RunUntil(() => AndroidDevice.Topics.Count == 2, 6));
 		FirebaseManager started = GameObject.Find("GameCore(Clone)").GetComponent<FirebaseManager>();
 		Assert.Equal(1, started.IsFBinit);
 		Assert.Equal(AndroidDevice.FirebaseToken, started.Token);
@@ -134,7 +122,7 @@ public class AnalyticsTests : GameTest
 		Assert.Equal(6, AndroidDevice.AnalyticsEvents.Count);
 
 		analytics.LeaderboardOpen();
-		EngineHost.Pause(true);
+		Program.Execute("pause", null);
 		Assert.Equal(7, AndroidDevice.AnalyticsEvents.Count);
 	}
 
@@ -204,7 +192,7 @@ public class AnalyticsTests : GameTest
 		Assert.Equal(new[] { "session_with_connectivity" }, AppsFlyerNames.FindAll(n => n.Contains("connectivity")));
 		List<bool> answers = new List<bool>();
 		NetworkManager.Instance.CheckConnection(answers.Add, 5f);
-		Assert.True(RealTime(() => answers.Count > 0));
+		Assert.True(RunUntil(() => answers.Count > 0, 6));
 		EngineHost.Run(6f);
 		Assert.Equal(new[] { true }, answers);
 

@@ -19,18 +19,6 @@ public class CloudTests : GameTest
 		EngineHost.Frame(0.01f);
 	}
 
-	/// <summary>Runs frames until the condition holds, for at most 10 s of wall time (the server answers in real time).</summary>
-	bool Until(Func<bool> condition)
-	{
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!condition() && clock.ElapsedMilliseconds < 10000)
-		{
-			EngineHost.Frame(1f / 30f);
-			System.Threading.Thread.Sleep(5);
-		}
-		return condition();
-	}
-
 	/// <summary>Runs a call until it answers; returns its value and checks the error code (0: success).</summary>
 	T Call<T>(Action<PhoenixSDK.OnSucceed<T>, PhoenixSDK.OnFailed> call, int expectedCode = 0)
 	{
@@ -38,7 +26,7 @@ public class CloudTests : GameTest
 		T value = default(T);
 		int code = 0;
 		call(v => { value = v; done = true; }, (c, m) => { code = c; done = true; });
-		Assert.True(Until(() => done));
+		Assert.True(RunUntil(() => done, 10));
 		Assert.Equal(expectedCode, code);
 		return value;
 	}
@@ -67,7 +55,7 @@ public class CloudTests : GameTest
 		Assert.Equal(token.expireDate, PlayerPrefs.GetString("phoenix_token_expire"));
 		Assert.True(sdk.isAccessTokenValid());
 		Assert.True(Call<bool>((ok, no) => sdk.isAccessTokenValid(ok)));
-		Assert.True(Until(() => Server.Players[0].AdvertisingId != null));
+		Assert.True(RunUntil(() => Server.Players[0].AdvertisingId != null, 10));
 		Assert.Equal("p1", Server.Players[0].ExternalId);
 
 		Call<TokenResult>((ok, no) => sdk.AuthenticateFB("fb-token", "fb-user", ok, no));
@@ -145,7 +133,7 @@ public class CloudTests : GameTest
 		Assert.Equal(3, info.hoursNumber);
 		Assert.Equal("Android", info.platformOs);
 		WWW file = new WWW(info.fileUrl);
-		Assert.True(Until(() => file.isDone));
+		Assert.True(RunUntil(() => file.isDone, 10));
 		Assert.Equal("slot one", file.text);
 
 		Call<CloudGameDataResult>((ok, no) => sdk.DeleteSave(up._id, ok, no));
@@ -198,7 +186,7 @@ public class CloudTests : GameTest
 		for (int i = 1; i <= 2; i++)
 		{
 			sdk.sendSubcriberMail("ann@example.com", mail.Add, (title, detail) => mail.Add(title));
-			Assert.True(Until(() => mail.Count == i));
+			Assert.True(RunUntil(() => mail.Count == i, 10));
 		}
 		Assert.Equal(new[] { "subscribed", "Member Exists" }, mail);
 		Assert.Equal("ann@example.com", Assert.Single(Server.Subscribers).Email);
@@ -208,13 +196,13 @@ public class CloudTests : GameTest
 	public void ConfigsAndTheForceUpdateCheckComeFromTheServer()
 	{
 		Assert.Empty(sdk.GetUnderAgeAdBlockedRegions());
-		Assert.True(Until(() => sdk.GetGameTitle() != string.Empty));
+		Assert.True(RunUntil(() => sdk.GetGameTitle() != string.Empty, 10));
 		Assert.Equal("Beyond Oasis", sdk.GetGameTitle());
 		Assert.Equal(new[] { "US", "KR" }, sdk.GetUnderAgeAdBlockedRegions().ToArray());
 
 		string mapping = Path.Combine(GameConfigs.SETTING_PATH, "updated_controller_mapping.txt");
 		sdk.DownloadControllerMappingFromServer();
-		Assert.True(Until(() => File.Exists(mapping)));
+		Assert.True(RunUntil(() => File.Exists(mapping), 10));
 		Assert.Equal(Server.ControllerMapping, File.ReadAllText(mapping));
 
 		Server.LatestVersion = 7;
@@ -235,7 +223,7 @@ public class CloudTests : GameTest
 
 		string invite = sdk.GenerateLinkInviteToJoinRoom("42");
 		WWW page = new WWW(invite.Substring(invite.IndexOf("https://")));
-		Assert.True(Until(() => page.isDone));
+		Assert.True(RunUntil(() => page.isDone, 10));
 		Assert.Contains("/goto=multiplayer&room=42", page.text);
 		Assert.Contains("?goto=invite", sdk.GenerateLinkInviteFriend());
 	}

@@ -29,12 +29,6 @@ public class ControlsTests : GameTest
 		EngineHost.Frame(0.1f);
 	}
 
-	static void Click(string path)
-	{
-		GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
-		EngineHost.Frame(0.1f);
-	}
-
 	static DialogControlSettingGG OpenRemapping()
 	{
 		Click("Controls");
@@ -126,9 +120,10 @@ public class ControlsTests : GameTest
 		Vector3[] moved = new Vector3[4];
 		for (int i = 0; i < 4; i++)
 		{
-			items[i].OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(30 * (i + 1), -20 * (i + 1)) });
+			Program.Execute("drag Canvas/DialogButtonCustomizeGG/" + items[i].name + " " + 30 * (i + 1) + " " + -20 * (i + 1), null);
 			moved[i] = items[i].transform.position;
 		}
+		Assert.Equal(new Vector3(1760, 160, 0), moved[1]);
 		Click("Canvas/DialogButtonCustomizeGG/Close");
 		Assert.Equal(new Vector2(moved[1].x / 1920f, moved[1].y / 1080f), TouchMapping.LoadTouchMap(TouchMapping.TOUCH_MAP.BUTTON_A));
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>Each test starts from a clean engine, a fresh data folder and a clean stub server.</summary>
 public abstract class GameTest : IDisposable
@@ -60,6 +61,19 @@ public abstract class GameTest : IDisposable
 			System.Threading.Thread.Sleep(5);
 		}
 		return condition();
+	}
+
+	/// <summary>Taps the named object, as the start's click does, then runs a frame.</summary>
+	protected static void Click(string name)
+	{
+		Click(GameObject.Find(name));
+	}
+
+	protected static void Click(GameObject target)
+	{
+		Xunit.Assert.NotNull(target);
+		ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		EngineHost.Frame(0.1f);
 	}
 
 	public virtual void Dispose()

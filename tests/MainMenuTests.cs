@@ -1,7 +1,4 @@
-using System;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -26,14 +23,6 @@ public class MainMenuTests : GameTest
 	}
 
 	/// <summary>A click as the example does it, then a frame past the menu's 0.2 s button lock.</summary>
-	static void Click(string name)
-	{
-		GameObject target = GameObject.Find(name);
-		Assert.NotNull(target);
-		ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-		EngineHost.Frame(0.25f);
-	}
-
 	static void Press(KeyCode key)
 	{
 		EngineHost.PressKey(key);
@@ -44,18 +33,6 @@ public class MainMenuTests : GameTest
 	T Top<T>() where T : BaseGameDialog
 	{
 		return menu.dStack.LastOrDefault(d => d != null) as T;
-	}
-
-	/// <summary>Frames until the condition holds: the stub server answers in real time, so up to 10 s of it.</summary>
-	static bool WaitFor(Func<bool> condition)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition() && clock.Elapsed.TotalSeconds < 10)
-		{
-			EngineHost.Frame(1f / 30f);
-			Thread.Sleep(5);
-		}
-		return condition();
 	}
 
 	bool InLoading()
@@ -178,7 +155,7 @@ public class MainMenuTests : GameTest
 
 		dialog.inputEmail.text = "player@example.com";
 		Click("Subscribe");
-		Assert.True(WaitFor(() => dialog == null));
+		Assert.True(RunUntil(() => dialog == null, 10));
 		Assert.Contains(StubServer.Server.Subscribers, s => s.Email == "player@example.com");
 		Assert.True(AccountManager.Instance.HasRequestedToHideSubscribeDialog);
 		Assert.True(menu.IsForeground);
@@ -186,7 +163,7 @@ public class MainMenuTests : GameTest
 		Click("SignUp");
 		Top<DialogSubscribeNews>().inputEmail.text = "player@example.com";
 		Click("Subscribe");
-		Assert.True(WaitFor(() => Top<DialogConfirmation>() != null));
+		Assert.True(RunUntil(() => Top<DialogConfirmation>() != null, 10));
 		Assert.Equal("Member Exists", Top<DialogConfirmation>().txtContent.text);
 	}
 
@@ -195,14 +172,14 @@ public class MainMenuTests : GameTest
 	{
 		StubServer.Server.NewsUpdate = 3;
 		OpenMenu();
-		Assert.True(WaitFor(() => menu.alertNews.activeSelf));
+		Assert.True(RunUntil(() => menu.alertNews.activeSelf, 10));
 		Click("News");
 		Assert.False(menu.alertNews.activeSelf);
 		Assert.Contains(EngineHost.OpenedUrls, u => u.EndsWith("/news.html"));
 
 		StubServer.Server.NewsUpdate = 4;
 		EngineHost.Frame(120f);
-		Assert.True(WaitFor(() => menu.alertNews.activeSelf));
+		Assert.True(RunUntil(() => menu.alertNews.activeSelf, 10));
 	}
 
 	[Fact]
@@ -222,7 +199,7 @@ public class MainMenuTests : GameTest
 	{
 		StubServer.Server.LatestVersion = GameConfigs.GameClientVersion + 1;
 		OpenMenu();
-		Assert.True(WaitFor(() => Top<DialogForceUpdate>() != null));
+		Assert.True(RunUntil(() => Top<DialogForceUpdate>() != null, 10));
 		Press(KeyCode.Escape);
 		Assert.NotNull(Top<DialogForceUpdate>());
 		Assert.True(EngineHost.QuitRequested);

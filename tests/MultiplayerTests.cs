@@ -17,14 +17,6 @@ public class MultiplayerTests : GameTest
 		ThreadPool.SetMinThreads(16, 16);
 	}
 
-	static bool WaitFor(System.Func<bool> condition)
-	{
-		for (int i = 0; i < 500 && !condition(); i++)
-		{
-			Thread.Sleep(5);
-		}
-		return condition();
-	}
 
 	static string Scene
 	{
@@ -107,7 +99,7 @@ public class MultiplayerTests : GameTest
 		connection.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
 		machine = listener.AcceptTcpClient().GetStream();
 		listener.Stop();
-		Assert.True(WaitFor(() => connection.state == NetworkStatus.CONNECTED));
+		Assert.True(RunUntil(() => connection.state == NetworkStatus.CONNECTED, 3));
 		return connection;
 	}
 
@@ -146,7 +138,7 @@ public class MultiplayerTests : GameTest
 		}
 		Send(frame[from..]);
 		List<SocketMessage> got = new List<SocketMessage>();
-		Assert.True(WaitFor(() => Drain(got, connection.getRcvPheonixMsgs()).Count > 0));
+		Assert.True(RunUntil(() => Drain(got, connection.getRcvPheonixMsgs()).Count > 0, 3));
 		Assert.Single(got);
 		MachineStatus status = (MachineStatus)got[0].message;
 		Assert.Equal(MachineStatusCode.MACHINE_BUSY, status.status);
@@ -168,7 +160,7 @@ public class MultiplayerTests : GameTest
 
 		List<SocketMessage> system = new List<SocketMessage>();
 		List<SocketMessage> game = new List<SocketMessage>();
-		Assert.True(WaitFor(() => Drain(system, connection.getRcvPheonixMsgs()).Count == 3 && Drain(game, connection.getRcvMsgs()).Count == 1));
+		Assert.True(RunUntil(() => Drain(system, connection.getRcvPheonixMsgs()).Count == 3 && Drain(game, connection.getRcvMsgs()).Count == 1, 3));
 		Assert.Equal("_MESSAGE_LOGIN_REFUSED", ((LoginFailed)system[0].message).reason);
 		Assert.Null(system[1].message);
 		Assert.Equal(MachineStatusCode.MACHINE_NONE, ((MachineStatus)system[2].message).status);

@@ -20,11 +20,6 @@ public class PurchaseTests : GameTest
 		get { DialogConfirmation d = Top as DialogConfirmation; return d != null ? d.txtTitle.text : null; }
 	}
 
-	static void Click(GameObject target)
-	{
-		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-	}
-
 	void ClickOnTop(string button)
 	{
 		Click(Top.transform.Find(button).gameObject);
@@ -119,21 +114,15 @@ public class PurchaseTests : GameTest
 		Assert.Equal(Key("_DIALOG_CONTENT_PURCHASE_NO_ADS_ERROR_ALREADY_OWNED"), ((DialogConfirmation)Top).txtContent.text);
 	}
 
-	[Fact]
-	public void PaymentUsedByAnotherAccountShowsAlreadyUsed()
+	/// <summary>A payment used by another account (120) says so; any other refusal shows the restore error.</summary>
+	[Theory]
+	[InlineData(120, "_DIALOG_TITLE_UPDATE_USER_ERROR_ALREADY_USE")]
+	[InlineData(400, "_DIALOG_TITLE_RESTORE_PURCHASE_ERROR")]
+	public void AServerRefusalOfTheRoleShowsItsErrorAndConsumesNothing(int error, string title)
 	{
-		StubServer.Server.ForceClampError = 120;
+		StubServer.Server.ForceClampError = error;
 		BuyAndConfirm();
-		Assert.True(RunUntil(() => TopTitle == Key("_DIALOG_TITLE_UPDATE_USER_ERROR_ALREADY_USE"), 30));
-		Assert.DoesNotContain("consume " + Sku, OpenIAB.HostRequests);
-	}
-
-	[Fact]
-	public void OtherServerRefusalShowsTheRestoreError()
-	{
-		StubServer.Server.ForceClampError = 400;
-		BuyAndConfirm();
-		Assert.True(RunUntil(() => TopTitle == Key("_DIALOG_TITLE_RESTORE_PURCHASE_ERROR"), 30));
+		Assert.True(RunUntil(() => TopTitle == Key(title), 30));
 		Assert.DoesNotContain("consume " + Sku, OpenIAB.HostRequests);
 	}
 

@@ -1,7 +1,4 @@
-using System;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -19,21 +16,6 @@ public class StartupTests : GameTest
 		return StubServer.Server.Requests.Exists(r => r.Path.EndsWith("/PhoenixStandalone/" + file));
 	}
 
-	/// <summary>
-	/// Runs frames until the condition holds: the stub server answers in real time, so a busy
-	/// machine is given up to 8 s of wall time.
-	/// </summary>
-	internal static bool WaitFor(Func<bool> condition)
-	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition() && clock.Elapsed.TotalSeconds < 8)
-		{
-			EngineHost.Frame(1f / 30f);
-			Thread.Sleep(1);
-		}
-		return condition();
-	}
-
 	static void StoreRegulation(string json)
 	{
 		Directory.CreateDirectory(GameConfigs.SETTING_PATH);
@@ -45,7 +27,7 @@ public class StartupTests : GameTest
 	public void OnlineStartDownloadsTheLegalFilesThenOpensTheMainMenu()
 	{
 		Start();
-		Assert.True(WaitFor(() => Scene() == "MainMenu"));
+		Assert.True(RunUntil(() => Scene() == "MainMenu", 8));
 		Assert.True(Served("legal.txt") && Served("country_regulation.txt"));
 		Assert.Contains(StubServer.Server.Requests, r => r.Path == "/api/common/time");
 		Assert.True(File.Exists(GameConfigs.SETTING_PATH + "/legal.txt"));
@@ -55,12 +37,15 @@ public class StartupTests : GameTest
 	}
 
 	[Fact]
-	public void GdprCountryWithoutConsentOpensTheAgeGate()
+	public void FirstLaunchInAGdprCountryStartsNeitherAdsNorPushThenOpensTheAgeGate()
 	{
 		AndroidDevice.Country = "DE";
 		Start();
-		Assert.True(WaitFor(() => Scene() == "AgeGate"));
+		Assert.True(RunUntil(() => Scene() != "Splash", 8));
+		Assert.Equal("AgeGate", Scene());
 		Assert.True(GameConfigs.IsInGDPRRegion);
+		Assert.False(MoPubAndroid.IsSdkInitialized);
+		Assert.Null(AndroidDevice.NotificationReceiverEnabled);
 	}
 
 	[Fact]
@@ -72,7 +57,7 @@ public class StartupTests : GameTest
 		GameConfigs.CountryReferenceVersion = 1;
 		StubServer.Server.LegalVersion = 2;
 		Start();
-		Assert.True(WaitFor(() => Scene() == "AgeGate"));
+		Assert.True(RunUntil(() => Scene() == "AgeGate", 8));
 		Assert.False(GameConfigs.ConsentAccepted);
 		Assert.Equal(2, GameConfigs.LegalReferenceVersion);
 	}
@@ -85,7 +70,7 @@ public class StartupTests : GameTest
 		GameConfigs.LegalReferenceVersion = 1;
 		GameConfigs.CountryReferenceVersion = 1;
 		Start();
-		Assert.True(WaitFor(() => Scene() == "MainMenu"));
+		Assert.True(RunUntil(() => Scene() == "MainMenu", 8));
 	}
 
 	[Fact]
@@ -108,16 +93,6 @@ public class StartupTests : GameTest
 		Start();
 		Assert.True(RunUntil(() => MoPubAndroid.IsSdkInitialized && AndroidDevice.NotificationReceiverEnabled == true, 5));
 		Assert.Equal("Splash", Scene());
-	}
-
-	[Fact]
-	public void FirstLaunchInAGdprRegionStartsNeitherAdsNorPushDuringTheSplash()
-	{
-		AndroidDevice.Country = "DE";
-		Start();
-		RunUntil(() => false, 2);
-		Assert.False(MoPubAndroid.IsSdkInitialized);
-		Assert.Null(AndroidDevice.NotificationReceiverEnabled);
 	}
 
 	[Fact]

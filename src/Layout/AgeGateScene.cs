@@ -4,8 +4,8 @@ using UnityEngine.UI;
 public static partial class GameLayout
 {
 	/// <summary>
-	/// The AgeGate scene: the birth-date panel over the (hidden) menu panel, whose Play button goes on
-	/// to the MainMenu scene.
+	/// The AgeGate scene: the birth-date panel over the (hidden) menu panel, whose Play button records
+	/// the player's consent to the current legal reference, then goes on to the MainMenu scene.
 	/// </summary>
 	static void BuildAgeGate()
 	{
@@ -13,7 +13,12 @@ public static partial class GameLayout
 		SceneOpener opener = Node<SceneOpener>("SceneOpener", canvas.transform);
 
 		GameObject menu = Node("Menu", canvas.transform);
-		MakeButton("btnPlay", menu.transform, () => opener.OpenScene("MainMenu"), "PLAY");
+		MakeButton("btnPlay", menu.transform, () =>
+		{
+			GameConfigs.ConsentAccepted = true;
+			GameConfigs.LegalReferenceUpdated = false;
+			opener.OpenScene("MainMenu");
+		}, "PLAY");
 		menu.SetActive(false);
 
 		AgeGate gate = Node<AgeGate>("AgeGate", canvas.transform);

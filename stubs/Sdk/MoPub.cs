@@ -82,6 +82,7 @@ public class MoPubAndroid
 			string error = LoadError();
 			if (error != null)
 			{
+				Debug.Log("MoPub: " + adUnitId + " failed to load: " + error);
 				ads.Remove(adUnitId);
 				failed(error);
 				return;
