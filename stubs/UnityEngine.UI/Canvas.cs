@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Canvas and UnityEngine.Camera: settings the code reads and writes
-// (render mode, camera, sorting, scale factor; Camera.main, aspect); nothing is rendered.
+// (camera, scale factor; Camera.main, aspect); nothing is rendered.
 namespace UnityEngine
 {
 
@@ -8,7 +8,7 @@ namespace UnityEngine
 		float m_ScaleFactor = 1f;
 
 		public Camera worldCamera { get; set; }
-		public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value > 0f ? value : m_ScaleFactor; } }
+		public float scaleFactor { get { return m_ScaleFactor; } }
 	}
 
 	public sealed class Camera : Behaviour
@@ -32,6 +32,6 @@ namespace UnityEngine
 
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
-		public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)pixelWidth / pixelHeight; } set { m_Aspect = value; } }
+		public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)pixelWidth / pixelHeight; } }
 	}
 }

@@ -8,26 +8,20 @@ namespace UnityEngine
 	public sealed class Mesh : Object
 	{
 		Vector3[] m_Vertices = new Vector3[0];
-		int[] m_Triangles = new int[0];
-		Vector2[] m_UV = new Vector2[0];
-		Color[] m_Colors = new Color[0];
-		Vector3[] m_Normals = new Vector3[0];
 
 		public Mesh() { name = ""; }
 
-		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
+		public Vector3[] vertices { set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; } }
 		public int vertexCount { get { return m_Vertices.Length; } }
 
 		public int[] triangles
 		{
-			get { return (int[])m_Triangles.Clone(); }
 			set
 			{
 				int[] t = value ?? new int[0];
 				if (t.Length % 3 != 0) { Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3."); return; }
 				foreach (int i in t)
 					if (i < 0 || i >= m_Vertices.Length) { Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices."); return; }
-				m_Triangles = (int[])t.Clone();
 			}
 		}
 
@@ -36,10 +30,6 @@ namespace UnityEngine
 		public void Clear(bool keepVertexLayout)
 		{
 			m_Vertices = new Vector3[0];
-			m_Triangles = new int[0];
-			m_UV = new Vector2[0];
-			m_Colors = new Color[0];
-			m_Normals = new Vector3[0];
 		}
 
 	}
@@ -52,10 +42,9 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		[SerializeField] bool m_Enabled = true;
 		public int sortingOrder;
 
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
+		public bool enabled { set { } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -87,19 +76,11 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-
-		public Shader shader;
-
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 			name = "";
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
-		public void SetColor(string name, Color value) { m_Colors[name] = value; }
-		public Color GetColor(string name) { Color v; return m_Colors.TryGetValue(name, out v) ? v : Color.white; }
+		public Color color { set { } }
 	}
 }

@@ -1,8 +1,7 @@
-// Stand-in for Unity's UI controls (UnityEngine.UI.Selectable, Button, Toggle, ToggleGroup, InputField, Dropdown, Slider,
-// ScrollRect): their values and events as in Unity (setters raise onValueChanged; a click through ExecuteEvents or
+// Stand-in for Unity's UI controls (UnityEngine.UI.Selectable, Button, Toggle, InputField, Dropdown, Slider,
+// ScrollRect): their values and events as in Unity (Toggle.isOn raises onValueChanged; a click through ExecuteEvents or
 // onClick.Invoke()); nothing is drawn and nothing is laid out.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -11,7 +10,6 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
 	{
 		[SerializeField] bool m_Interactable = true;
-		[SerializeField] Graphic m_TargetGraphic;
 
 		public bool interactable
 		{
@@ -23,28 +21,17 @@ namespace UnityEngine.UI
 					EventSystem.current.SetSelectedGameObject(null);
 			}
 		}
-		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
-		protected bool isPointerDown { get; private set; }
-		protected bool hasSelection { get; private set; }
 
 		public virtual bool IsInteractable() { return m_Interactable; }
-
-		public virtual void Select()
-		{
-			EventSystem es = EventSystem.current;
-			if (es == null || es.alreadySelecting) return;
-			es.SetSelectedGameObject(gameObject);
-		}
 
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
 			if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-			isPointerDown = true;
 		}
-		public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false; }
-		public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
-		public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+		public virtual void OnPointerUp(PointerEventData eventData) { }
+		public virtual void OnSelect(BaseEventData eventData) { }
+		public virtual void OnDeselect(BaseEventData eventData) { }
 	}
 
 	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -52,7 +39,7 @@ namespace UnityEngine.UI
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+		public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
 		void Press()
 		{
@@ -77,10 +64,7 @@ namespace UnityEngine.UI
 		public ToggleTransition toggleTransition = ToggleTransition.Fade;
 		public Graphic graphic;
 		public ToggleEvent onValueChanged = new ToggleEvent();
-		[SerializeField] ToggleGroup m_Group;
 		[SerializeField] bool m_IsOn;
-
-		public ToggleGroup group { get { return m_Group; } set { SetToggleGroup(value, true); PlayEffect(true); } }
 
 		public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
 		public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
@@ -88,36 +72,13 @@ namespace UnityEngine.UI
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			SetToggleGroup(m_Group, false);
 			PlayEffect(true);
-		}
-
-		protected override void OnDisable()
-		{
-			SetToggleGroup(null, false);
-			base.OnDisable();
-		}
-
-		void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
-		{
-			if (m_Group != null) m_Group.UnregisterToggle(this);
-			if (setMemberValue) m_Group = newGroup;
-			if (newGroup != null && IsActive()) newGroup.RegisterToggle(this);
-			if (newGroup != null && m_IsOn && IsActive()) newGroup.NotifyToggleOn(this);
 		}
 
 		void Set(bool value, bool sendCallback)
 		{
 			if (m_IsOn == value) return;
 			m_IsOn = value;
-			if (m_Group != null && m_Group.IsActive() && IsActive())
-			{
-				if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
-				{
-					m_IsOn = true;
-					m_Group.NotifyToggleOn(this, sendCallback);
-				}
-			}
 			PlayEffect(toggleTransition == ToggleTransition.None);
 			if (sendCallback) onValueChanged.Invoke(m_IsOn);
 		}
@@ -143,42 +104,16 @@ namespace UnityEngine.UI
 		public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
 	}
 
-	public class ToggleGroup : UIBehaviour
-	{
-		[SerializeField] bool m_AllowSwitchOff;
-		protected List<Toggle> m_Toggles = new List<Toggle>();
-
-		public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
-
-		public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
-		{
-			if (toggle == null || !m_Toggles.Contains(toggle))
-				throw new ArgumentException(string.Format("Toggle {0} is not part of ToggleGroup {1}", toggle, this));
-			foreach (Toggle t in m_Toggles.ToArray())
-			{
-				if (t == toggle) continue;
-				if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-			}
-		}
-
-		public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
-		public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
-		public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
-
-	}
-
 	public class InputField : Selectable, ISubmitHandler
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-		public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
-		public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+		public enum ContentType { Standard, Password = 7, Pin }
+		public enum CharacterValidation { None, Integer, Decimal, Alphanumeric }
+		public enum LineType { SingleLine }
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
-		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
 		[SerializeField] protected string m_Text = string.Empty;
 		[SerializeField] ContentType m_ContentType = ContentType.Standard;
-		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
 		public Text textComponent;
@@ -190,8 +125,7 @@ namespace UnityEngine.UI
 		public OnValidateInput onValidateInput;
 		public bool isFocused { get; private set; }
 
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
+		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
 
 		public string text { get { return m_Text; } set { SetText(value, true); } }
 
@@ -212,7 +146,6 @@ namespace UnityEngine.UI
 				}
 			}
 			else m_Text = characterLimit > 0 && value.Length > characterLimit ? value.Substring(0, characterLimit) : value;
-			if (sendCallback) m_OnValueChanged.Invoke(m_Text);
 			UpdateLabel();
 		}
 
@@ -259,14 +192,10 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		[Serializable] public class SliderEvent : UnityEvent<float> { }
-
 		[SerializeField] float m_MinValue;
 		[SerializeField] float m_MaxValue = 1f;
 		[SerializeField] bool m_WholeNumbers;
 		[SerializeField] protected float m_Value;
-		public SliderEvent onValueChanged = new SliderEvent();
-
 
 		public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
 
@@ -276,35 +205,15 @@ namespace UnityEngine.UI
 			if (m_WholeNumbers) v = Mathf.Round(v);
 			if (m_Value == v) return;
 			m_Value = v;
-			if (sendCallback) onValueChanged.Invoke(v);
 		}
 	}
 
 	public class ScrollRect : UIBehaviour
 	{
-		public enum MovementType { Unrestricted, Elastic, Clamped }
-		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-
 		public RectTransform content;
 		public bool horizontal = true;
 		public bool vertical = true;
-		public MovementType movementType = MovementType.Elastic;
-		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-		[SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
 
-		public Vector2 normalizedPosition
-		{
-			get { return m_NormalizedPosition; }
-			set
-			{
-				Vector2 v = value;
-				if (movementType == MovementType.Clamped) v = new Vector2(Mathf.Clamp01(v.x), Mathf.Clamp01(v.y));
-				if (v == m_NormalizedPosition) return;
-				m_NormalizedPosition = v;
-				onValueChanged.Invoke(v);
-			}
-		}
-		public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); } }
-
+		public float verticalNormalizedPosition { set { } }
 	}
 }

@@ -1,6 +1,5 @@
-// Stand-in for Unity's script attributes (SerializeField, HideInInspector, Header, Range, Tooltip, Space,
-// TextArea, Multiline, RequireComponent, DisallowMultipleComponent, ExecuteInEditMode, AddComponentMenu).
-// SerializeField is honoured by JsonUtility; RequireComponent and DisallowMultipleComponent by AddComponent.
+// Stand-in for Unity's script attributes (SerializeField, Header).
+// SerializeField is honoured by JsonUtility.
 using System;
 
 namespace UnityEngine
@@ -8,14 +7,5 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	public abstract class PropertyAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public Type m_Type0, m_Type1, m_Type2;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
-	}
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+	public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's yield instructions: Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForSecondsRealtime, WaitUntil, WaitWhile, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation.
+// WaitForSecondsRealtime, WaitUntil, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation.
 // EngineHost advances them once a frame after Update.
 using System;
 using System.Collections;
@@ -29,7 +29,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -64,27 +63,14 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !m_Predicate(); } }
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool done;
-		internal float progressValue;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : progressValue; } }
-		public int priority { get; set; }
-		public event Action<AsyncOperation> completed;
 		internal void Complete()
 		{
 			if (done) return;
 			done = true;
-			progressValue = 1f;
-			if (completed != null) completed(this);
 		}
 	}
 }

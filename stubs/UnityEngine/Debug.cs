@@ -21,7 +21,6 @@ namespace UnityEngine
 	{
 		public static float time { get { return EngineHost.s_Time; } }
 		public static float deltaTime { get { return EngineHost.s_DeltaTime; } }
-		public static float unscaledTime { get { return EngineHost.s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return EngineHost.s_UnscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return EngineHost.s_Realtime; } }
 		public static int frameCount { get { return EngineHost.s_FrameCount; } }

@@ -16,24 +16,16 @@ namespace UnityEngine
 		internal bool dontDestroyOnLoad;
 		internal string tagValue = "Untagged";
 
-		public int layer;
-
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
 			rectTransform = (RectTransform)CreateComponent(typeof(RectTransform));
 			EngineHost.Register(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		public Transform transform { get { return rectTransform; } }
 		public GameObject gameObject { get { return this; } }
-		public string tag { get { return tagValue; } set { tagValue = value ?? "Untagged"; } }
-		public bool CompareTag(string tag) { return tagValue == tag; }
+		public string tag { set { tagValue = value ?? "Untagged"; } }
 		public bool activeSelf { get { return activeSelfFlag; } }
 		public bool activeInHierarchy
 		{
@@ -76,14 +68,6 @@ namespace UnityEngine
 				Debug.LogError("AddComponent asking for invalid type " + componentType);
 				return null;
 			}
-			if (componentType.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(componentType) != null)
-			{
-				Debug.LogError("Can't add component '" + componentType.Name + "' to " + name + " because such a component is already added to the game object!");
-				return null;
-			}
-			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new Type[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
 			Component c = CreateComponent(componentType);
 			if (c is Behaviour) EngineHost.Refresh((Behaviour)c);
 			return c;
@@ -94,31 +78,18 @@ namespace UnityEngine
 			foreach (Component c in components) if (!c.isDestroyed && c is T) return (T)(object)c;
 			return default(T);
 		}
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in components) if (!c.isDestroyed && type.IsInstanceOfType(c)) return c;
-			return null;
-		}
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
 			foreach (Component c in components) if (!c.isDestroyed && c is T) list.Add((T)(object)c);
 			return list.ToArray();
 		}
-		public Component[] GetComponents(Type type) { return Collect(type, false, false).ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
-		}
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			List<Component> all = Collect(type, true, includeInactive);
-			return all.Count > 0 ? all[0] : null;
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -127,8 +98,6 @@ namespace UnityEngine
 			foreach (Component c in Collect(typeof(T), true, includeInactive)) list.Add((T)(object)c);
 			return list.ToArray();
 		}
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Collect(type, true, includeInactive).ToArray(); }
 
 		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
 		public T GetComponentInParent<T>(bool includeInactive)
@@ -136,7 +105,6 @@ namespace UnityEngine
 			T[] all = GetComponentsInParent<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
 		}
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
 		public T[] GetComponentsInParent<T>(bool includeInactive)
 		{
 			List<T> list = new List<T>();
@@ -163,9 +131,7 @@ namespace UnityEngine
 			foreach (Transform child in rectTransform.children.ToArray()) child.gameObject.CollectInto(list, type, includeInactive);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -179,10 +145,6 @@ namespace UnityEngine
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (MonoBehaviour m in GetComponentsInChildren<MonoBehaviour>()) EngineHost.CallMessage(m, methodName, value);
 		}
 
 		public static GameObject Find(string name)

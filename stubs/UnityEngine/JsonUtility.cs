@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.JsonUtility: maps a JSON object onto the serializable fields
 // (public, or [SerializeField] private; not static/readonly/[NonSerialized]) of a class or struct,
 // with nested [Serializable] classes, generic ones, List<T> and arrays. A field whose JSON value does
-// not fit its type keeps its value, as Unity does. ToJson writes the same fields.
+// not fit its type keeps its value, as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Generic;

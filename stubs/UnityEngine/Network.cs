@@ -117,7 +117,6 @@ namespace UnityEngine
 		string m_Error, m_Text;
 		Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
 		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
-		Texture2D m_Texture;
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
@@ -166,7 +165,6 @@ namespace UnityEngine
 			return e.Message;
 		}
 
-		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_Done; } }
 		public override bool keepWaiting { get { return !m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
@@ -186,20 +184,10 @@ namespace UnityEngine
 			}
 		}
 		public Dictionary<string, string> responseHeaders { get { return m_Done ? m_ResponseHeaders : new Dictionary<string, string>(); } }
-		public Texture2D texture
-		{
-			get
-			{
-				if (m_Texture == null) { m_Texture = new Texture2D(2, 2); if (m_Done) m_Texture.LoadImage(m_Bytes); }
-				return m_Texture;
-			}
-		}
 		public void Dispose() { if (!m_Done) m_Cancel.Cancel(); }
 
 		public static string EscapeURL(string s) { return EscapeURL(s, Encoding.UTF8); }
 		public static string EscapeURL(string s, Encoding e) { return s == null ? null : WWWForm.UrlEncode(s, e); }
-		public static string UnEscapeURL(string s) { return s == null ? null : WebUtility.UrlDecode(s); }
-		public static string UnEscapeURL(string s, Encoding e) { return UnEscapeURL(s); }
 	}
 
 	public class WWWForm
@@ -227,7 +215,6 @@ namespace UnityEngine
 			m_Names.Add(fieldName); m_FileNames.Add(null); m_Data.Add(e.GetBytes(value ?? "")); m_Types.Add("text/plain; charset=\"" + e.WebName + "\"");
 		}
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
 		{
@@ -303,11 +290,9 @@ namespace UnityEngine
 	{
 		volatile bool m_Done;
 		int m_Time = -1;
-		public string ip { get; private set; }
 
 		public Ping(string address)
 		{
-			ip = address;
 			string target = EngineHost.Offline ? null : StubHosts.Address(address);
 			if (target == null) { m_Done = true; return; }
 			Task.Run(() =>

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Object: name, Instantiate (deep clone of a GameObject tree with
 // references remapped into the clone), Destroy (end of frame), DestroyImmediate, DontDestroyOnLoad,
-// FindObjectOfType(s), and the "destroyed object == null" comparison that Unity scripts rely on.
+// FindObjectOfType, and the "destroyed object == null" comparison that Unity scripts rely on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -122,7 +122,6 @@ namespace UnityEngine
 			GameObject g = new GameObject(src.name);
 			g.activeSelfFlag = src.activeSelfFlag;
 			g.tagValue = src.tagValue;
-			g.layer = src.layer;
 			map[src] = g;
 			map[src.transform] = g.transform;
 			g.rectTransform.CopyLocalFrom(src.rectTransform);
@@ -226,5 +225,5 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+	public enum SendMessageOptions { RequireReceiver = 0 }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Resources and TextAsset: Load reads files under
 // EngineHost.ResourcesFolder (a path may omit the extension); images load as Texture2D or Sprite,
-// other files as TextAsset; objects added with EngineHost.AddResource (e.g. prefabs) load by path too.
+// other files as TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,8 +12,6 @@ namespace UnityEngine
 	{
 		byte[] m_Bytes;
 		string m_Text;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { m_Text = text ?? ""; m_Bytes = Encoding.UTF8.GetBytes(m_Text); }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 		public byte[] bytes { get { return m_Bytes; } }
 		public string text
@@ -34,11 +32,9 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
-		static readonly Dictionary<string, Object> s_Added = new Dictionary<string, Object>();
 		static readonly string[] ImageExt = { ".png", ".jpg", ".jpeg" };
 
 		internal static void ClearCache() { s_Cache.Clear(); }
-		internal static void Add(string path, Object asset) { s_Added[Norm(path)] = asset; }
 		static string Norm(string path) { return path.Replace('\\', '/').Trim('/'); }
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -47,8 +43,6 @@ namespace UnityEngine
 		{
 			if (path == null) return null;
 			string key = Norm(path);
-			Object added;
-			if (s_Added.TryGetValue(key, out added) && added && systemTypeInstance.IsInstanceOfType(added)) return added;
 			string file = FindFile(key);
 			if (file == null) return null;
 			bool image = Array.IndexOf(ImageExt, Path.GetExtension(file).ToLowerInvariant()) >= 0;
@@ -98,10 +92,5 @@ namespace UnityEngine
 			op.Complete();
 			return op;
 		}
-	}
-
-	public static partial class EngineHost
-	{
-		public static void AddResource(string path, Object asset) { Resources.Add(path, asset); }
 	}
 }

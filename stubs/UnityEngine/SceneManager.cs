@@ -1,12 +1,12 @@
-// Stand-in for Unity's UnityEngine.SceneManagement: Scene, SceneManager.LoadScene (by name or build
-// index, done at the end of the frame: what is not kept with DontDestroyOnLoad is destroyed and the
-// builder registered with EngineHost.RegisterScene runs), LoadSceneAsync, GetActiveScene, sceneLoaded.
+// Stand-in for Unity's UnityEngine.SceneManagement: Scene, SceneManager.LoadScene (by name, done at
+// the end of the frame: what is not kept with DontDestroyOnLoad is destroyed and the
+// builder registered with EngineHost.RegisterScene runs), GetActiveScene, sceneLoaded.
 using System;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single = 0, Additive = 1 }
+	public enum LoadSceneMode { Single = 0 }
 
 	public struct Scene
 	{

@@ -5,14 +5,14 @@ using SkiaSharp;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14, DXT1 = 10, DXT5 = 12, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+	public enum TextureFormat { RGBA32 = 4 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
+	public enum TextureWrapMode { Clamp = 1 }
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
+		public virtual int width { get; }
+		public virtual int height { get; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
 	}
@@ -21,17 +21,15 @@ namespace UnityEngine
 	{
 		int m_Width, m_Height;
 		Color32[] m_Pixels;
-		public TextureFormat format { get; private set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
 		{
-			format = textureFormat;
 			Resize(Math.Max(0, width), Math.Max(0, height));
 		}
 
-		public override int width { get { return m_Width; } set { throw new NotSupportedException("Texture2D.width can't be set"); } }
-		public override int height { get { return m_Height; } set { throw new NotSupportedException("Texture2D.height can't be set"); } }
+		public override int width { get { return m_Width; } }
+		public override int height { get { return m_Height; } }
 
 		void Resize(int w, int h) { m_Width = w; m_Height = h; m_Pixels = new Color32[w * h]; }
 
@@ -62,7 +60,6 @@ namespace UnityEngine
 					for (int x = 0; x < m_Width; x++, src += 4)
 						m_Pixels[dst + x] = new Color32(px[src], px[src + 1], px[src + 2], px[src + 3]);
 				}
-				format = TextureFormat.RGBA32;
 				return true;
 			}
 			finally { if (bmp != null) bmp.Dispose(); }
@@ -88,24 +85,14 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
-		public Color[] GetPixels()
-		{
-			Color[] r = new Color[m_Pixels.Length];
-			for (int i = 0; i < r.Length; i++) r[i] = m_Pixels[i];
-			return r;
-		}
 	}
 
 	public sealed class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 		Sprite() { }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
@@ -114,8 +101,7 @@ namespace UnityEngine
 			if (texture == null) throw new ArgumentNullException("texture");
 			if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
 				throw new ArgumentException("Could not create sprite (" + rect + ") outside the texture (" + texture.width + "x" + texture.height + ")");
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture.name };
+			return new Sprite { texture = texture, rect = rect, name = texture.name };
 		}
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) { return Create(texture, rect, pivot, pixelsPerUnit); }
 	}
 }

@@ -1,14 +1,13 @@
 // Stand-in for Unity's UnityEngine.Transform and RectTransform: the hierarchy (parent, children,
-// sibling order, Find), local/world position, rotation and scale, and the RectTransform anchors,
-// pivot, sizeDelta, offsets and rect (no layout engine: rect = parent size * anchor span + sizeDelta).
+// sibling order, Find), local/world position, rotation and scale, and the RectTransform pivot,
+// sizeDelta, anchoredPosition and offsetMax (no layout engine: the anchors are not kept).
 // Every GameObject's transform is a RectTransform here, so UI code can always cast it.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentT;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -19,7 +18,7 @@ namespace UnityEngine
 		internal Transform() { }
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
-		public Vector3 localScale { get { return ls; } set { ls = value; } }
+		public Vector3 localScale { set { ls = value; } }
 
 		public Vector3 position
 		{
@@ -31,11 +30,7 @@ namespace UnityEngine
 			get { return parentT == null ? lr : parentT.rotation * lr; }
 			set { lr = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 		public Vector3 InverseTransformPoint(Vector3 p)
@@ -45,7 +40,7 @@ namespace UnityEngine
 			return new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
 		}
 
-		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
+		public Transform parent { get { return parentT; } }
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index)
@@ -101,32 +96,18 @@ namespace UnityEngine
 			}
 			return cur;
 		}
-
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 
 	public sealed class RectTransform : Transform
 	{
-
-		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 m_Pivot = new Vector2(0.5f, 0.5f), m_SizeDelta = new Vector2(100f, 100f);
 
-		public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-		public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
+		public Vector2 anchorMin { set { } }
+		public Vector2 anchorMax { set { } }
 		public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 		public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
 		public Vector2 anchoredPosition { get { return new Vector2(lp.x, lp.y); } set { lp = new Vector3(value.x, value.y, lp.z); } }
 
-		public Vector2 offsetMin
-		{
-			get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-			set
-			{
-				Vector2 offset = value - (anchoredPosition - Vector2.Scale(sizeDelta, pivot));
-				sizeDelta -= offset;
-				anchoredPosition += Vector2.Scale(offset, Vector2.one - pivot);
-			}
-		}
 		public Vector2 offsetMax
 		{
 			get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
@@ -138,24 +119,10 @@ namespace UnityEngine
 			}
 		}
 
-		Vector2 ParentSize()
-		{
-			RectTransform p = parentT as RectTransform;
-			return p == null ? Vector2.zero : p.rect.size;
-		}
-		public Rect rect
-		{
-			get
-			{
-				Vector2 size = Vector2.Scale(ParentSize(), anchorMax - anchorMin) + sizeDelta;
-				return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
-			}
-		}
-
 		internal void CopyLocalFrom(RectTransform s)
 		{
 			lp = s.lp; lr = s.lr; ls = s.ls;
-			m_AnchorMin = s.m_AnchorMin; m_AnchorMax = s.m_AnchorMax; m_Pivot = s.m_Pivot; m_SizeDelta = s.m_SizeDelta;
+			m_Pivot = s.m_Pivot; m_SizeDelta = s.m_SizeDelta;
 		}
 	}
 }
