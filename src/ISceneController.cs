@@ -8,7 +8,5 @@ public interface ISceneController
 	/// </summary>
 	BaseGameScene CurrentGameScene { get; }
 
-	void OpenScene(string sceneName);
-
 	void ChangeScene(string sceneName);
 }

@@ -9,6 +9,4 @@ public class LoobyDataResult
 	public string host;
 	public int port;
 	public string roomId;
-	public string gameId;
-	public string gameVersion;
 }

@@ -1,4 +1,3 @@
-using UnityEngine;
 using UnityEditor.Events;
 using UnityEngine.UI;
 

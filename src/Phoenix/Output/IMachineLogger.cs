@@ -1,5 +1,3 @@
-using System;
-
 namespace Phoenix.Output
 {
 	/// <summary>
@@ -7,7 +5,5 @@ namespace Phoenix.Output
 	/// </summary>
 	public interface IMachineLogger
 	{
-		void Log(Exception e);
-		void Log(LOG_LEVEL level, string msg);
 	}
 }

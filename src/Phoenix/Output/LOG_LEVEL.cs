@@ -2,9 +2,5 @@ namespace Phoenix.Output
 {
 	public enum LOG_LEVEL
 	{
-		DEBUG,
-		INFO,
-		WARNING,
-		ERROR,
 	}
 }

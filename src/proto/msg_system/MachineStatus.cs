@@ -13,8 +13,5 @@ namespace proto.msg_system
 
 		[ProtoMember(2)]
 		public string roomId;
-
-		[ProtoMember(3)]
-		public int players;
 	}
 }
