@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static bool PermissionGranted;
 		public static string PermissionAnswer = "PERMISSION_DENIED";
 		public static string LocationCallbackObject = "GameCore(Clone)";
-		public static readonly List<int> PermissionDialogs = new List<int>();
 		public static bool WifiApEnabled;
 		public static string FirebaseToken = NewToken();
 		public static readonly List<string> Topics = new List<string>();
@@ -25,7 +24,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			Country = "US"; Language = "en"; PermissionGranted = false; PermissionAnswer = "PERMISSION_DENIED";
-			LocationCallbackObject = "GameCore(Clone)"; PermissionDialogs.Clear(); WifiApEnabled = false;
+			LocationCallbackObject = "GameCore(Clone)"; WifiApEnabled = false;
 			FirebaseToken = NewToken(); Topics.Clear(); AnalyticsEvents.Clear(); UserProperties.Clear();
 			NotificationReceiverEnabled = null; MovedToBack = false; Killed = false;
 			AndroidStubs.FirebaseApp.ResetApps();

@@ -44,14 +44,9 @@ namespace UnityEngine
 		public void CallStatic(string methodName, params object[] args) { JavaRuntime.Invoke(javaType, null, methodName, args, true); }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return JavaRuntime.To<ReturnType>(JavaRuntime.Invoke(javaType, null, methodName, args, true)); }
 
-		public FieldType Get<FieldType>(string fieldName) { return JavaRuntime.To<FieldType>(JavaRuntime.GetField(javaType, instance, fieldName, false)); }
-		public void Set<FieldType>(string fieldName, FieldType val) { JavaRuntime.SetField(javaType, instance, fieldName, val, false); }
 		public FieldType GetStatic<FieldType>(string fieldName) { return JavaRuntime.To<FieldType>(JavaRuntime.GetField(javaType, null, fieldName, true)); }
-		public void SetStatic<FieldType>(string fieldName, FieldType val) { JavaRuntime.SetField(javaType, null, fieldName, val, true); }
 
 		public void Dispose() { }
-
-		public override string ToString() { return instance != null ? instance.ToString() : JavaRuntime.JavaName(javaType); }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
@@ -167,17 +162,6 @@ namespace AndroidStubs
 			if (f != null) return f.GetValue(instance);
 			PropertyInfo p = type.GetProperty(name, flags);
 			if (p != null) return p.GetValue(instance);
-			throw new UnityEngine.AndroidJavaException("java.lang.NoSuchFieldError: " + JavaName(type) + "." + name);
-		}
-
-		internal static void SetField(Type type, object instance, string name, object value, bool isStatic)
-		{
-			BindingFlags flags = BindingFlags.Public | (isStatic ? BindingFlags.Static : BindingFlags.Instance);
-			object v = Unwrap(new object[] { value })[0];
-			FieldInfo f = type.GetField(name, flags);
-			if (f != null) { f.SetValue(instance, v); return; }
-			PropertyInfo p = type.GetProperty(name, flags);
-			if (p != null && p.CanWrite) { p.SetValue(instance, v); return; }
 			throw new UnityEngine.AndroidJavaException("java.lang.NoSuchFieldError: " + JavaName(type) + "." + name);
 		}
 

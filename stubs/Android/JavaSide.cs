@@ -82,7 +82,6 @@ namespace AndroidStubs
 	{
 		internal readonly Dictionary<string, string> values = new Dictionary<string, string>();
 		public void putString(string key, string value) { values[key] = value; }
-		public override string ToString() { return "Bundle" + MiniJSON.Json.Serialize(values); }
 	}
 
 	[JavaClass("java.util.List")]
@@ -91,24 +90,21 @@ namespace AndroidStubs
 		internal readonly List<object> items;
 		internal JavaList(IEnumerable<object> items) { this.items = new List<object>(items); }
 		public bool isEmpty() { return items.Count == 0; }
-		public int size() { return items.Count; }
-		public object get(int index) { return items[index]; }
 	}
 
 	[JavaClass("com.google.firebase.FirebaseOptions")]
 	public class FirebaseOptions
 	{
-		public string ApplicationId, ApiKey, GcmSenderId, ProjectId;
 	}
 
 	[JavaClass("com.google.firebase.FirebaseOptions$Builder")]
 	public class FirebaseOptionsBuilder
 	{
 		private readonly FirebaseOptions options = new FirebaseOptions();
-		public FirebaseOptionsBuilder setApplicationId(string v) { options.ApplicationId = v; return this; }
-		public FirebaseOptionsBuilder setApiKey(string v) { options.ApiKey = v; return this; }
-		public FirebaseOptionsBuilder setGcmSenderId(string v) { options.GcmSenderId = v; return this; }
-		public FirebaseOptionsBuilder setProjectId(string v) { options.ProjectId = v; return this; }
+		public FirebaseOptionsBuilder setApplicationId(string v) { return this; }
+		public FirebaseOptionsBuilder setApiKey(string v) { return this; }
+		public FirebaseOptionsBuilder setGcmSenderId(string v) { return this; }
+		public FirebaseOptionsBuilder setProjectId(string v) { return this; }
 		public FirebaseOptions build() { return options; }
 	}
 
@@ -218,7 +214,6 @@ namespace AndroidStubs
 
 		public static void DisplayRequestPermissionDialog()
 		{
-			AndroidDevice.PermissionDialogs.Add(-1);
 			bool granted = LocationGranter.Answer() == "PERMISSION_GRANTED";
 			UnityPlayer.UnitySendMessage(AndroidDevice.LocationCallbackObject, granted ? "OnLocationPermissionGranted" : "OnLocationPermissionDenied", "");
 		}
@@ -231,7 +226,6 @@ namespace AndroidStubs
 
 		public static void grantPermission(UnityPlayerActivity activity, int permission)
 		{
-			AndroidDevice.PermissionDialogs.Add(permission);
 			UnityPlayer.UnitySendMessage("GameCore(Clone)", "permissionRequestCallbackInternal", Answer());
 		}
 

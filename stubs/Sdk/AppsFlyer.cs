@@ -8,17 +8,10 @@ public static class AppsFlyer
 	public static readonly List<KeyValuePair<string, Dictionary<string, string>>> SentEvents = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
 	private static string devKey;
-	private static string appId;
-	private static string customerUserId;
-	private static bool isDebug;
-	private static readonly string appsFlyerId = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "-" + new System.Random().Next(100000000, 999999999);
 
-	public static void setIsDebug(bool shouldEnable) { isDebug = shouldEnable; Debug.Log("AppsFlyer: setIsDebug " + shouldEnable); }
-	public static void setAppsFlyerKey(string key) { devKey = key; Debug.Log("AppsFlyer: setAppsFlyerKey"); }
+	public static void setIsDebug(bool shouldEnable) { Debug.Log("AppsFlyer: setIsDebug " + shouldEnable); }
 	public static void init(string key) { devKey = key; Debug.Log("AppsFlyer: init"); }
-	public static void init(string key, string callbackObject) { devKey = key; Debug.Log("AppsFlyer: init, callbacks to " + callbackObject); }
-	public static void setAppID(string id) { appId = id; Debug.Log("AppsFlyer: setAppID " + id); }
-	public static void setCustomerUserID(string id) { customerUserId = id; Debug.Log("AppsFlyer: setCustomerUserID " + id); }
+	public static void setAppID(string id) { Debug.Log("AppsFlyer: setAppID " + id); }
 
 	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
 	{
@@ -30,7 +23,7 @@ public static class AppsFlyer
 	public static void HostReset()
 	{
 		SentEvents.Clear();
-		devKey = null; appId = null; customerUserId = null; isDebug = false;
+		devKey = null;
 	}
 }
 

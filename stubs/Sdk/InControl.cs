@@ -26,16 +26,13 @@ namespace InControl
 
 	public class InputControl
 	{
-		public static readonly InputControl Null = new InputControl("None", null);
+		public static readonly InputControl Null = new InputControl(null);
 
 		private readonly InputDevice device;
 		private int pressFrame = -10;
 
-		public string Handle { get; private set; }
-
-		public InputControl(string handle, InputDevice device)
+		public InputControl(InputDevice device)
 		{
-			Handle = handle;
 			this.device = device;
 		}
 
@@ -62,7 +59,7 @@ namespace InControl
 			foreach (InputControlType t in Enum.GetValues(typeof(InputControlType)))
 			{
 				if (t == InputControlType.None) continue;
-				InputControl c = new InputControl(t.ToString(), isNull ? null : this);
+				InputControl c = new InputControl(isNull ? null : this);
 				controls[t] = c;
 			}
 		}
@@ -79,8 +76,6 @@ namespace InControl
 		public InputControl DPadDown { get { return GetControl(InputControlType.DPadDown); } }
 		public InputControl DPadLeft { get { return GetControl(InputControlType.DPadLeft); } }
 		public InputControl DPadRight { get { return GetControl(InputControlType.DPadRight); } }
-
-		public override string ToString() { return Name; }
 	}
 
 	public static class InputManager

@@ -111,7 +111,6 @@ namespace PTXPMiniJSON
 	public static class Json
 	{
 		public static object Deserialize(string json) { return MiniJSON.Json.Deserialize(json); }
-		public static string Serialize(object obj) { return MiniJSON.Json.Serialize(obj); }
 	}
 }
 
@@ -120,6 +119,5 @@ namespace MoPubInternal.ThirdParty.MiniJSON
 	public static class Json
 	{
 		public static object Deserialize(string json) { return global::MiniJSON.Json.Deserialize(json); }
-		public static string Serialize(object obj) { return global::MiniJSON.Json.Serialize(obj); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the MoPub Unity SDK on Android (MoPubAndroid, MoPub and the MoPubManager events):
+// Stand-in for the MoPub Unity SDK on Android (MoPubAndroid and the MoPubManager events):
 // an ad stand-in that initialises, loads on a later frame, shows and dismisses (a later frame after
 // the show). Nothing is drawn. HostFailLoads makes every load fail ("No fill").
 using System;
@@ -8,10 +8,8 @@ using UniRx;
 
 public class MoPubAndroid
 {
-	protected MoPubAndroid() { }
-
 	/// <summary>Screen anchors; the same values as src's MoPubAdPosition, so a cast converts.</summary>
-	public enum AdPosition { TopLeft = 0, TopCenter = 1, TopRight = 2, Centered = 3, BottomLeft = 4, BottomCenter = 5, BottomRight = 6 }
+	public enum AdPosition { BottomCenter = 5 }
 
 	public static bool IsSdkInitialized { get; private set; }
 
@@ -190,10 +188,4 @@ public class MoPubAndroid
 	{
 		banners.Remove(adUnitId);
 	}
-}
-
-/// <summary>On Android the SDK's MoPub class is MoPubAndroid.</summary>
-public class MoPub : MoPubAndroid
-{
-	private MoPub() { }
 }

@@ -23,7 +23,6 @@ namespace OnePF
 
 	public class Purchase
 	{
-		public string ItemType { get; internal set; }
 		public string OrderId { get; internal set; }
 		public string PackageName { get; internal set; }
 		public string Sku { get; internal set; }
@@ -42,11 +41,6 @@ namespace OnePF
 		public string Sku { get; internal set; }
 		public string Price { get; internal set; }
 		public string CurrencyCode { get; internal set; }
-
-		public override string ToString()
-		{
-			return "[SkuDetails: type = " + ItemType + ", SKU = " + Sku + ", price = " + Price + "]";
-		}
 	}
 
 	public class Inventory
@@ -61,7 +55,6 @@ namespace OnePF
 		}
 
 		public SkuDetails GetSkuDetails(string sku) { SkuDetails d; return sku != null && details.TryGetValue(sku, out d) ? d : null; }
-		public Purchase GetPurchase(string sku) { Purchase p; return sku != null && purchases.TryGetValue(sku, out p) ? p : null; }
 		public List<Purchase> GetAllPurchases() { return new List<Purchase>(purchases.Values); }
 	}
 
@@ -99,14 +92,12 @@ namespace OnePF
 		public const int ITEM_ALREADY_OWNED = 7;
 
 		private const string ITEM_TYPE_INAPP = "inapp";
-		private const string ITEM_TYPE_SUBS = "subs";
 
 		private static bool initialized;
 		private static int orderCount;
 		private static int grantNext;
 		private static readonly Dictionary<string, Purchase> owned = new Dictionary<string, Purchase>();
 		private static readonly Dictionary<string, SkuDetails> products = new Dictionary<string, SkuDetails>();
-		private static readonly Dictionary<string, string> skuMap = new Dictionary<string, string>();
 		private static readonly HashSet<string> issuedTokens = new HashSet<string>();
 
 		public static bool HostBillingUnavailable;
@@ -114,7 +105,7 @@ namespace OnePF
 
 		public static void HostGrantNextPurchase() { grantNext++; }
 
-		public static Purchase HostOwn(string sku) { return owned[sku] = NewPurchase(sku, ITEM_TYPE_INAPP, ""); }
+		public static Purchase HostOwn(string sku) { return owned[sku] = NewPurchase(sku, ""); }
 
 		// The stub server records a payment only for a token issued here for a granted purchase.
 		internal static bool HostIssued(string token) { lock (issuedTokens) return token != null && issuedTokens.Contains(token); }
@@ -130,14 +121,13 @@ namespace OnePF
 		public static void HostReset()
 		{
 			initialized = false; orderCount = 0; grantNext = 0; HostBillingUnavailable = false;
-			owned.Clear(); products.Clear(); skuMap.Clear(); HostRequests.Clear();
+			owned.Clear(); products.Clear(); HostRequests.Clear();
 			lock (issuedTokens) issuedTokens.Clear();
 			OpenIABEventManager.ClearListeners();
 		}
 
 		public static void mapSku(string sku, string storeName, string storeSku)
 		{
-			skuMap[sku] = storeSku;
 		}
 
 		public static void init(Options options)
@@ -155,8 +145,6 @@ namespace OnePF
 			});
 		}
 
-		public static void queryInventory() { queryInventory(new string[0]); }
-
 		public static void queryInventory(string[] skus)
 		{
 			MainThreadDispatcher.Post(() =>
@@ -166,10 +154,10 @@ namespace OnePF
 			});
 		}
 
-		public static void purchaseProduct(string sku, string developerPayload = "") { DoPurchase(sku, ITEM_TYPE_INAPP, developerPayload); }
-		public static void purchaseSubscription(string sku, string developerPayload = "") { DoPurchase(sku, ITEM_TYPE_SUBS, developerPayload); }
+		public static void purchaseProduct(string sku, string developerPayload = "") { DoPurchase(sku, developerPayload); }
+		public static void purchaseSubscription(string sku, string developerPayload = "") { DoPurchase(sku, developerPayload); }
 
-		private static void DoPurchase(string sku, string itemType, string payload)
+		private static void DoPurchase(string sku, string payload)
 		{
 			HostRequests.Add("purchase " + sku);
 			MainThreadDispatcher.Post(() =>
@@ -178,7 +166,7 @@ namespace OnePF
 				if (owned.ContainsKey(sku)) { OpenIABEventManager.PurchaseFailed(ITEM_ALREADY_OWNED, "Unable to buy item (response: 7:Item Already Owned)"); return; }
 				if (grantNext <= 0) { OpenIABEventManager.PurchaseFailed(USER_CANCELED, "User canceled."); return; }
 				grantNext--;
-				Purchase p = NewPurchase(sku, itemType, payload);
+				Purchase p = NewPurchase(sku, payload);
 				owned[sku] = p;
 				OpenIABEventManager.PurchaseSucceeded(p);
 			});
@@ -197,7 +185,7 @@ namespace OnePF
 			});
 		}
 
-		private static Purchase NewPurchase(string sku, string itemType, string payload)
+		private static Purchase NewPurchase(string sku, string payload)
 		{
 			orderCount++;
 			long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -211,7 +199,7 @@ namespace OnePF
 			});
 			return new Purchase
 			{
-				ItemType = itemType, OrderId = orderId, PackageName = Application.identifier, Sku = sku, Token = token, OriginalJson = json,
+				OrderId = orderId, PackageName = Application.identifier, Sku = sku, Token = token, OriginalJson = json,
 			};
 		}
 	}

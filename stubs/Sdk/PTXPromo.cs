@@ -1,5 +1,5 @@
-// Stand-in for the maker's PTXPromo cross-promotion plug-in: the full-screen placement (shown and
-// closed; nothing is drawn) and PTXPromoDataParser, typed reads of the parsed RouterMeta JSON that
+// Stand-in for the maker's PTXPromo cross-promotion plug-in: the full-screen placement (closed;
+// nothing is drawn) and PTXPromoDataParser, typed reads of the parsed RouterMeta JSON that
 // fall back to the defaults given when a key is missing or of another type.
 using System;
 using System.Collections.Generic;
@@ -15,22 +15,12 @@ public class PTXPromoPlacement
 {
 	public string Name { get; private set; }
 	public bool IsShowing { get; private set; }
-	public Action<PTXPromoPlacement> OnClosed;
-
-	public PTXPromoPlacement(string name) { Name = name; }
-
-	public void Show()
-	{
-		Debug.Log("PTXPromo: show " + Name);
-		IsShowing = true;
-	}
 
 	public void CloseButtonClicked()
 	{
 		if (!IsShowing) return;
 		Debug.Log("PTXPromo: close " + Name);
 		IsShowing = false;
-		if (OnClosed != null) OnClosed(this);
 	}
 }
 

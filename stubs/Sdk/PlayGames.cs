@@ -13,7 +13,6 @@ namespace GooglePlayGames
 
 		public static bool HostSignInFails;
 		public static string HostPlayerId = "local-player-1";
-		public static string HostPlayerName = "Player";
 
 		private bool authenticated;
 		private string authCode;
@@ -45,7 +44,6 @@ namespace GooglePlayGames
 			});
 		}
 
-		public bool IsAuthenticated() { return authenticated; }
 		public string GetServerAuthCode() { return authenticated ? authCode : null; }
 
 
@@ -55,7 +53,6 @@ namespace GooglePlayGames
 			signIns = 0;
 			HostSignInFails = false;
 			HostPlayerId = "local-player-1";
-			HostPlayerName = "Player";
 		}
 	}
 }

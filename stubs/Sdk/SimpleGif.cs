@@ -22,13 +22,11 @@ public class GifFrame
 {
 	public Texture2D Texture;
 	public float Delay;
-	public DisposalMethod DisposalMethod;
 
 	public GifFrame(Texture2D texture, float delay, DisposalMethod disposalMethod)
 	{
 		Texture = texture;
 		Delay = delay;
-		DisposalMethod = disposalMethod;
 	}
 }
 
@@ -39,11 +37,6 @@ public class Gif
 	public Gif(List<GifFrame> frames)
 	{
 		Frames = frames;
-	}
-
-	public static Gif Decode(byte[] bytes, FilterMode filterMode = FilterMode.Point)
-	{
-		return new Gif(new List<GifFrame>(DecodeIterator(bytes, filterMode)));
 	}
 
 	public static IEnumerable<GifFrame> DecodeIterator(byte[] bytes, FilterMode filterMode = FilterMode.Point)

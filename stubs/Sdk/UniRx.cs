@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Net;
 using UnityEngine;
 
 namespace UniRx
@@ -49,26 +48,12 @@ namespace UniRx
 	public class WWWErrorException : Exception
 	{
 		public string RawErrorMessage { get; private set; }
-		public bool HasResponse { get; private set; }
 		public string Text { get; private set; }
-		public HttpStatusCode StatusCode { get; private set; }
-		public WWW WWW { get; private set; }
-		public Dictionary<string, string> ResponseHeaders { get; private set; }
 
 		public WWWErrorException(WWW www, string text)
 		{
-			WWW = www;
 			RawErrorMessage = www.error;
 			Text = text;
-			ResponseHeaders = www.responseHeaders;
-			HasResponse = false;
-			string[] parts = (RawErrorMessage ?? "").Split(' ', ':');
-			int code;
-			if (parts.Length != 0 && int.TryParse(parts[0], out code))
-			{
-				StatusCode = (HttpStatusCode)code;
-				HasResponse = true;
-			}
 		}
 
 		public override string Message { get { return RawErrorMessage; } }
@@ -179,24 +164,9 @@ namespace UniRx
 
 	public static class ObservableExtensions
 	{
-		public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext)
-		{
-			return source.Subscribe(new Observer<T>(onNext, null, null));
-		}
-
 		public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError)
 		{
 			return source.Subscribe(new Observer<T>(onNext, onError, null));
-		}
-
-		public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted)
-		{
-			return source.Subscribe(new Observer<T>(onNext, null, onCompleted));
-		}
-
-		public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted)
-		{
-			return source.Subscribe(new Observer<T>(onNext, onError, onCompleted));
 		}
 
 		private class Observer<T> : IObserver<T>

@@ -10,7 +10,6 @@ namespace Zenject
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Parameter)]
 	public class InjectAttribute : Attribute
 	{
-		public object Id;
 	}
 
 	public static class StubContainer
@@ -58,11 +57,6 @@ namespace Zenject
 				return instance;
 			}
 			return null;
-		}
-
-		public static T Resolve<T>() where T : class
-		{
-			return Resolve(typeof(T)) as T;
 		}
 
 		public static void Inject(object target)

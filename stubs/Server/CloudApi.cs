@@ -137,7 +137,6 @@ namespace StubServer
 					p.Name = provider == "apple" && !string.IsNullOrEmpty(r.F("playerName")) ? r.F("playerName") : "Player " + (players.Count + 1);
 					players.Add(p);
 				}
-				p.GameKey = r.F("gameKey") ?? r.Header("X-Game") ?? p.GameKey;
 				var t = new Token
 				{
 					AccessToken = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N"),
@@ -308,7 +307,7 @@ namespace StubServer
 				}
 				else
 				{
-					subscribers.Add(new Subscriber { Email = mail, GameKey = r.Header("X-Game"), Time = DateTime.UtcNow });
+					subscribers.Add(new Subscriber { Email = mail });
 					string hash = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(mail.ToLowerInvariant()))).ToLowerInvariant();
 					detail = new JsonObject
 					{
@@ -420,7 +419,6 @@ namespace StubServer
 				FormFile f;
 				if (!r.Files.TryGetValue("file", out f)) return Fail(400, 400, "No file");
 				c.File = f.Data;
-				c.FileName = f.FileName;
 				c.HoursNumber = Int(r.F("hoursNumber"));
 				c.PlatformOs = r.F("platformOs");
 				c.Status = "UPLOADED";
@@ -566,7 +564,6 @@ namespace StubServer
 				FormFile f;
 				if (!r.Files.TryGetValue("file", out f)) return HttpReply.Text(400, "<Error><Code>MissingFile</Code></Error>", "application/xml");
 				c.File = f.Data;
-				c.FileName = f.FileName;
 				c.UploadPolicy = null;
 				return HttpReply.Text(Int(r.F("success_action_status"), 204) == 200 ? 200 : 204, string.Empty);
 			}
@@ -629,7 +626,7 @@ namespace StubServer
 		{
 			return new JsonObject
 			{
-				["host"] = MachineHost, ["port"] = MachinePort, ["roomId"] = room.Id, ["gameId"] = room.GameId, ["gameVersion"] = room.GameVersion,
+				["host"] = MachineHost, ["port"] = MachinePort, ["roomId"] = room.Id,
 			};
 		}
 
@@ -641,7 +638,6 @@ namespace StubServer
 				string op = m.Groups[1].Value.ToLowerInvariant();
 				string game = r.F("gameId"), version = r.F("gameVersion") ?? string.Empty;
 				if (string.IsNullOrEmpty(game)) return Fail(400, 400, "Missing gameId");
-				Player p = OptionalPlayer(r);
 				Room room = null;
 				if (op == "find")
 				{
@@ -650,24 +646,23 @@ namespace StubServer
 					room = rooms.Find(x => x.Id == id);
 					if (room != null && !string.Equals(room.GameId, game, StringComparison.OrdinalIgnoreCase)) return Fail(409, 409, "Room belongs to another game");
 					if (room == null && !LobbyFindOpensRoom) return Fail(404, 404, "Room not found");
-					if (room == null) room = OpenRoom(id, game, version, p);
+					if (room == null) room = OpenRoom(id, game, version);
 				}
 				else if (op == "quick_join")
 				{
 					room = rooms.Find(x => string.Equals(x.GameId, game, StringComparison.OrdinalIgnoreCase) && x.GameVersion == version);
-					if (room == null) room = OpenRoom(null, game, version, p);
+					if (room == null) room = OpenRoom(null, game, version);
 				}
 				else
 				{
-					room = OpenRoom(null, game, version, p);
+					room = OpenRoom(null, game, version);
 				}
-				room.Requests++;
 				lastLobbyRoom = room.Id;
 				return Ok(LobbyJson(room));
 			}
 		}
 
-		static Room OpenRoom(string id, string game, string version, Player p)
+		static Room OpenRoom(string id, string game, string version)
 		{
 			if (id == null)
 			{
@@ -675,7 +670,7 @@ namespace StubServer
 				while (rooms.Exists(x => x.Id == n.ToString(CultureInfo.InvariantCulture))) n++;
 				id = n.ToString(CultureInfo.InvariantCulture);
 			}
-			var room = new Room { Id = id, GameId = game, GameVersion = version, CreatedBy = p != null ? p.Id : null };
+			var room = new Room { Id = id, GameId = game, GameVersion = version };
 			rooms.Add(room);
 			return room;
 		}

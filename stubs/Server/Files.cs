@@ -1,7 +1,6 @@
 // Stand-in for the maker's file storage: the game config, controller mapping, legal index, country
 // regulation and news files, the news and contact pages, and the cross-promotion storage (RouterMeta.json
 // and each ad's animated GIF, made by GifEncoder) with settable failures.
-using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;

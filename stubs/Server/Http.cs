@@ -23,8 +23,6 @@ namespace StubServer
 		public Dictionary<string, List<string>> Form = new Dictionary<string, List<string>>();
 		public Dictionary<string, FormFile> Files = new Dictionary<string, FormFile>();
 
-		public string Body { get { return Encoding.UTF8.GetString(BodyBytes); } }
-
 		public string Header(string name)
 		{
 			string v;
@@ -48,8 +46,6 @@ namespace StubServer
 
 	public class FormFile
 	{
-		public string FileName;
-		public string ContentType;
 		public byte[] Data;
 	}
 
@@ -314,7 +310,7 @@ namespace StubServer
 				byte[] data = new byte[Math.Max(0, end - dataStart)];
 				Array.Copy(body, dataStart, data, 0, data.Length);
 
-				string name = null, fileName = null, type = null;
+				string name = null, fileName = null;
 				foreach (string line in head.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					if (line.StartsWith("Content-Disposition", StringComparison.OrdinalIgnoreCase))
@@ -322,14 +318,10 @@ namespace StubServer
 						name = Param(line, "name");
 						fileName = Param(line, "filename");
 					}
-					else if (line.StartsWith("Content-Type", StringComparison.OrdinalIgnoreCase))
-					{
-						type = line.Substring(line.IndexOf(':') + 1).Trim();
-					}
 				}
 				if (name != null)
 				{
-					if (fileName != null) r.Files[name] = new FormFile { FileName = fileName, ContentType = type, Data = data };
+					if (fileName != null) r.Files[name] = new FormFile { Data = data };
 					else Add(r.Form, name, Encoding.UTF8.GetString(data));
 				}
 				pos = next;

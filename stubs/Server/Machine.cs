@@ -26,7 +26,6 @@ namespace StubServer
 	{
 		[ProtoMember(1)] public int Status;
 		[ProtoMember(2)] public string RoomId;
-		[ProtoMember(3)] public int Players;
 	}
 
 	/// <summary>LOGIN_FAILED payload: the reason is a localization key.</summary>
@@ -196,15 +195,10 @@ namespace StubServer
 				else
 				{
 					string room;
-					int count;
-					lock (sync)
-					{
-						room = login.RoomId ?? lastLobbyRoom;
-						count = machineClients.Count;
-					}
-					var status = new MachineStatusReply { Status = MachineIdle, RoomId = room, Players = count };
+					lock (sync) room = login.RoomId ?? lastLobbyRoom;
+					var status = new MachineStatusReply { Status = MachineIdle, RoomId = room };
 					SendFrame(client, GroupSystem, CmdMachineStatus, Proto(status));
-					Record(false, "MACHINE_STATUS status=" + status.Status + " room=" + room + " players=" + count);
+					Record(false, "MACHINE_STATUS status=" + status.Status + " room=" + room);
 				}
 				return;
 			}

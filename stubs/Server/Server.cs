@@ -17,17 +17,12 @@ namespace StubServer
 {
 	public class LoggedRequest
 	{
-		public DateTime Time;
 		public string Scheme;
 		public string Method;
-		public string RawMethod;
 		public string Host;
 		public string Path;
 		public string Query;
-		public string Body;
-		public Dictionary<string, string> Headers;
 		public Dictionary<string, string> Form;
-		public List<string> FileFields;
 		public int Status;
 		public int ResultStatus;
 		public string Reply;
@@ -237,17 +232,12 @@ namespace StubServer
 
 			var entry = new LoggedRequest
 			{
-				Time = DateTime.UtcNow,
 				Scheme = r.Scheme,
 				Method = r.Method,
-				RawMethod = r.RawMethod,
 				Host = r.Host,
 				Path = r.Path,
 				Query = r.Query,
-				Body = r.Body,
-				Headers = new Dictionary<string, string>(r.Headers, StringComparer.OrdinalIgnoreCase),
 				Form = new Dictionary<string, string>(),
-				FileFields = new List<string>(r.Files.Keys),
 				Status = reply.Status,
 				Reply = reply.ContentType.StartsWith("image/") ? "(" + reply.Body.Length + " bytes)" : System.Text.Encoding.UTF8.GetString(reply.Body),
 			};

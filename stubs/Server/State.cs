@@ -15,7 +15,6 @@ namespace StubServer
 		public int Role;
 		public int Age;
 		public string AdvertisingId;
-		public string GameKey;
 	}
 
 	public class Token
@@ -53,7 +52,6 @@ namespace StubServer
 		public bool NewFlow;
 		public string GameDataId;
 		public byte[] File;
-		public string FileName;
 		public int HoursNumber;
 		public string PlatformOs;
 		public string Lang;
@@ -77,8 +75,6 @@ namespace StubServer
 		public string Id;
 		public string GameId;
 		public string GameVersion;
-		public string CreatedBy;
-		public int Requests;
 	}
 
 	public class AdRegion
@@ -91,8 +87,6 @@ namespace StubServer
 	public class Subscriber
 	{
 		public string Email;
-		public string GameKey;
-		public DateTime Time;
 	}
 
 	public static partial class Server
