@@ -31,7 +31,7 @@ public class AnalyticsTests : GameTest
 		System.IO.File.WriteAllText(GameConfigs.SETTING_PATH + "/country_regulation.txt", "{\"GDPR\":[\"DE\"]}");
 		GameConfigs.UpdateGDPR();
 		Start();
-		Assert.True(RunUntil(() => AndroidDevice.Topics.Count == 2, 6));
+		Assert.True(RunUntil(() => AndroidDevice.Topics.Count == 2, 6, true));
 		FirebaseManager started = GameObject.Find("GameCore(Clone)").GetComponent<FirebaseManager>();
 		Assert.Equal(1, started.IsFBinit);
 		Assert.Equal(AndroidDevice.FirebaseToken, started.Token);
@@ -192,7 +192,7 @@ public class AnalyticsTests : GameTest
 		Assert.Equal(new[] { "session_with_connectivity" }, AppsFlyerNames.FindAll(n => n.Contains("connectivity")));
 		List<bool> answers = new List<bool>();
 		NetworkManager.Instance.CheckConnection(answers.Add, 5f);
-		Assert.True(RunUntil(() => answers.Count > 0, 6));
+		Assert.True(RunUntil(() => answers.Count > 0, 6, true));
 		EngineHost.Run(6f);
 		Assert.Equal(new[] { true }, answers);
 

@@ -40,25 +40,20 @@ public abstract class GameTest : IDisposable
 		EngineHost.LoadScene(scene);
 	}
 
-	/// <summary>Runs frames of 1/30 s until the condition holds or the seconds of game time run out;
-	/// then, while fewer seconds of real time have passed, frames that take no game time, so that
-	/// answers of the stub server can arrive on a slow machine.</summary>
-	protected bool RunUntil(Func<bool> condition, float seconds)
+	/// <summary>Runs frames of 1/30 s until the condition holds or the seconds have passed in game time
+	/// and in real time, so that answers of the stub server can arrive on a slow machine. In real time,
+	/// game time keeps pace with the clock, for the game's own deadlines on real answers (pings).</summary>
+	protected bool RunUntil(Func<bool> condition, float seconds, bool realTime = false)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		for (float t = 0; t < seconds; t += 1f / 30f)
+		for (float t = 0; !condition() && (t < seconds || clock.Elapsed.TotalSeconds < seconds); t += 1f / 30f)
 		{
-			if (condition())
-			{
-				return true;
-			}
 			EngineHost.Frame(1f / 30f);
-			System.Threading.Thread.Sleep(1);
-		}
-		while (!condition() && clock.Elapsed.TotalSeconds < seconds)
-		{
-			EngineHost.Frame(0f);
-			System.Threading.Thread.Sleep(5);
+			do
+			{
+				System.Threading.Thread.Sleep(t < seconds ? 1 : 5);
+			}
+			while (realTime && clock.Elapsed.TotalSeconds < t);
 		}
 		return condition();
 	}
