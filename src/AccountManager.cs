@@ -332,9 +332,7 @@ public class AccountManager : MonoBehaviour
 			return;
 		}
 		// The server raises the role only for a payment it has checked: the store's purchase goes first.
-		string packageName = string.IsNullOrEmpty(purchase.PackageName) ? GameConfigs.android_BundleID : purchase.PackageName;
-		mPhoenixSDK.CheckPaymentGG(false, packageName, purchase.Sku, purchase.Token, purchase.OrderId, CurrencyOf(purchase.Sku),
-			(string checkedPaymentId) => clamp(), onFailed);
+		CheckStorePurchase(purchase, (string checkedPaymentId) => clamp(), onFailed);
 	}
 
 	/// <summary>
@@ -372,8 +370,7 @@ public class AccountManager : MonoBehaviour
 		{
 			int gameIndex = index;
 			Purchase purchase = purchases[gameIndex];
-			string packageName = string.IsNullOrEmpty(purchase.PackageName) ? GameConfigs.android_BundleID : purchase.PackageName;
-			mPhoenixSDK.CheckPaymentGG(false, packageName, purchase.Sku, purchase.Token, purchase.OrderId, CurrencyOf(purchase.Sku),
+			CheckStorePurchase(purchase,
 				(string result) =>
 				{
 					PhoenixDebug.Log(PhoenixDebug.TAG_IAP, "CheckPurchase - restored " + purchase.Sku);
@@ -400,6 +397,13 @@ public class AccountManager : MonoBehaviour
 					}
 				});
 		}
+	}
+
+	/// <summary>Has the server check a purchase of the store; it answers the payment id.</summary>
+	private void CheckStorePurchase(Purchase purchase, PhoenixSDK.OnSucceed<string> succeed, PhoenixSDK.OnFailed failed)
+	{
+		string packageName = string.IsNullOrEmpty(purchase.PackageName) ? GameConfigs.android_BundleID : purchase.PackageName;
+		mPhoenixSDK.CheckPaymentGG(false, packageName, purchase.Sku, purchase.Token, purchase.OrderId, CurrencyOf(purchase.Sku), succeed, failed);
 	}
 
 	private static string CurrencyOf(string sku)
