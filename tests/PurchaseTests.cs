@@ -165,13 +165,14 @@ public class PurchaseTests : GameTest
 	[Fact]
 	public void RestoreOfAnOwnedItemIsCheckedWithTheServer()
 	{
-		OpenIAB.HostOwn(Sku);
+		string token = OpenIAB.HostOwn(Sku).Token;
 		OpenMenu();
 		ServicesManager.Instance.SignIn(null, true);
 		Assert.True(RunUntil(() => AccountManager.Instance.IsAuthenticated, 30));
 		menu.GameSceneComponent.RestorePurchase();
 		Assert.True(RunUntil(() => TopTitle == Key("_DIALOG_TITLE_RESTORE_PURCHASE_SUCCESS"), 30));
-		Assert.Single(StubServer.Server.RequestsTo("/gosso/api/payments/google/product"));
+		// only this purchase: a check of the test before may still reach the server after its reset
+		Assert.Single(StubServer.Server.RequestsTo("/gosso/api/payments/google/product"), r => r.Form["purchaseToken"] == token);
 		Assert.Equal(1, PlayerPrefs.GetInt("key_local_iap_0"));
 		Assert.False(menu.btnNoAds.interactable);
 	}
