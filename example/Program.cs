@@ -17,6 +17,7 @@ public static class Program
 
 	/// <summary>The app is in the background: the engine runs no frames.</summary>
 	static bool paused;
+	static readonly Stopwatch background = new Stopwatch();
 
 	/// <summary>Sets up the engine stand-in, the stub server and GameCore, then loads Splash.</summary>
 	public static void Boot()
@@ -90,7 +91,11 @@ public static class Program
 		case "pause":
 		case "resume":
 			paused = parts[0] == "pause";
-			EngineHost.Pause(paused);
+			if (paused)
+			{
+				background.Restart();
+			}
+			EngineHost.Pause(paused, paused ? 0f : (float)background.Elapsed.TotalSeconds);
 			break;
 		case "text":
 			InputField field = GameObject.Find(parts[1]).GetComponent<InputField>();

@@ -361,8 +361,12 @@ public class AnalyticsManager : MonoBehaviour {
 
 	void OnApplicationPause (bool isPause)
 	{
-		// Only entering the background is handled; on resume the Update timers take over.
+		// On resume, a session whose timeout passed in the background ends at the moment the app
+		// left the foreground, as the next launch would end it; otherwise the Update timers take over.
 		if (!isPause) {
+			if (mSessionTargetEndTime > 0 && MyClasses.MyTime.CurrentUnixTime > mSessionTargetEndTime) {
+				SessionEnd (CacheSessionPauseTime);
+			}
 			return;
 		}
 
@@ -420,12 +424,12 @@ public class AnalyticsManager : MonoBehaviour {
 		CacheCountAppOpen++;
 
 		//Check new version
-		if (!string.IsNullOrEmpty (CacheLastVersion) && CacheLastVersion != Application.identifier) {
+		if (!string.IsNullOrEmpty (CacheLastVersion) && CacheLastVersion != Application.version) {
 			Dictionary<string, string> updData	= new Dictionary<string, string> ();
-			updData.Add (EParam.app_version.ToString(), Application.identifier);
+			updData.Add (EParam.app_version.ToString(), Application.version);
 			_AddIntoFirebase (EEvent.game_update, updData);
 		}
-		CacheLastVersion = Application.identifier;
+		CacheLastVersion = Application.version;
 
 		UpdateUserProperties ();
 	}
@@ -810,9 +814,11 @@ public class AnalyticsManager : MonoBehaviour {
 			mFlushTargetTime = MyClasses.MyTime.CurrentUnixTime + EVENT_FLUSH_TIME;
 		}
 
-		// Every queued event counts as activity, even between sessions. A positive end target then
-		// takes precedence over the pending new-session target in Update.
-		_CalculateSessionEndTime ();
+		// Every queued event counts as activity while a session runs; between sessions the pending
+		// new-session target stays in charge.
+		if (mSessionTargetEndTime > 0) {
+			_CalculateSessionEndTime ();
+		}
 	}
 
 	void _FlushFirebaseEvents() {
@@ -845,6 +851,7 @@ public class AnalyticsManager : MonoBehaviour {
 		} else {
 			mSessionTargetEndTime = MyClasses.MyTime.CurrentUnixTime + diff;
 		}
+		CacheSessionEndTime = mSessionTargetEndTime;
 	}
     
     void printDebugDictionary(Dictionary<string, string> dict) 

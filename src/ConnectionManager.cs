@@ -70,9 +70,10 @@ public class ConnectionManager {
         msgLen = -1;
         receivedByte = 0;
 
-        doConnect(false);
+        // Set before the attempt, as in Connect.
         state = NetworkStatus.CONNECTING;
         _netEvent = NetworkEvent.CONNECTING;
+        doConnect(false);
         PhoenixDebug.Log("Connect Multi server start...............");
     }
 
@@ -159,7 +160,7 @@ public class ConnectionManager {
             if (testClient.Connected)
             {
                 stream = testClient.GetStream();
-                stream.BeginRead(buffer, receivedByte, buffer.Length - receivedByte, ReceiveReadCallback, null);
+                stream.BeginRead(buffer, receivedByte, buffer.Length - receivedByte, ReceiveReadCallback, testClient);
                 state = NetworkStatus.CONNECTED;
                 _netEvent = NetworkEvent.CONNECTED;
                 PhoenixDebug.Log("Connect Multi server SUCCESS");
@@ -189,6 +190,9 @@ public class ConnectionManager {
 
     void ReceiveReadCallback(IAsyncResult AR)
     {
+        // A read of a client that was disconnected since leaves the current connection alone.
+        if (AR.AsyncState != client)
+            return;
         try
         {
             int bytesRead = stream.EndRead(AR);
@@ -271,7 +275,7 @@ public class ConnectionManager {
             }
 
             // start reading again
-            stream.BeginRead(buffer, receivedByte, buffer.Length - receivedByte, ReceiveReadCallback, null);
+            stream.BeginRead(buffer, receivedByte, buffer.Length - receivedByte, ReceiveReadCallback, AR.AsyncState);
         }
         catch (Exception ex)
         {

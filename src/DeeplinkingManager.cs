@@ -79,7 +79,7 @@ public class DeeplinkingManager : MonoBehaviour
 				strGoto = universalLink;
 			}
 
-			if (strGoto == "multiplayer") {
+			if (strGoto == "multiplayer" && universalLink.Length > strGoto.Length) {
 				DeepLinkRequest = Deeplink.JOIN_MULTIPLAYER;
 
 				// Skips "multiplayer" and the separator after it, leaving "room=42&src=a".
@@ -129,7 +129,7 @@ public class DeeplinkingManager : MonoBehaviour
 				} else {
 					strGoto = message_android;
 				}
-				if (strGoto == "multiplayer") {
+				if (strGoto == "multiplayer" && message_android.Length > strGoto.Length) {
 					DeepLinkRequest = Deeplink.JOIN_MULTIPLAYER;
 
 					PhoenixDebug.Log ("MultiPlay", "*** strGoto : " + strGoto);

@@ -44,6 +44,7 @@ public class FirebaseAnalytics
         }
         // Throws if Init has not run, since fba_instance is still null.
         fba_instance.Call("logEvent", eventType, fba_bundle);
+        fba_bundle.Dispose();
     }
 
     public static void SetProperty(string property, string data)

@@ -67,7 +67,7 @@ public class NetworkManager : MonoBehaviour
     {
         if (onRetryCallback != null)
         {
-            CheckConnection(onRetryCallback, 0);
+            CheckConnection(onRetryCallback);
         }
     }
 
@@ -116,11 +116,10 @@ public class NetworkManager : MonoBehaviour
                 pings[LOCAL_DNS.Length + i] = new Ping(GLOBAL_DNS[i]);
             }
 
-            // Time.time is scaled game time, so this deadline does not advance while timeScale is
-            // zero.
-            float deadline = Time.time + timeout;
+            // Real time, like the ping loop, so the deadline also passes while timeScale is zero.
+            float deadline = Time.realtimeSinceStartup + timeout;
 
-            while (!isConnect && Time.time < deadline)
+            while (!isConnect && Time.realtimeSinceStartup < deadline)
             {
                 for (int i = 0; i < pings.Length; i++)
                 {

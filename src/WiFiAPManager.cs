@@ -8,7 +8,8 @@ public class WiFiAPManager : MonoBehaviour {
     /// </summary>
     public static bool IsWiFiAPEnabled()
     {
-        using (AndroidJavaObject currentActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity"))
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         {
             try
             {

@@ -67,6 +67,40 @@ public class AnalyticsTests : GameTest
 		Assert.Contains("saves_used", AppsFlyerNames);
 		Assert.NotEqual(first, SessionID);
 		Assert.StartsWith("ses1_", SessionID);
+
+		// an event queued just after an end leaves the next session on time
+		string second = SessionID;
+		EngineHost.Run(11f);
+		analytics.SessionEnd();
+		analytics.LeaderboardOpen();
+		EngineHost.Run(2f);
+		Assert.NotEqual(second, SessionID);
+	}
+
+	[Fact]
+	public void ASessionThatTimesOutInTheBackgroundEndsWhenTheAppLeft()
+	{
+		Boot();
+		string first = SessionID;
+		EngineHost.Run(60f, 10f);
+		EngineHost.Pause(true);
+		EngineHost.Pause(false, 2 * 3600f);
+		EngineHost.Frame(0.1f);
+		KeyValuePair<string, Dictionary<string, string>> ended = AppsFlyer.SentEvents.Find(e => e.Key == "session_length");
+		Assert.Equal(first, ended.Value["ses_id"]);
+		Assert.InRange(int.Parse(ended.Value["num_sec"]), 60, 63);
+	}
+
+	[Fact]
+	public void ALaunchAfterAnUpdateReportsTheNewVersion()
+	{
+		PlayerPrefs.SetInt("AppOpen", 1);
+		PlayerPrefs.SetString("LastVersion", "0.9.0");
+		Boot();
+		Assert.True(RunUntil(() => PlayerPrefs.GetString("LastVersion") == Application.version, 2f));
+		EngineHost.Run(11f);
+		Assert.Contains(AndroidDevice.AnalyticsEvents, e => e.Value.ContainsKey("game_update")
+			&& e.Value["game_update"].Contains("\"app_version\":\"" + Application.version + "\""));
 	}
 
 	[Fact]
@@ -206,5 +240,11 @@ public class AnalyticsTests : GameTest
 		EngineHost.Run(2f);
 		Assert.Equal(new[] { "session_with_connectivity", "session_without_connectivity", "session_with_connectivity" },
 			AppsFlyerNames.FindAll(n => n.Contains("connectivity")));
+
+		// the retry of the no-internet dialog pings before it answers
+		NetworkManager.Instance.onRetryCallback = answers.Add;
+		NetworkManager.Instance.OnConnectionRetry(null);
+		Assert.True(RunUntil(() => answers.Count > 2, 6, true));
+		Assert.Equal(new[] { true, false, true }, answers);
 	}
 }

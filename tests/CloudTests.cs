@@ -55,6 +55,10 @@ public class CloudTests : GameTest
 		Assert.Equal(token.expireDate, PlayerPrefs.GetString("phoenix_token_expire"));
 		Assert.True(sdk.isAccessTokenValid());
 		Assert.True(Call<bool>((ok, no) => sdk.isAccessTokenValid(ok)));
+		Assert.DoesNotContain(EngineHost.Log, l => l.Contains(token.accessToken) || l.Contains(token.refreshToken));
+		EngineHost.Offline = true;
+		Assert.True(Call<bool>((ok, no) => sdk.isAccessTokenValid(ok)));
+		EngineHost.Offline = false;
 		Assert.True(RunUntil(() => Server.Players[0].AdvertisingId != null, 10));
 		Assert.Equal("p1", Server.Players[0].ExternalId);
 
@@ -138,6 +142,10 @@ public class CloudTests : GameTest
 
 		Call<CloudGameDataResult>((ok, no) => sdk.DeleteSave(up._id, ok, no));
 		Assert.Empty(Call<IList<CloudCellDataResult>>((ok, no) => sdk.GetGameCellList(ok, no)));
+
+		// another player cannot make a cell in this game data: the upload reports it
+		SignIn("p2");
+		Call<CloudCellUploadResult>((ok, no) => sdk.UploadSave(SaveFile("y"), null, 1, PhoenixSDK.PlatformOS.Android, ok, no), 404);
 	}
 
 	[Fact]

@@ -148,6 +148,30 @@ public class MultiplayerTests : GameTest
 	}
 
 	[Fact]
+	public void AReconnectIsNotUndoneByTheReadOfTheOldConnection()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		ConnectionManager connection = new ConnectionManager();
+		connection.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+		using (TcpClient first = listener.AcceptTcpClient())
+		{
+			Assert.True(RunUntil(() => connection.state == NetworkStatus.CONNECTED, 3));
+			connection.Disconnect(false);
+			connection.Reconnect();
+			machine = listener.AcceptTcpClient().GetStream();
+			listener.Stop();
+			Assert.True(RunUntil(() => connection.state == NetworkStatus.CONNECTED, 3));
+		}
+		Thread.Sleep(200);
+		Send(Srv.Frame(0, 2, null));
+		List<SocketMessage> got = new List<SocketMessage>();
+		Assert.True(RunUntil(() => Drain(got, connection.getRcvPheonixMsgs()).Count > 0, 3));
+		Assert.Equal(NetworkStatus.CONNECTED, connection.state);
+		connection.Disconnect(false);
+	}
+
+	[Fact]
 	public void FramesInOneReadGoToTheirQueues()
 	{
 		ConnectionManager connection = ConnectToMachine();

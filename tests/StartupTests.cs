@@ -37,6 +37,15 @@ public class StartupTests : GameTest
 	}
 
 	[Fact]
+	public void AnEmptyLegalIndexStillLetsTheStartOpenTheMainMenu()
+	{
+		StubServer.Server.EmptyLegalIndex = true;
+		Start();
+		Assert.True(RunUntil(() => Scene() == "MainMenu", 8));
+		Assert.False(File.Exists(GameConfigs.SETTING_PATH + "/legal.txt"));
+	}
+
+	[Fact]
 	public void FirstLaunchInAGdprCountryStartsNeitherAdsNorPushThenOpensTheAgeGate()
 	{
 		AndroidDevice.Country = "DE";

@@ -242,9 +242,13 @@ namespace CaldeZa
 					}
 					else
 					{
-						// The callback can fire twice here: once from the server-time request
-						// started inside, and never from the synchronous result, which is dropped.
-						isAccessTokenNotExpired(cbresult);
+						// Online the server-time request started inside answers the callback;
+						// offline none starts, so the local result answers it.
+						bool isNotExpired = isAccessTokenNotExpired(cbresult);
+						if (!NetworkManager.Instance.IsConnect)
+						{
+							cbresult(isNotExpired);
+						}
 						return true;
 					}
 			}
@@ -509,7 +513,7 @@ namespace CaldeZa
 			obs.Subscribe(
 				x =>
 				{
-					Debug.Log("Received: " + x.ToString());
+					Debug.Log("Received: " + URL);
 					ResultMessage<TokenResult> resultMsg = JsonUtility.FromJson<ResultMessage<TokenResult>>(x);
 					
 					if (_CheckResult(resultMsg.status))
@@ -960,7 +964,10 @@ namespace CaldeZa
 				},
 				ex =>
 				{
-					failed(ERR_EXCEPTION, ex.ToString());
+					if (failed != null)
+					{
+						failed(ERR_EXCEPTION, ex.ToString());
+					}
 				}
 			);
 		}
@@ -1004,7 +1011,7 @@ namespace CaldeZa
 							os, 
 							succeed, 
 							failed);
-					});
+					}, failed);
 				}
 				else
 				{
@@ -1038,7 +1045,7 @@ namespace CaldeZa
 									os, 
 									succeed, 
 									failed);
-							});
+							}, failed);
 						}
 						else
 						{
@@ -1962,6 +1969,12 @@ namespace CaldeZa
 			{
 				if (www.text == string.Empty)
 				{
+					// An empty file is a finished step as well, and its listeners still hear of it.
+					GameConfigs.countProcessInit++;
+					if (onLegalReferenceDownloaded!=null)
+					{
+						onLegalReferenceDownloaded(string.Empty);
+					}
 					yield break;
 				}
 				PhoenixDebug.Log("PHX", "DownloadLegalReference() - Write to:" + GameConfigs.SETTING_PATH + "/legal.txt");
@@ -2012,6 +2025,12 @@ namespace CaldeZa
 			{
 				if (www.text == string.Empty)
 				{
+					// An empty file is a finished step as well, and its listeners still hear of it.
+					GameConfigs.countProcessInit++;
+					if (onCountryRegulationIndexDownloaded!=null)
+					{
+						onCountryRegulationIndexDownloaded(string.Empty);
+					}
 					yield break;
 				}
 				PhoenixDebug.Log("PHX", "DownloadCountryRegulationIndex() - Write to:" + GameConfigs.SETTING_PATH + "/country_regulation.txt");
@@ -2323,7 +2342,10 @@ namespace CaldeZa
 				ex =>
 				{
 					PhoenixDebug.Log("SAVELOAD","ProcessCreateGameCell_New error=" + ex.ToString());
-					failed(ERR_EXCEPTION, ex.ToString());
+					if (failed != null)
+					{
+						failed(ERR_EXCEPTION, ex.ToString());
+					}
 				}
 			);
 		}

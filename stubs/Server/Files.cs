@@ -131,6 +131,7 @@ namespace StubServer
 
 		static HttpReply LegalIndexFile(HttpRequest r, Match m)
 		{
+			if (EmptyLegalIndex) return HttpReply.Text(200, "");
 			return HttpReply.Text(200, new JsonObject { ["L"] = LegalVersion, ["C"] = CountryVersion }.ToJsonString());
 		}
 

@@ -96,6 +96,7 @@ namespace StubServer
 		public static bool ForceUpdateRequired;
 		public static List<string> GdprCountries;
 		public static int LegalVersion;
+		public static bool EmptyLegalIndex;
 		public static int CountryVersion;
 		public static int NewsUpdate;
 		public static List<AdRegion> AdBlockedRegions;
@@ -118,6 +119,7 @@ namespace StubServer
 				"AT", "BE", "BG", "HR", "CY", "CZ", "DK", "EE", "FI", "FR", "DE", "GR", "HU", "IE", "IT", "LV", "LT",
 				"LU", "MT", "NL", "PL", "PT", "RO", "SK", "SI", "ES", "SE", "IS", "LI", "NO", "GB" };
 			LegalVersion = 1;
+			EmptyLegalIndex = false;
 			CountryVersion = 1;
 			NewsUpdate = 0;
 			AdBlockedRegions = new List<AdRegion> { new AdRegion("US", 13), new AdRegion("KR", 14) };

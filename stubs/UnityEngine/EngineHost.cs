@@ -455,8 +455,11 @@ namespace UnityEngine
 			for (float t = 0; t < seconds - 1e-6f; t += step) Frame(step);
 		}
 
-		public static void Pause(bool paused)
+		/// <summary>The app goes to the background or comes back; the device's real-time clock has run on
+		/// for the seconds it was away.</summary>
+		public static void Pause(bool paused, float secondsAway = 0f)
 		{
+			s_Realtime += secondsAway;
 			foreach (Behaviour b in s_Behaviours.ToArray())
 			{
 				if (b.isDestroyed || b.owner == null || !b.owner.isLive) continue;
