@@ -3,7 +3,7 @@ using UnityEngine;
 public class AgeGatePolicy 
 {
 	/// <summary>
-	/// Only ages above MAX_AGE are rejected in IsValidAge; this lower bound is never checked there.
+	/// Ages below this lower bound, like those above MAX_AGE, are rejected in IsValidAge.
 	/// </summary>
 	public static int REQUIRED_AGE					= 4;
 	public static int MAX_AGE						= 200;
@@ -68,11 +68,12 @@ public class AgeGatePolicy
 	}
 
 	/// <summary>
-	/// Any age up to MAX_AGE is accepted and immediately written to PlayerPrefs as a side effect.
+	/// Any age from REQUIRED_AGE to MAX_AGE is accepted and immediately written to PlayerPrefs as a
+	/// side effect.
 	/// </summary>
 	public static bool IsValidAge(int age)
 	{
-		if (age > MAX_AGE)
+		if (age > MAX_AGE || age < REQUIRED_AGE)
 		{
 			return false;
 		}

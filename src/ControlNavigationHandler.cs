@@ -146,9 +146,9 @@ public class ControlNavigationHandler : MonoBehaviour {
         scrollRectTemp = a_object.transform.parent.parent.GetComponent<ScrollRect>();
         if (scrollRectTemp != null)
         {
-            // The button list is cached for each ScrollRect and is rebuilt only when the focus
-            // moves to a different scroll view.
-            if (sr != scrollRectTemp)
+            // The button list is cached for each ScrollRect and is rebuilt when the focus moves to
+            // a different scroll view or to a button that the cached list does not hold.
+            if (sr != scrollRectTemp || System.Array.IndexOf(buttons, a_object.GetComponent<Button>()) < 0)
             {
                 sr = scrollRectTemp;
 
@@ -162,7 +162,7 @@ public class ControlNavigationHandler : MonoBehaviour {
         // from the top.
         float index = System.Array.IndexOf(buttons, a_object.GetComponent<Button>());
 
-        sr.verticalNormalizedPosition = 1f - index / (buttons.Length-1);
+        sr.verticalNormalizedPosition = 1f - index / Mathf.Max(1, buttons.Length-1);
     }
 
     private bool istouching = true;

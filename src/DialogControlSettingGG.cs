@@ -137,8 +137,9 @@ public class DialogControlSettingGG : BaseGameDialog
                     mMessage.text += "</color> to <color=#00FF00FF>" + control + "</color>";
                     mIsButtonChanged = true;
 
-                    // Clearing the selection means one press changes one binding.
+                    // Clearing the selection and leaving the loop means one press changes one binding.
                     mCurrentButton = null;
+                    break;
                 }
             }
         }

@@ -87,8 +87,12 @@ public class DialogSelectGameVersion : BaseGameDialog
 
     public void OnConfirm(string data = "")
     {
-        GameManager.MainMenuScene.ChangeRomLanguage(GameConfigs.romLanguages[currentLanguageIndex]);
-        GameConfigs.ROMLanguageCode = GameConfigs.romLanguages[currentLanguageIndex].ToUpper();
+        // With no language in the list picked, the saved one stays.
+        if (currentLanguageIndex >= 0)
+        {
+            GameManager.MainMenuScene.ChangeRomLanguage(GameConfigs.romLanguages[currentLanguageIndex]);
+            GameConfigs.ROMLanguageCode = GameConfigs.romLanguages[currentLanguageIndex].ToUpper();
+        }
 
         if (confirmAction != null)
         {

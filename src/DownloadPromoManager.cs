@@ -151,8 +151,8 @@ public class DownloadPromoManager : MonoBehaviour
 
 					//clear local cache
 					isNewVersion = true;
-					if (System.IO.Directory.Exists (pathRouterMeta)) {
-						Directory.Delete (pathRouterMeta);
+					if (System.IO.Directory.Exists (Application.persistentDataPath + pathRouterMeta)) {
+						Directory.Delete (Application.persistentDataPath + pathRouterMeta, true);
 					}
 					System.IO.Directory.CreateDirectory (Application.persistentDataPath + "/CrossPromo");
 					File.WriteAllText (Application.persistentDataPath + "/CrossPromo/RouterMeta.json", data);
@@ -225,7 +225,7 @@ public class DownloadPromoManager : MonoBehaviour
 			SpriteFrames.ins ().addSprite (new SpriteFrame (frame, indexFrame, index));
 			// Delays are joined with commas, e.g. 10, 10 and 20 give "10,10,20" once the trailing
 			// comma is removed below.
-			delay += frame.Delay + ",";
+			delay += frame.Delay.ToString (System.Globalization.CultureInfo.InvariantCulture) + ",";
 			indexFrame++;
 			// One frame per update spreads PNG encoding and sprite creation over time.
 			yield return null;
@@ -258,7 +258,7 @@ public class DownloadPromoManager : MonoBehaviour
 			texture.LoadImage (byteFrame);
 			texture.Apply ();
 
-			GifFrame frame = new GifFrame(texture, float.Parse(strDelay), DisposalMethod.RestoreToBackgroundColor);
+			GifFrame frame = new GifFrame(texture, float.Parse(strDelay, System.Globalization.CultureInfo.InvariantCulture), DisposalMethod.RestoreToBackgroundColor);
 			SpriteFrames.ins ().addSprite (new SpriteFrame (frame, iFrame, index));
 			iFrame++;
 			yield return null;

@@ -11,7 +11,8 @@ public class LoadingEffect : MonoBehaviour {
 
 	void OnEnable(){
 		// Starts at once and steps every 0.2s; index survives disable, so cycling resumes where it
-		// stopped.
+		// stopped. The image that OnDisable hid shows again.
+		image.enabled = true;
 		InvokeRepeating ("changeImage", 0f, 0.2f);
 	}
 

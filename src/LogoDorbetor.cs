@@ -79,9 +79,8 @@ public class LogoDorbetor : MonoBehaviour {
             slider.value = Mathf.Lerp (slider.value, currentValue, timeElapsed);
             yield return null;
         }
-    	// This is TimeSpan.Seconds, the 0-59 seconds part, not the total; for example, 65 s
-    	// elapsed gives 5, which does not count as timed out.
-    	if((System.DateTime.Now - start).Seconds > 40)
+    	// The whole time since the start, so that past 40 s the init counts as complete.
+    	if((System.DateTime.Now - start).TotalSeconds > 40)
     	{
     		GameConfigs.isInitGameCompleted = true;
             yield break;

@@ -39,10 +39,13 @@ public class MyImageLoader : MonoBehaviour {
         string content = txt.text;
         
         // Splits on newline only. Trim removes a trailing '\r', so CRLF files still work. Each
-        // line must name a resource under dataPath.
+        // line that is not blank must name a resource under dataPath.
         string[] pngarray = content.Split ("\n"[0]);
 
         for (int i = 0; i < pngarray.Length; i++) {
+            if (pngarray [i].Trim ().Length == 0) {
+                continue;
+            }
             // Every call adds one reference to the cache entry for that path.
             Texture2D texture = GetTextureFromCache(dataPath + "/"  + pngarray [i].Trim ());
             Sprite sprite = Sprite.Create (texture, new Rect (0f, 0f, texture.width, texture.height), new Vector2 (0.5f, 0.5f));
@@ -129,6 +132,7 @@ public class MyImageLoader : MonoBehaviour {
             finalImg.wrapMode = TextureWrapMode.Clamp;
             finalImg.LoadImage(bytes.bytes);
             finalImg.Apply();
+            DestroyImmediate(texture);
 
             if (path.Contains("/")) {
                 string[] nameList = path.Split('/');
@@ -157,8 +161,8 @@ public class MyImageLoader : MonoBehaviour {
                 m_TextureList[i].refCount--;
                 if (m_TextureList[i].refCount <= 0) {
                     DestroyImmediate(m_TextureList[i].texture);
+                    m_TextureList.RemoveAt(i);
                 }
-                m_TextureList.RemoveAt(i);
                 break;
             }
         }
@@ -195,7 +199,10 @@ public class MyImageLoader : MonoBehaviour {
     /// release the previous load.
     /// </summary>
     public void OnDestroy() {
-        RemoveTexture(m_Path);
+        // Only a loader that holds the texture lets it go.
+        if (m_Loaded) {
+            RemoveTexture(m_Path);
+        }
         m_Loaded = false;
     }
 }

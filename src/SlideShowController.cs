@@ -65,7 +65,7 @@ public class SlideShowController : MonoBehaviour
 		}
 	}
 
-	void Destroy ()
+	void OnDestroy ()
 	{
 		if (videoController != null)
 		{

@@ -88,6 +88,7 @@ public class VideoController : MonoBehaviour
     void OnVideoEnd()
     {
         PhoenixDebug.Log("Video", "OnVideoEnd");
+        IsPlaying = false;
         if (onMoviePlayEnd != null)
         {
             onMoviePlayEnd();

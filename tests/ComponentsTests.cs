@@ -10,7 +10,7 @@ public class ComponentsTests : GameTest
 	const string LogoPath = "Textures/MainMenu/Logo.png";
 
 	/// <summary>A loader as a scene holds it: its fields are set before its Awake.</summary>
-	static MyImageLoader Loader(LoaderType type)
+	static MyImageLoader Loader(LoaderType type, bool needCall = false)
 	{
 		MyImageLoader loader = null;
 		EngineHost.Build(() =>
@@ -20,6 +20,7 @@ public class ComponentsTests : GameTest
 			loader = go.AddComponent<MyImageLoader>();
 			loader.m_Type = type;
 			loader.m_Path = LogoPath;
+			loader.m_NeedCall = needCall;
 		});
 		return loader;
 	}
@@ -42,7 +43,7 @@ public class ComponentsTests : GameTest
 		};
 		foreach (KeyValuePair<string, List<Sprite>> list in lists)
 		{
-			string[] lines = Resources.Load<TextAsset>("Textures/Controllers/PathString" + list.Key).text.Split('\n');
+			string[] lines = Resources.Load<TextAsset>("Textures/Controllers/PathString" + list.Key).text.Trim().Split('\n');
 			Assert.Equal(Array.ConvertAll(lines, l => l.Trim()), list.Value.ConvertAll(s => s.texture.name).ToArray());
 		}
 	}
@@ -60,12 +61,18 @@ public class ComponentsTests : GameTest
 		EngineHost.Frame(0.1f);
 		Assert.False(shared == null);
 
-		MyImageLoader alone = Loader(LoaderType.IMAGE);
+		// a later loader takes the texture still held, and one still waiting for its call lets nothing go
+		MyImageLoader later = Loader(LoaderType.IMAGE);
+		MyImageLoader waiting = Loader(LoaderType.IMAGE, true);
 		EngineHost.Frame(0.1f);
-		Texture2D own = Shown(alone);
-		UnityEngine.Object.Destroy(alone.gameObject);
+		Assert.Same(shared, Shown(later));
+		UnityEngine.Object.Destroy(waiting.gameObject);
+		UnityEngine.Object.Destroy(sprite.gameObject);
 		EngineHost.Frame(0.1f);
-		Assert.True(own == null);
+		Assert.False(shared == null);
+		UnityEngine.Object.Destroy(later.gameObject);
+		EngineHost.Frame(0.1f);
+		Assert.True(shared == null);
 	}
 
 	[Fact]
@@ -98,6 +105,7 @@ public class ComponentsTests : GameTest
 		Assert.Same(sprites[0], effect.image.sprite);
 		effect.enabled = true;
 		EngineHost.Frame(0.2f);
+		Assert.True(effect.image.enabled);
 		Assert.Same(sprites[1], effect.image.sprite);
 	}
 

@@ -85,6 +85,21 @@ public class CrossPromoTests : GameTest
 	[Fact]
 	public void SameVersionIsReadBackFromTheCacheWithoutGifDownloads()
 	{
+		// on a device whose numbers take a decimal comma
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			ReadBackFromTheCache();
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	void ReadBackFromTheCache()
+	{
 		Launch();
 		Assert.True(RunUntil(() => GameConfigs.isLoadedCrossPromo, 10f));
 		int gifs = Server.RequestsTo(".gif").Count;
@@ -96,6 +111,7 @@ public class CrossPromoTests : GameTest
 		Assert.Equal(routers + 1, Server.RequestsTo("RouterMeta.json").Count);
 		Assert.Equal(gifs, Server.RequestsTo(".gif").Count);
 		Assert.Equal(4, SpriteFrames.ins().getGifFrame(2).Count);
+		Assert.Equal(0.05f, SpriteFrames.ins().getGifFrame(2)[0].Delay);
 		Assert.Contains(new Color32(40, 80, 220, 255), Shown(2));
 	}
 

@@ -63,6 +63,18 @@ public class MainMenuTests : GameTest
 	}
 
 	[Fact]
+	public void ASavedLanguageOutsideTheListStaysWhenDoneIsPressedWithoutAPick()
+	{
+		PlayerPrefs.SetString("key_rom_language", "XX");
+		OpenMenu();
+		Click("Start");
+		Click("Done");
+		Click("Yes");
+		Assert.Equal("XX", GameConfigs.ROMLanguageCode);
+		Assert.True(RunUntil(InLoading, 5));
+	}
+
+	[Fact]
 	public void TabCyclesTheRomLanguageAndWrapsFromTheLastToTheFirst()
 	{
 		PlayerPrefs.SetString("key_rom_language", "ES");
