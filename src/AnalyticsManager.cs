@@ -814,11 +814,9 @@ public class AnalyticsManager : MonoBehaviour {
 			mFlushTargetTime = MyClasses.MyTime.CurrentUnixTime + EVENT_FLUSH_TIME;
 		}
 
-		// Every queued event counts as activity while a session runs; between sessions the pending
-		// new-session target stays in charge.
-		if (mSessionTargetEndTime > 0) {
-			_CalculateSessionEndTime ();
-		}
+		// Every queued event counts as player activity: it extends a running session only, and
+		// between sessions the pending new-session target stays in charge.
+		OnPlayerAction ();
 	}
 
 	void _FlushFirebaseEvents() {
