@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 4: the keypad age gate of the main menu and the birth-date panel of the AgeGate scene.</summary>
+/// <summary>The keypad age gate of the main menu and the birth-date panel of the AgeGate scene.</summary>
 public class AgeGateTests : GameTest
 {
 	static void EnterBirthDate(int day, int month, int year)

@@ -3,7 +3,7 @@ using MyClasses;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 13: analytics, push topics, the Android helpers and connectivity, on GameCore.</summary>
+/// <summary>Analytics, push topics, the Android helpers and connectivity, on GameCore.</summary>
 public class AnalyticsTests : GameTest
 {
 	AnalyticsManager analytics;

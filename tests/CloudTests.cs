@@ -7,7 +7,7 @@ using StubServer;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 14: each purpose of PhoenixSDK (on GameCore) against the stub server.</summary>
+/// <summary>Each purpose of PhoenixSDK (on GameCore) against the stub server.</summary>
 public class CloudTests : GameTest
 {
 	readonly PhoenixSDK sdk;

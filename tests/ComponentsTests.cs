@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 15: image loading, the loading effect, the glow and the enum parser.</summary>
+/// <summary>Image loading, the loading effect, the glow and the enum parser.</summary>
 public class ComponentsTests : GameTest
 {
 	const string LogoPath = "Textures/MainMenu/Logo.png";

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 11: button remapping, the touch layout and gamepad navigation, from the main menu.</summary>
+/// <summary>Button remapping, the touch layout and gamepad navigation, from the main menu.</summary>
 public class ControlsTests : GameTest
 {
 	static string ConfigFile

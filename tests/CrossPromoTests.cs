@@ -3,7 +3,7 @@ using StubServer;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 8: the cross-promotion bar, downloaded, decoded, cached and shown in the menu.</summary>
+/// <summary>The cross-promotion bar, downloaded, decoded, cached and shown in the menu.</summary>
 public class CrossPromoTests : GameTest
 {
 	CrossPromoManager manager;

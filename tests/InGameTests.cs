@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Issue 10: the Loading and Game scenes, the rewind button and the ad-loading dialog.</summary>
+/// <summary>The Loading and Game scenes, the rewind button and the ad-loading dialog.</summary>
 public class InGameTests : GameTest
 {
 	DialogRewind rewind;

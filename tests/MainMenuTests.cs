@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issues 5 and 6: the main menu starts a game, and its other buttons and behaviours.</summary>
+/// <summary>The main menu starts a game, and its other buttons and behaviours.</summary>
 public class MainMenuTests : GameTest
 {
 	MainMenuScene menu;

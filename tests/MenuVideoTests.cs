@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>Issue 9: the menu video, the slideshow and the menu animator's events.</summary>
+/// <summary>The menu video, the slideshow and the menu animator's events.</summary>
 public class MenuVideoTests : GameTest
 {
 	VideoController video;

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Srv = StubServer.Server;
 
-/// <summary>Issue 12: deep links into online multiplayer, and the machine's framing.</summary>
+/// <summary>Deep links into online multiplayer, and the machine's framing.</summary>
 public class MultiplayerTests : GameTest
 {
 	static MultiplayerTests()

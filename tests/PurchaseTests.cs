@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 7: remove ads, the premium offer and restore, over the billing stand-in that answers unpaid.</summary>
+/// <summary>Remove ads, the premium offer and restore, over the billing stand-in that answers unpaid.</summary>
 public class PurchaseTests : GameTest
 {
 	const string Sku = "beyondoasis_removeads";

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 2: the program's own code runs on the engine loop.</summary>
+/// <summary>The program's own code runs on the engine loop.</summary>
 public class StartTests : GameTest
 {
 	[Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Issue 3: the start-up from Splash to the main menu or the age gate.</summary>
+/// <summary>The start-up from Splash to the main menu or the age gate.</summary>
 public class StartupTests : GameTest
 {
 	static string Scene()
