@@ -168,7 +168,7 @@ public class AnalyticsManager : MonoBehaviour {
 		}
 		set
 		{
-			PlayerPrefs.SetString ("SessionID", value.ToString());
+			PlayerPrefs.SetString ("SessionID", value);
 		}
 	}
 
@@ -453,7 +453,7 @@ public class AnalyticsManager : MonoBehaviour {
 	}
 
 	public void SessionEnd(long forceEndTime = 0) {
-		long start = (long)CacheSessionStartTime;
+		long start = CacheSessionStartTime;
 		long end = forceEndTime > 0 ? forceEndTime : MyClasses.MyTime.CurrentUnixTime;
 		// Negative or reversed stamps drop the call and leave all session state unchanged.
 		if (start < 0 || end < 0 || end < start) {

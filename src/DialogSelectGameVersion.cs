@@ -29,7 +29,7 @@ public class DialogSelectGameVersion : BaseGameDialog
         {
             for (int i = 0; i < GameConfigs.romLanguages.Length; i ++)
             {
-                GameObject btn = (GameObject)GameObject.Instantiate(templateBtn, Vector3.zero, Quaternion.identity);
+                GameObject btn = GameObject.Instantiate(templateBtn, Vector3.zero, Quaternion.identity);
                 btn.transform.SetParent(container.transform);
                 btn.transform.localScale = Vector3.one;
                 btn.transform.localPosition = Vector3.zero;

@@ -62,7 +62,7 @@ public class LogoDorbetor : MonoBehaviour {
 
 	void process ()
 	{
-		currentValue = (float)GameConfigs.countProcessInit*step;
+		currentValue = GameConfigs.countProcessInit*step;
 		StartCoroutine(lerp());
 	}
 

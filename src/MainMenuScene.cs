@@ -538,7 +538,7 @@ public class MainMenuScene : BaseGameScene
 			return;
 		}
 		DialogSettings dialog = gameManager.DIALOG_OPENER.OpenDialog(prefabSetting) as DialogSettings;
-		(dialog as DialogSettings).CanBeClosedIndirectly = false;// fix for the edit text lose focus because is closed with back key
+		dialog.CanBeClosedIndirectly = false;// fix for the edit text lose focus because is closed with back key
 		if (dialog != null)
 		{
 			string title = MyLocalizationManager.LoadKey("_SETTINGS_TITLE");

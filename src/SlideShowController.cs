@@ -133,7 +133,7 @@ public class SlideShowController : MonoBehaviour
 						float blurSize = percent*2f;
 						updateBlurEffect (blurSize, 0f);
 						TouchPressureHelper.touch3DVibrate(1001);
-						videoController.mediaPlayer.SetVolume((float)1.0);
+						videoController.mediaPlayer.SetVolume(1f);
 					}
 				}
 				else
@@ -180,7 +180,7 @@ public class SlideShowController : MonoBehaviour
 			remainSprites.Remove (foregroundImage.sprite);
 		}
 		
-		int nextIndex = Random.Range (0, (int)remainSprites.Count);
+		int nextIndex = Random.Range (0, remainSprites.Count);
 		Sprite nextSprite = remainSprites[nextIndex];
 		PhoenixDebug.Log ("SlideShow", "ShowNextSlide " + nextSprite.name);
 

@@ -77,11 +77,11 @@ public class VideoController : MonoBehaviour
 		// is also the default; the slideshow keeps it muted under the scene music.
 		if (Mode == VideoMode.Highlight && PlayerPrefs.GetInt("SoundSetting", 1) == 1)
 		{
-			mediaPlayer.SetVolume ((float)1.0);
+			mediaPlayer.SetVolume (1f);
 		}
 		else
 		{
-			mediaPlayer.SetVolume ((float)0.0);
+			mediaPlayer.SetVolume (0f);
 		}
     }
 
@@ -149,7 +149,7 @@ public class VideoController : MonoBehaviour
 
     			hilightMovieRoot.SetActive(false);
     			movieTexture.transform.SetParent(slideShowMovieRoot.transform);
-			    mediaPlayer.SetVolume((float)0.0);
+			    mediaPlayer.SetVolume(0f);
 			    if(isLogoDorbetor)
 			    {
                     sceneLogo.SetMusicValue(1f);
@@ -167,7 +167,7 @@ public class VideoController : MonoBehaviour
     			slideShowMovieRoot.SetActive(false);
     			hilightMovieRoot.SetActive(true);
     			movieTexture.transform.SetParent(hilightMovieRoot.transform);
-    		    mediaPlayer.SetVolume((float)1.0);
+    		    mediaPlayer.SetVolume(1f);
 			    scene.SetMusicVolume(0f);
 
     		}

@@ -2317,7 +2317,7 @@ namespace CaldeZa
 
 						// The data object is serialized back to text so JsonUtility can map it
 						// onto the DTO. JsonUtility cannot read a MiniJSON dictionary directly.
-						GameCellDTO data 					= (GameCellDTO)JsonUtility.FromJson<GameCellDTO>(Json.Serialize(dict));
+						GameCellDTO data 					= JsonUtility.FromJson<GameCellDTO>(Json.Serialize(dict));
 						PhoenixDebug.LogError("SAVELOAD", "ProcessCreateGameCell_New() - data.lang = " + data.lang);
 						PhoenixDebug.LogError("SAVELOAD", "ProcessCreateGameCell_New() - data.cheat = " + data.cheat);
 
@@ -2490,7 +2490,7 @@ namespace CaldeZa
 							resultContent += string.Format("key = {0} | value = {1} \n", pair.Key, MaskHeaderValue(pair.Key, pair.Value));
 						}
 						PhoenixDebug.Log("SAVELOAD", resultContent);
-						GameCellDTO data 					= (GameCellDTO)JsonUtility.FromJson<GameCellDTO>(Json.Serialize(dict));
+						GameCellDTO data 					= JsonUtility.FromJson<GameCellDTO>(Json.Serialize(dict));
 						PhoenixDebug.Log("SAVELOAD", "ProcessUploadSaveData_New() - lang = " + data.lang);
 						PhoenixDebug.Log("SAVELOAD", "ProcessUploadSaveData_New() - cheat = " + data.cheat);
 
@@ -2543,7 +2543,7 @@ namespace CaldeZa
 					{
 						Dictionary<string, object> dict 	= Json.Deserialize(x) as Dictionary<string, object>;
 						dict 								= dict["data"] as Dictionary<string, object>;
-						GameCellDTO data 					= (GameCellDTO)JsonUtility.FromJson<GameCellDTO>(Json.Serialize(dict));
+						GameCellDTO data 					= JsonUtility.FromJson<GameCellDTO>(Json.Serialize(dict));
                         
 						if (succeed != null)
 						{
