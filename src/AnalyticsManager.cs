@@ -248,8 +248,7 @@ public class AnalyticsManager : MonoBehaviour {
         string senderId = "YOUR_GCM_SENDER_ID";
         string storageBucket = "YOUR_FIREBASE_PROJECT_ID";
 
-        string appIdPro = string.Empty;
-        appIdPro = "YOUR_FIREBASE_APP_ID";
+        string appIdPro = "YOUR_FIREBASE_APP_ID";
        
         AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
@@ -297,8 +296,7 @@ public class AnalyticsManager : MonoBehaviour {
         AppsFlyer.setIsDebug(false);
 
 
-        string appID = string.Empty;
-        appID = Application.identifier;
+        string appID = Application.identifier;
         AppsFlyer.init("YOUR_APPSFLYER_DEV_KEY");
         AppsFlyer.setAppID(appID);
     

@@ -59,7 +59,6 @@ public class AndroidPermissionGranter : MonoBehaviour
     public static bool IsPermissionGranted(AndroidPermissionGranter.Permission permission)
     {
         PhoenixDebug.Log("PERMISSION", "CHECK LOCATION GRANTED STATUS");
-        bool retVal = false;
         // Checks the class handle rather than the flag, so a call made before any OnEnable still
         // initializes lazily.
         if (noodlePermissionGranterClass == null)
@@ -68,8 +67,7 @@ public class AndroidPermissionGranter : MonoBehaviour
         }
         // The enum's ordinal is what gets passed, so reordering the Permission members changes
         // which permission Java checks.
-        retVal = noodlePermissionGranterClass.CallStatic<bool>("isCoarseLocationPermissionGranted", (int)permission);
-        return retVal;
+        return noodlePermissionGranterClass.CallStatic<bool>("isCoarseLocationPermissionGranted", (int)permission);
     }
 
     public static void GrantPermission(AndroidPermissionGranter.Permission permission)

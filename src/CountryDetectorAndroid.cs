@@ -8,20 +8,16 @@ using UnityEngine.SceneManagement;
 public class CountryDetectorAndroid : MonoBehaviour {
 	public static string GetCountryCode()
 	{
-		string countryCode = string.Empty;   	  
 		AndroidJavaClass activity = new AndroidJavaClass("net.caldeza.regioncollector.DeviceRegionCollector");
 		// The value returned is whatever the Java getter gives, unchecked; it may be empty or
 		// null.
-		countryCode = activity.CallStatic<string>("getDeviceCountry");
-		return countryCode;
+		return activity.CallStatic<string>("getDeviceCountry");
 	}
 
     public static string GetLanguage()
     {
-        string localeCode = string.Empty;
         AndroidJavaClass activity = new AndroidJavaClass("net.caldeza.regioncollector.DeviceRegionCollector");
-        localeCode = activity.CallStatic<string>("getDeviceLanguage");
-        return localeCode;
+        return activity.CallStatic<string>("getDeviceLanguage");
     }
 
     /*
@@ -29,12 +25,9 @@ public class CountryDetectorAndroid : MonoBehaviour {
      */ 
     public static bool IsCoarseLocationGranted()
     {
-        bool isGranted = true;
         PhoenixDebug.LogError("PERMISSION", "Checking if location access is granted");
         AndroidJavaClass locationAccessGranter = new AndroidJavaClass("net.caldeza.regioncollector.LocationAccessGranter");
-        // The default of true is always overwritten by the Java result.
-        isGranted = locationAccessGranter.CallStatic<bool>("IsCoarseLocationPermissionGranted");
-        return isGranted;
+        return locationAccessGranter.CallStatic<bool>("IsCoarseLocationPermissionGranted");
     }
 
     /*

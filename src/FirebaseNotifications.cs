@@ -12,10 +12,9 @@ public class FirebaseNotifications
     /// </summary>
     public static string GetToken()
     {
-        string token = string.Empty;
         AndroidJavaClass firebaseInstanceClz = new AndroidJavaClass("com.google.firebase.iid.FirebaseInstanceId");
         AndroidJavaObject firebaseInstanceObj = firebaseInstanceClz.CallStatic<AndroidJavaObject>("getInstance");
-        token = firebaseInstanceObj.Call<string>("getToken");
+        string token = firebaseInstanceObj.Call<string>("getToken");
         PhoenixDebug.Log("GetToken = " + token, string.Empty);
         return token;
     }

@@ -1318,8 +1318,7 @@ public class MainMenuScene : BaseGameScene
 
 	bool isShowingXPromoFullScreen()
 	{
-		bool status = true;
-		return PTXPromo.m_fullScreenPlacement != null && PTXPromo.m_fullScreenPlacement.IsShowing == status;
+		return PTXPromo.m_fullScreenPlacement != null && PTXPromo.m_fullScreenPlacement.IsShowing;
 	}
 	public void ShowNativeBanner()
 	{

@@ -104,8 +104,7 @@ public class MyImageLoader : MonoBehaviour {
         for (int i = 0; i < m_TextureList.Count; i++) {
             if (m_TextureList[i].path.Equals(path)) {
                 m_TextureList[i].refCount++;
-                Texture2D texture = m_TextureList[i].texture;
-                return texture;
+                return m_TextureList[i].texture;
             }
         }
 

@@ -115,8 +115,7 @@ public class SplashScene : BaseGameScene {
 	}
 	public void ContinueToMainMenu (string data = "")
     {
-        string sceneName = string.Empty;
-        sceneName = "MainMenu";
+        string sceneName = "MainMenu";
 
         if (!GameConfigs.IsInGDPRRegion)
         {

@@ -114,10 +114,8 @@ public class VideoController : MonoBehaviour
     }
     private void loadVideoName()
     {
-        string in_filename;
         // The index is zero-based, so indexGame 0 loads StartMenuVideo1.mp4.
-        in_filename = string.Format("Video/StartMenuVideo{0}.mp4", GameConfigs.indexGame +1);
-        movieName = in_filename;
+        movieName = string.Format("Video/StartMenuVideo{0}.mp4", GameConfigs.indexGame +1);
     }
 
     // Use this for initialization

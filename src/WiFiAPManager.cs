@@ -16,9 +16,7 @@ public class WiFiAPManager : MonoBehaviour {
                 // "wifi" is the Android system service name for WifiManager.
                 using (AndroidJavaObject wifiManager = currentActivity.Call<AndroidJavaObject>("getSystemService", "wifi"))
                 {
-                    bool isWifiOn = wifiManager.Call<bool>("isWifiApEnabled");
-
-                    return isWifiOn;
+                    return wifiManager.Call<bool>("isWifiApEnabled");
                 }
             }
             catch (System.Exception ex)

@@ -2599,9 +2599,8 @@ namespace CaldeZa
 		{
 			var header 			= new Dictionary<string, string>();
 			header["X-Game"] 	= GameConfigs.gameKey;
-			int osValue = 1;
 			// The enum value goes in the path: PC is 1, iOS 2, Android 3, and UNKNOWN 0.
-			osValue=(int) os;
+			int osValue = (int) os;
 			PhoenixDebug.Log("Call: " + BASE_CLOUD_URL + "common/update/force/"+ osValue.ToString()+"/" + version.ToString());
 			var obs 			= ObservableWWW.Get(BASE_CLOUD_URL+"common/update/force/"+ osValue.ToString()+"/" + version.ToString(),header);
 			obs.Subscribe(
