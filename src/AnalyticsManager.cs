@@ -246,7 +246,7 @@ public class AnalyticsManager : MonoBehaviour {
     {
         string apiKey = "YOUR_FIREBASE_API_KEY";
         string senderId = "YOUR_GCM_SENDER_ID";
-        string storageBucket = "YOUR_FIREBASE_PROJECT_ID";
+        string projectId = "YOUR_FIREBASE_PROJECT_ID";
 
         string appIdPro = "YOUR_FIREBASE_APP_ID";
        
@@ -256,17 +256,17 @@ public class AnalyticsManager : MonoBehaviour {
             .Call<AndroidJavaObject>("setApplicationId", appIdPro)
             .Call<AndroidJavaObject>("setApiKey", apiKey)
             .Call<AndroidJavaObject>("setGcmSenderId", senderId)
-            .Call<AndroidJavaObject>("setProjectId", storageBucket);
+            .Call<AndroidJavaObject>("setProjectId", projectId);
 
        
 
         AndroidJavaClass firebaseAppClass = new AndroidJavaClass("com.google.firebase.FirebaseApp");
-        var propName = firebaseAppClass.CallStatic<AndroidJavaObject>("getApps", activity);
-        bool val = propName.Call<bool>("isEmpty");
+        var apps = firebaseAppClass.CallStatic<AndroidJavaObject>("getApps", activity);
+        bool noAppsYet = apps.Call<bool>("isEmpty");
 
         // initializeApp runs only while getApps is empty, so repeated calls leave an existing app
         // in place.
-        if (val)
+        if (noAppsYet)
         {
             firebaseAppClass.CallStatic<AndroidJavaObject>("initializeApp", activity, options.Call<AndroidJavaObject>("build"));
         }

@@ -117,9 +117,9 @@ public class ConnectionManager {
             // Swaps the list instead of copying it. The caller owns the returned list, and the
             // receive thread appends to the fresh one. The result is empty when nothing has
             // arrived.
-            List<SocketMessage> cloneMsgs = rcvmsgs;
+            List<SocketMessage> receivedMsgs = rcvmsgs;
             rcvmsgs = new List<SocketMessage>();
-            return cloneMsgs;
+            return receivedMsgs;
         }
     }
 
@@ -127,9 +127,9 @@ public class ConnectionManager {
     {
         lock (rcvPheonexMsgLocker)
         {
-            List<SocketMessage> cloneMsgs = rcvPheonexMsgs;
+            List<SocketMessage> receivedMsgs = rcvPheonexMsgs;
             rcvPheonexMsgs = new List<SocketMessage>();
-            return cloneMsgs;
+            return receivedMsgs;
         }
     }
 
@@ -155,12 +155,12 @@ public class ConnectionManager {
     {
         try
         {
-            TcpClient testClient = (TcpClient)result.AsyncState;
-            testClient.EndConnect(result);
-            if (testClient.Connected)
+            TcpClient connectingClient = (TcpClient)result.AsyncState;
+            connectingClient.EndConnect(result);
+            if (connectingClient.Connected)
             {
-                stream = testClient.GetStream();
-                stream.BeginRead(buffer, receivedByte, buffer.Length - receivedByte, ReceiveReadCallback, testClient);
+                stream = connectingClient.GetStream();
+                stream.BeginRead(buffer, receivedByte, buffer.Length - receivedByte, ReceiveReadCallback, connectingClient);
                 state = NetworkStatus.CONNECTED;
                 _netEvent = NetworkEvent.CONNECTED;
                 PhoenixDebug.Log("Connect Multi server SUCCESS");

@@ -8,16 +8,16 @@ using UnityEngine.SceneManagement;
 public class CountryDetectorAndroid : MonoBehaviour {
 	public static string GetCountryCode()
 	{
-		AndroidJavaClass activity = new AndroidJavaClass("net.caldeza.regioncollector.DeviceRegionCollector");
+		AndroidJavaClass regionCollector = new AndroidJavaClass("net.caldeza.regioncollector.DeviceRegionCollector");
 		// The value returned is whatever the Java getter gives, unchecked; it may be empty or
 		// null.
-		return activity.CallStatic<string>("getDeviceCountry");
+		return regionCollector.CallStatic<string>("getDeviceCountry");
 	}
 
     public static string GetLanguage()
     {
-        AndroidJavaClass activity = new AndroidJavaClass("net.caldeza.regioncollector.DeviceRegionCollector");
-        return activity.CallStatic<string>("getDeviceLanguage");
+        AndroidJavaClass regionCollector = new AndroidJavaClass("net.caldeza.regioncollector.DeviceRegionCollector");
+        return regionCollector.CallStatic<string>("getDeviceLanguage");
     }
 
     /*

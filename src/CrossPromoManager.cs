@@ -125,9 +125,9 @@ public class CrossPromoManager : MonoBehaviour {
 
 	private void loadGif(CrossPromoObject data){
 		// Frames are matched by the promo's index, so the indices must be unique per promo.
-		List<GifFrame> lf=SpriteFrames.ins().getGifFrame(data.index);
-		Gif gif=new Gif(lf);
-		PhoenixDebug.Log("CrossPromo","Start Load Gif..."+data.index+"::frame.count = "+lf.Count);
+		List<GifFrame> frames=SpriteFrames.ins().getGifFrame(data.index);
+		Gif gif=new Gif(frames);
+		PhoenixDebug.Log("CrossPromo","Start Load Gif..."+data.index+"::frame.count = "+frames.Count);
 		pane.createCrossPromoItem (gif, data,data.index,this);
 	}
 }

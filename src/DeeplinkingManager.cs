@@ -51,11 +51,11 @@ public class DeeplinkingManager : MonoBehaviour
 	/// <summary>
 	/// Room id from the last parsed link, read by StartJoinOnlineMultiplayerRequest.
 	/// </summary>
-	private string value = string.Empty;
+	private string roomId = string.Empty;
 
 	/// <summary>
 	/// Expects "goto=" after the start of the message, e.g.
-	/// "...?goto=multiplayer&amp;room=42&amp;src=a" gives strGoto "multiplayer" and value "42".
+	/// "...?goto=multiplayer&amp;room=42&amp;src=a" gives strGoto "multiplayer" and roomId "42".
 	/// </summary>
 	public void OnUniversalLinkCallBack (string message)
 	{
@@ -88,11 +88,11 @@ public class DeeplinkingManager : MonoBehaviour
 					universalLink = universalLink.Substring ("room=".Length, universalLink.Length - "room=".Length);
 					nPos = universalLink.IndexOf ("&");
 					if (nPos > 0) {
-						value = universalLink.Substring (0, nPos);
+						roomId = universalLink.Substring (0, nPos);
 					} else {
-						value = universalLink;
+						roomId = universalLink;
 					}
-					PhoenixDebug.Log ("MultiPlay", "*** Room ID : " + value);
+					PhoenixDebug.Log ("MultiPlay", "*** Room ID : " + roomId);
 
 
 				} else {
@@ -115,12 +115,11 @@ public class DeeplinkingManager : MonoBehaviour
 		string message_android = message;
 		DeepLinkRequest = Deeplink.NONE; // a link that is not a room link must not repeat the previous one
 		string strGoto = string.Empty;
-		string customMessage = string.Empty;
 		// Custom-scheme form: the scheme plus the app identifier, one separator character, then
 		// "goto=...".
-		customMessage = "dorbetor://"+Application.identifier;
-		if (message_android.StartsWith (customMessage)) {
-			message_android = message_android.Substring (customMessage.Length + 1, message_android.Length - (customMessage.Length + 1));
+		string schemePrefix = "dorbetor://"+Application.identifier;
+		if (message_android.StartsWith (schemePrefix)) {
+			message_android = message_android.Substring (schemePrefix.Length + 1, message_android.Length - (schemePrefix.Length + 1));
 			if (message_android.StartsWith ("goto")) {
 				message_android = message_android.Substring ("goto=".Length, message_android.Length- "goto=".Length);
 				int nPos = message_android.IndexOf ("&");
@@ -138,11 +137,11 @@ public class DeeplinkingManager : MonoBehaviour
 						message_android = message_android.Substring ("room=".Length, message_android.Length - "room=".Length);
 						nPos = message_android.IndexOf ("&");
 						if (nPos > 0) {
-							value = message_android.Substring (0, nPos);
+							roomId = message_android.Substring (0, nPos);
 						} else {
-							value = message_android;
+							roomId = message_android;
 						}
-						PhoenixDebug.Log ("MultiPlay", "*** Room ID : " + value);
+						PhoenixDebug.Log ("MultiPlay", "*** Room ID : " + roomId);
 
 
 					} else {
@@ -185,7 +184,7 @@ public class DeeplinkingManager : MonoBehaviour
 	{
 		// On success this registers OnMultiEvent before handing the lobby result on. An error
 		// shows a dialog and uses errmsg as the localization key when it is present.
-		Sdk.FindMachineRequest (GameConfigs.GameCode, GameConfigs.GameClientVersion.ToString (), value,
+		Sdk.FindMachineRequest (GameConfigs.GameCode, GameConfigs.GameClientVersion.ToString (), roomId,
 			delegate(LoobyDataResult result) {
 				MultiplayerManager.Instance.addListeners (OnMultiEvent, 
 					MultiEvent.CONNECTING,

@@ -104,9 +104,9 @@ public class DialogRewind : BaseGameDialog
         }
 		
 
-        float tmp = (m_TimeCooldown / m_TimeCooldownMax) * 100f * 3.6f;
+        float degrees = (m_TimeCooldown / m_TimeCooldownMax) * 100f * 3.6f;
 				
-		MakeCircle((int)tmp);
+		MakeCircle((int)degrees);
 
         m_TextCooldown.text = minuteStr + ":" + secondStr + "s";
 
@@ -188,9 +188,9 @@ public class DialogRewind : BaseGameDialog
 		}
 	}
 
-    public void MakeCircle(int num)
+    public void MakeCircle(int degrees)
     {
-        if (num < 3)
+        if (degrees < 3)
         {
             m_CooldownObject.SetActive(false);
             return;
@@ -200,7 +200,7 @@ public class DialogRewind : BaseGameDialog
 
         mesh.Clear();
 
-        for (int i = 0; i < num - 1; i++)
+        for (int i = 0; i < degrees - 1; i++)
         {
             triangleList.Add(0);
             triangleList.Add(vertexList.Count - 1);

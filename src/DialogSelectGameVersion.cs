@@ -61,13 +61,13 @@ public class DialogSelectGameVersion : BaseGameDialog
     {
         if (previousLanguageIndex != currentLanguageIndex)
         {
-            string btn1 = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_YES");
-            string btn2 = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_NO");
+            string yesText = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_YES");
+            string noText = MyLocalizationManager.LoadKey("_DIALOG_BUTTON_NO");
 
             string title = MyLocalizationManager.LoadKey("_MULTI_GAME_VERSION_NOTICE");
             string msg = MyLocalizationManager.LoadKey("_MULTI_GAME_VERSION_CONTENT");
 
-            this.GameManager.CreateYesNoDialog(openData, title, msg, btn1, btn2, OnConfirm, OnReject);
+            this.GameManager.CreateYesNoDialog(openData, title, msg, yesText, noText, OnConfirm, OnReject);
         }
         else
         {

@@ -138,11 +138,11 @@ public class FirebaseSubscribeTopic
         TextAsset build_version = Resources.Load("Configs/build_version") as TextAsset;
         if (build_version != null)
         {
-            var redirectUrl = build_version.text.Split('\n');
-            var clientVersion = redirectUrl[0].Split('=');
+            var lines = build_version.text.Split('\n');
+            var keyAndValue = lines[0].Split('=');
 
             // Throws if the first line has no equals sign.
-            return clientVersion[1];
+            return keyAndValue[1];
         }
         else
         {

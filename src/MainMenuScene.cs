@@ -441,8 +441,8 @@ public class MainMenuScene : BaseGameScene
 	{
 		// Sends the activity to the background and then kills the process, so the app fully exits
 		// rather than being left suspended.
-		AndroidJavaClass plater = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject activity = plater.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 		activity.Call<bool>("moveTaskToBack", true);
 		
 		AndroidJavaClass process = new AndroidJavaClass("android.os.Process");

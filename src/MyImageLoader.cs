@@ -141,11 +141,11 @@ public class MyImageLoader : MonoBehaviour {
                 finalImg.name = path;
             }
 
-            ExternalTexture cValue = new ExternalTexture();
-            cValue.texture = finalImg;
-            cValue.path = path;
-            cValue.refCount = 1;
-            m_TextureList.Add(cValue);
+            ExternalTexture entry = new ExternalTexture();
+            entry.texture = finalImg;
+            entry.path = path;
+            entry.refCount = 1;
+            m_TextureList.Add(entry);
             return finalImg;
         }
         return null;

@@ -14,7 +14,7 @@ public class NetworkManager : MonoBehaviour
     /// </summary>
     static NetworkManager mInstance = null;
 
-    bool mIsConnecting;
+    bool mIsConnected;
 
     public Action<bool> onRetryCallback;
 
@@ -46,7 +46,7 @@ public class NetworkManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        mIsConnecting = false;
+        mIsConnected = false;
         if (mAnalyticsManager == null) {
             // Fallback when injection supplied nothing. It relies on an object named exactly
             // "GameCore(Clone)".
@@ -81,17 +81,17 @@ public class NetworkManager : MonoBehaviour
         {
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                if(mIsConnecting) mAnalyticsManager.OnInternetConnectChanged(false);
-                mIsConnecting = false;
+                if(mIsConnected) mAnalyticsManager.OnInternetConnectChanged(false);
+                mIsConnected = false;
                 yield return new WaitForSecondsRealtime(1f);
                 continue;
             }
                
-            if (!mIsConnecting)
+            if (!mIsConnected)
             {
                 mAnalyticsManager.OnInternetConnectChanged(true);
             }
-            mIsConnecting = true;
+            mIsConnected = true;
             yield return new WaitForSecondsRealtime(1f);
         }
     }
