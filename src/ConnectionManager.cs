@@ -298,7 +298,7 @@ public class ConnectionManager {
     {
         // groupId 0 goes to the Pheonix queue and everything else to the main queue. Separate
         // locks keep the two drains from blocking each other.
-        if (msg.groupId == 0)
+        if (msg.groupId == SocketMessage.GROUP_SYSTEM)
         {
             // pheonix message
             lock (rcvPheonexMsgLocker)
